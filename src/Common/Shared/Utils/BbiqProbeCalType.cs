@@ -1,0 +1,10 @@
+namespace Agilent.SA.Instrument.Shared.Utils
+{
+    #region BbiqProbeCalType
+    public enum BbiqProbeCalType
+    {
+        IProbe,
+        QProbe,
+    }
+    #endregion
+}

@@ -1,0 +1,1643 @@
+namespace Keysight.SA.Data
+{
+    using Agilent.Cdf.DataAccess;
+    using Agilent.Common.MemoryManager;
+    using Agilent.SA.InstInterfaces;
+    using Agilent.SA.Instrument.Shared.Utils;
+    using Agilent.SA.Serialize;
+    using Agilent.SA.Types;
+    using Agilent.SA.Utils;
+    using Keysight.NativeMemory.Arrays;
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Diagnostics;
+    using System.Globalization;
+    using System.Runtime.CompilerServices;
+
+    public class DataDictionary : DictionaryBase, IDataDictionary, IDictionary, ICollection, IEnumerable, ISaveRecallable
+    {
+        private static bool ThrowNullCheckFailExceptions = true;
+        private static readonly object SyncLock = new object();
+
+        private List<string> _nonClippingList;
+
+        public DataDictionary(string name)
+        {
+            this.SearchUpper = true;
+            this.Name = name;
+        }
+
+        public void Add(string name, object val)
+        {
+            lock (this.SyncRoot)
+            {
+                if (base.InnerHashtable.Contains(name))
+                {
+                    throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "A object named \"{0}\" already exists.", new object[] { name }), "name");
+                }
+                base.InnerHashtable.Add(name, val);
+            }
+        }
+
+        public bool Contains(string name) => 
+            this.Contains(name, this.SearchUpper);
+
+        public bool Contains(string name, bool searchUpperForThisSearch)
+        {
+            if (base.InnerHashtable.ContainsKey(name))
+            {
+                return true;
+            }
+            if ((this.Parent != null) && (searchUpperForThisSearch && this.Parent.Contains(name, true)))
+            {
+                return true;
+            }
+            return false;
+        }
+
+        public void CopyTo(object[] objects, int arrayIndex)
+        {
+            lock (this.SyncRoot)
+            {
+                base.InnerHashtable.CopyTo(objects, arrayIndex);
+            }
+        }
+
+        public void CopyTo(DataDictionary target)
+        {
+            ArrayList list = new ArrayList(target.InnerHashtable.Keys);
+            Hashtable table = this.InnerHashtable;
+            foreach (object obj2 in list)
+            {
+                object obj3 = target.InnerHashtable[obj2];
+                bool nonClipping = (target._nonClippingList != null) && target._nonClippingList.Contains(obj2 as string);
+                IParameter obj4 = obj3 as IParameter;
+                if (obj4 == null)
+                {
+                    IParameterArray array = obj3 as IParameterArray;
+                    if (array != null)
+                    {
+                        if (!table.ContainsKey(((ISetting) array).Key))
+                        {
+                            continue;
+                        }
+                        object[] objArray;
+                        try
+                        {
+                            objArray = (object[]) table[((ISetting) array).Key];
+                        }
+                        catch (InvalidCastException exception)
+                        {
+                            AssertUtil.DebugAssert("DataDictionary.SetDataCollection()", false, string.Format("{0} key={1}, array.Key={2}, table[array.Key].GetType().ToString()={3}", new object[] { exception.Message, obj2, ((ISetting) array).Key, table[((ISetting) array).Key].GetType() }), exception.StackTrace, null);
+                            continue;
+                        }
+                        for (int i = 0; i < Math.Min(objArray.Length, array.Size); i++)
+                        {
+                            SetDataValue(array.Value[i] as IDataObject, objArray[i], nonClipping);
+                        }
+                        continue;
+                    }
+
+                    DataDictionary target2 = obj3 as DataDictionary;
+                    if (target2 == null)
+                    {
+                        IDataContainer container = obj3 as IDataContainer;
+                        if (container != null)
+                        {
+                            target2 = container.DataDictionary as DataDictionary;
+                        }
+                    }
+                    if (target2 != null && table.Contains(target2.Name))
+                    {
+                        DoSetDataCollection(target2, table[target2.Name] as Hashtable);
+                    }
+                    continue;
+                }
+                else
+                {
+                    if (table.ContainsKey(((ISetting) obj4).Key))
+                    {
+                        SetDataValue(obj4, table[((ISetting) obj4).Key], nonClipping);
+                    }
+                    continue;
+                }
+            }
+        }
+
+        public static Hashtable DoGetDataCollection(DataDictionary target, int flag)
+        {
+            Hashtable hashtable = new Hashtable();
+            lock (DataObject.SyncRoot)
+            {
+                lock (target.SyncRoot)
+                {
+                    foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+                    {
+                        object obj3 = target.InnerHashtable[obj2];
+                        IDataObject obj4 = obj3 as IDataObject;
+                        if (obj4 != null)
+                        {
+                            if ((((int) GetSaveRecallFlag(obj4)) & ((int) flag)) != 0)
+                            {
+                                hashtable[((ISetting) obj4).Key] = GetDataValue(obj4);
+                            }
+                            continue;
+                        }
+                        IParameterArray array = obj3 as IParameterArray;
+                        if ((array != null) && (array.Size > 0))
+                        {
+                            if ((((int) GetSaveRecallFlag(array)) & ((int) flag)) != 0)
+                            {
+                                object[] objArray = new object[array.Size];
+                                for (int i = 0; i < objArray.Length; i++)
+                                {
+                                    try
+                                    {
+                                        object obj5 = array.Value[i];
+                                        objArray[i] = GetDataValue(obj5 as IDataObject);
+                                    }
+                                    catch (ArgumentOutOfRangeException)
+                                    {
+                                        break;
+                                    }
+                                }
+                                hashtable[((ISetting) array).Key] = objArray;
+                            }
+                            continue;
+                        }
+
+                        DataDictionary target2 = obj3 as DataDictionary;
+                        if (target2 == null)
+                        {
+                            IDataContainer container = obj3 as IDataContainer;
+                            if (container != null)
+                            {
+                                target2 = container.DataDictionary as DataDictionary;
+                            }
+                        }
+                        if (target2 != null)
+                        {
+                            hashtable[target2.Name] = DoGetDataCollection(target2, flag);
+                        }
+                    }
+                }
+            }
+            return hashtable;
+        }
+
+        public static Hashtable GetDataCollection(DataDictionary target, ICollection keys) => 
+            GetDataCollection(target, keys, null);
+
+        public virtual Hashtable GetDataCollection(int type)
+        {
+            InvokeSavingEvents(this, (Agilent.SA.Serialize.SaveRecallType) type);
+            Hashtable hashtable = DoGetDataCollection(this, type);
+            InvokeSavedEvents(this, (Agilent.SA.Serialize.SaveRecallType) type);
+            return hashtable;
+        }
+
+        public static Hashtable GetDataCollection(DataDictionary target, ICollection keys, Hashtable source)
+        {
+            Hashtable hashtable = null;
+            if (source == null)
+            {
+                hashtable = new Hashtable();
+            }
+            else
+            {
+                hashtable = new Hashtable(source);
+            }
+            try
+            {
+                lock (DataObject.SyncRoot)
+                {
+                    lock (keys.SyncRoot)
+                    {
+                        foreach (string str in keys)
+                        {
+                            if (!target.Contains(str))
+                            {
+                                continue;
+                            }
+                            IDataObject obj2 = target[str] as IDataObject;
+                            if (obj2 != null)
+                            {
+                                hashtable[str] = GetDataValue(obj2);
+                                continue;
+                            }
+                            IParameterArray array = target[str] as IParameterArray;
+                            if ((array != null) && (array.Size > 0))
+                            {
+                                object[] objArray = new object[array.Size];
+                                for (int i = 0; i < objArray.Length; i++)
+                                {
+                                    object obj3 = array.Value[i];
+                                    objArray[i] = GetDataValue(obj3 as IDataObject);
+                                }
+                                hashtable[str] = objArray;
+                            }
+                        }
+                    }
+                }
+                return hashtable;
+            }
+            catch (Exception exception)
+            {
+                Agilent.SA.SystemInternal.MessageLogger.Instance.PublishException("DataDictionary::GetDataCollection", exception);
+                return hashtable;
+            }
+        }
+
+        public static Hashtable GetDataCollection(DataDictionary target, int flag)
+        {
+            Hashtable hashtable = new Hashtable();
+            lock (DataObject.SyncRoot)
+            {
+                lock (SyncLock)
+                {
+                    try
+                    {
+                        lock (target.SyncRoot)
+                        {
+                            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+                            {
+                                object obj3 = target.InnerHashtable[obj2];
+                                IDataObject obj4 = obj3 as IDataObject;
+                                if (obj4 != null)
+                                {
+                                    if ((((int) GetSaveRecallFlag(obj4)) & ((int) flag)) != 0)
+                                    {
+                                        hashtable[((ISetting) obj4).Key] = GetDataValue(obj4);
+                                    }
+                                    continue;
+                                }
+                                IParameterArray array = obj3 as IParameterArray;
+                                if ((array != null) && (array.Size > 0))
+                                {
+                                    if ((((int) GetSaveRecallFlag(array)) & ((int) flag)) != 0)
+                                    {
+                                        object[] objArray = new object[array.Size];
+                                        for (int i = 0; i < objArray.Length; i++)
+                                        {
+                                            try
+                                            {
+                                                object obj5 = array.Value[i];
+                                                objArray[i] = GetDataValue(obj5 as IDataObject);
+                                            }
+                                            catch (ArgumentOutOfRangeException)
+                                            {
+                                                break;
+                                            }
+                                        }
+                                        hashtable[((ISetting) array).Key] = objArray;
+                                    }
+                                    continue;
+                                }
+
+                                if(obj3 is ISaveRecallable)
+                                {
+                                    ISaveRecallable target2 = (ISaveRecallable)obj3;
+                                    hashtable[((ISaveRecallable)target2).Name] = ((ISaveRecallable)target2).GetDataCollection(flag);
+                                }
+                            }
+                        }
+                    }
+                    catch (Exception exception)
+                    {
+                        Agilent.SA.SystemInternal.MessageLogger.Instance.PublishException("DataDictionary::GetDataCollection", exception);
+                    }
+                }
+            }
+            return hashtable;
+        }
+
+        public static Hashtable GetDataCollectionWithNoConversion(DataDictionary target)
+        {
+            Hashtable hashtable = new Hashtable();
+            lock (DataObject.SyncRoot)
+            {
+                lock (target.SyncRoot)
+                {
+                    foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+                    {
+                        object obj3 = target.InnerHashtable[obj2];
+                        IDataObject obj4 = obj3 as IDataObject;
+                        if (obj4 != null)
+                        {
+                            hashtable[((ISetting) obj4).Key] = GetDataValueWithNoConversion(obj4);
+                            continue;
+                        }
+                        IParameterArray array = obj3 as IParameterArray;
+                        if (array != null)
+                        {
+                            object[] objArray = new object[array.Size];
+                            for (int i = 0; i < objArray.Length; i++)
+                            {
+                                try
+                                {
+                                    objArray[i] = GetDataValueWithNoConversion((IDataObject) array.Value[i]);
+                                }
+                                catch (ArgumentOutOfRangeException)
+                                {
+                                    break;
+                                }
+                            }
+                            hashtable[((ISetting) array).Key] = objArray;
+                            continue;
+                        }
+
+                        DataDictionary target2 = obj3 as DataDictionary;
+                        if (target2 == null)
+                        {
+                            IDataContainer container = obj3 as IDataContainer;
+                            if (container != null)
+                            {
+                                target2 = container.DataDictionary as DataDictionary;
+                            }
+                        }
+                        if (target2 != null)
+                        {
+                            hashtable[target2.Name] = GetDataCollectionWithNoConversion(target2);
+                        }
+                    }
+                }
+            }
+            return hashtable;
+        }
+
+        public static Hashtable GetDataCollectionWithNoConversion(DataDictionary target, ICollection keys, Hashtable source)
+        {
+            Hashtable hashtable = null;
+            if (source == null)
+            {
+                hashtable = new Hashtable();
+            }
+            else
+            {
+                hashtable = new Hashtable(source);
+            }
+            try
+            {
+                lock (DataObject.SyncRoot)
+                {
+                    lock (keys.SyncRoot)
+                    {
+                        foreach (string str in keys)
+                        {
+                            if (!target.Contains(str))
+                            {
+                                continue;
+                            }
+                            IDataObject obj2 = target[str] as IDataObject;
+                            if (obj2 != null)
+                            {
+                                hashtable[str] = GetDataValueWithNoConversion(obj2);
+                                continue;
+                            }
+                            IParameterArray array = target[str] as IParameterArray;
+                            if ((array != null) && (array.Size > 0))
+                            {
+                                object[] objArray = new object[array.Size];
+                                for (int i = 0; i < objArray.Length; i++)
+                                {
+                                    object obj3 = array.Value[i];
+                                    objArray[i] = GetDataValueWithNoConversion(obj3 as IDataObject);
+                                }
+                                hashtable[str] = objArray;
+                            }
+                        }
+                    }
+                }
+                return hashtable;
+            }
+            catch (Exception exception)
+            {
+                Agilent.SA.SystemInternal.MessageLogger.Instance.PublishException("DataDictionary::GetDataCollectionWithNoConversion", exception);
+                return hashtable;
+            }
+        }
+
+        private static object GetDataValue(IDataObject obj)
+        {
+            IListParameter parameter = obj as IListParameter;
+            if (parameter != null)
+            {
+                Keysight.Ccl.Api.UI.ListValue val = parameter.Value;
+                SAListValue<float> val2 = val as SAListValue<float>;
+                if (val2 != null)
+                {
+                    return val2.ToJaggedArray();
+                }
+                SAListValue<double> val3 = val as SAListValue<double>;
+                if (val3 != null)
+                {
+                    return val3.ToJaggedArray();
+                }
+                Array src = val.ToArray();
+                if (val.ElementType.IsEnum)
+                {
+                    int[] array = new int[src.Length];
+                    for (int i = 0; i < src.Length; i++)
+                    {
+                        array[i] = Convert.ToInt32(src.GetValue(i));
+                    }
+                    return array;
+                }
+                return src;
+            }
+
+            if(obj is ISetParameter)
+            {
+                return ((ISetParameter)obj).GetDataValues();
+            }
+
+            Type type = obj.Value.GetType();
+            if (type.IsEnum)
+            {
+                return Convert.ToInt32(obj.Value);
+            }
+            return obj.Value;
+        }
+
+        private static object GetDataValueWithNoConversion(IDataObject obj)
+        {
+            IListParameter parameter = obj as IListParameter;
+            if (parameter != null)
+            {
+                return parameter.Value.ToArray();
+            }
+            if(obj is ISetParameter)
+            {
+                return ((ISetParameter)obj).GetDataValues();
+            }
+            return obj.Value;
+        }
+
+        private static int GetSaveRecallFlag(IParameterArray parameters)
+        {
+            if (parameters != null)
+            {
+                return ((ISetting) parameters).SaveRecallType;
+            }
+            return 0;
+        }
+
+        private static int GetSaveRecallFlag(IDataObject data)
+        {
+            if (data == null)
+            {
+                return 0;
+            }
+            return ((ISetting) data).SaveRecallType;
+        }
+
+        private static void InvokeRecalledEvents(DataDictionary target, Hashtable table)
+        {
+            if (target.Recalled != null)
+            {
+                target.Recalled(target, new SaveRecallValuesTableArgs(table));
+            }
+            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            {
+                object obj3 = target.InnerHashtable[obj2];
+                DataDictionary target2 = obj3 as DataDictionary;
+                if (target2 == null)
+                {
+                    IDataContainer container = obj3 as IDataContainer;
+                    if (container != null)
+                    {
+                        target2 = container.DataDictionary as DataDictionary;
+                    }
+                }
+                if ((target2 != null) && table.Contains(obj2))
+                {
+                    InvokeRecalledEvents(target2, table[obj2] as Hashtable);
+                }
+            }
+        }
+
+        private static void InvokeRecallingEvents(DataDictionary target, Hashtable table)
+        {
+            if (target.Recalling != null)
+            {
+                target.Recalling(target, new SaveRecallValuesTableArgs(table));
+            }
+            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            {
+                object obj3 = target.InnerHashtable[obj2];
+                DataDictionary target2 = obj3 as DataDictionary;
+                if (target2 == null)
+                {
+                    IDataContainer container = obj3 as IDataContainer;
+                    if (container != null)
+                    {
+                        target2 = container.DataDictionary as DataDictionary;
+                    }
+                }
+                if ((target2 != null) && table.Contains(obj2))
+                {
+                    InvokeRecallingEvents(target2, table[obj2] as Hashtable);
+                }
+            }
+        }
+
+        private static void InvokeSavedEvents(DataDictionary target, Agilent.SA.Serialize.SaveRecallType type)
+        {
+            if (target.Saved != null)
+            {
+                target.Saved(target, new SaveRecallTypeArgs(type));
+            }
+            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            {
+                if (obj2 != null)
+                {
+                    object obj3 = target.InnerHashtable[obj2];
+                    DataDictionary target2 = obj3 as DataDictionary;
+                    if (target2 == null)
+                    {
+                        IDataContainer container = obj3 as IDataContainer;
+                        if (container != null)
+                        {
+                            target2 = container.DataDictionary as DataDictionary;
+                        }
+                    }
+                    if (target2 != null)
+                    {
+                        InvokeSavedEvents(target2, type);
+                    }
+                }
+            }
+        }
+
+        private static void InvokeSavingEvents(DataDictionary target, Agilent.SA.Serialize.SaveRecallType type)
+        {
+            if (target.Saving != null)
+            {
+                target.Saving(target, new SaveRecallTypeArgs(type));
+            }
+            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            {
+                object obj3 = target.InnerHashtable[obj2];
+                DataDictionary target2 = obj3 as DataDictionary;
+                if (target2 == null)
+                {
+                    IDataContainer container = obj3 as IDataContainer;
+                    if (container != null)
+                    {
+                        target2 = container.DataDictionary as DataDictionary;
+                    }
+                }
+                if (target2 != null)
+                {
+                    InvokeSavingEvents(target2, type);
+                }
+            }
+        }
+
+        private void InvokePresettedEvent(Agilent.SA.Serialize.SaveRecallType type)
+        {
+            if (this.Presetted != null)
+            {
+                this.Presetted(this, new SaveRecallTypeArgs(type));
+            }
+            foreach (object obj2 in new ArrayList(base.InnerHashtable.Keys))
+            {
+                object obj3 = base.InnerHashtable[obj2];
+                DataDictionary target = obj3 as DataDictionary;
+                if (target == null)
+                {
+                    IDataContainer container = obj3 as IDataContainer;
+                    if (container != null)
+                    {
+                        target = container.DataDictionary as DataDictionary;
+                    }
+                }
+                if (target != null)
+                {
+                    target.InvokePresettedEvent(type);
+                }
+            }
+        }
+
+        private void InvokePresettingEvent(Agilent.SA.Serialize.SaveRecallType type)
+        {
+            if (this.Presetting != null)
+            {
+                this.Presetting(this, new SaveRecallTypeArgs(type));
+            }
+            foreach (object obj2 in new ArrayList(base.InnerHashtable.Keys))
+            {
+                object obj3 = base.InnerHashtable[obj2];
+                DataDictionary target = obj3 as DataDictionary;
+                if (target == null)
+                {
+                    IDataContainer container = obj3 as IDataContainer;
+                    if (container != null)
+                    {
+                        target = container.DataDictionary as DataDictionary;
+                    }
+                }
+                if (target != null)
+                {
+                    target.InvokePresettingEvent(type);
+                }
+            }
+        }
+
+        private static object ConvertToEnum(int val, Type type)
+        {
+            try
+            {
+                object obj2 = Enum.ToObject(type, val);
+                if (Enum.IsDefined(type, obj2))
+                {
+                    return obj2;
+                }
+                return null;
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
+        }
+
+        private static void ReplaceSAListValue<T>(Array src, IListParameter parentListParam)
+        {
+            int totalLength = ArrayUtil.GetTotalLength(src);
+            SAListValue<T> value2 = (SAListValue<T>)parentListParam.Value;
+            ArraySegmentEx<T> dataContainerArraySegment = value2.DataContainerArraySegment;
+            NativeArray<T> dataContainerNativeArray = value2.DataContainerNativeArray;
+            if ((dataContainerArraySegment != null) && (totalLength <= dataContainerArraySegment.MaxLength))
+            {
+                if (src.GetType() == typeof(float[][]))
+                {
+                    ArrayUtil.Copy((float[][])src, dataContainerArraySegment);
+                }
+                else if (src.GetType() == typeof(double[][]))
+                {
+                    ArrayUtil.Copy((double[][])src, dataContainerArraySegment);
+                }
+                else if (src.GetType() == typeof(int[][]))
+                {
+                    ArrayUtil.Copy((int[][])src, dataContainerArraySegment);
+                }
+                else if (src.GetType() == typeof(byte[][]))
+                {
+                    ArrayUtil.Copy((byte[][])src, dataContainerArraySegment);
+                }
+                else if (((src.GetType() == typeof(float[])) || (src.GetType() == typeof(double[]))) || ((src.GetType() == typeof(int[])) || (src.GetType() == typeof(byte[]))))
+                {
+                    dataContainerArraySegment.CopyFrom(src, 0, 0, totalLength, true);
+                }
+                else
+                {
+                    AssertUtil.DebugAssert("CopyToSAListValue", false, string.Format("src data type {0} is not supported", src.GetType()), "", null);
+                }
+                parentListParam.Value = new SAListValue<T>(dataContainerArraySegment);
+            }
+            else if ((dataContainerNativeArray != null) && !dataContainerNativeArray.IsDisposed)
+            {
+                if (src.GetType() == typeof(float[][]))
+                {
+                    ArrayUtil.Copy((float[][])src, dataContainerNativeArray);
+                }
+                else if (src.GetType() == typeof(double[][]))
+                {
+                    ArrayUtil.Copy((double[][])src, dataContainerNativeArray);
+                }
+                else if (src.GetType() == typeof(int[][]))
+                {
+                    ArrayUtil.Copy((int[][])src, dataContainerNativeArray);
+                }
+                else if (src.GetType() == typeof(float[]))
+                {
+                    ArrayUtil.Copy((float[])src, dataContainerNativeArray);
+                }
+                else if (src.GetType() == typeof(double[]))
+                {
+                    ArrayUtil.Copy((double[])src, dataContainerNativeArray);
+                }
+                else if (src.GetType() == typeof(int[]))
+                {
+                    ArrayUtil.Copy((int[])src, dataContainerNativeArray);
+                }
+                else
+                {
+                    AssertUtil.DebugAssert("CopyToSAListValue", false, string.Format("src data type {0} is not supported", src.GetType()), "", null);
+                }
+                parentListParam.Value = new SAListValue<T>(dataContainerNativeArray);
+            }
+            else if (src.GetType() == typeof(float[][]))
+            {
+                T[] array = ((float[][])src).ToOneDimensionArray<float, T>();
+                parentListParam.Value = new SAListValue<T>(array);
+            }
+            else if (src.GetType() == typeof(double[][]))
+            {
+                T[] buffer2 = ((double[][])src).ToOneDimensionArray<double, T>();
+                parentListParam.Value = new SAListValue<T>(buffer2);
+            }
+            else if (src.GetType() == typeof(int[][]))
+            {
+                T[] buffer3 = ((int[][])src).ToOneDimensionArray<int, T>();
+                parentListParam.Value = new SAListValue<T>(buffer3);
+            }
+            else if (src.GetType() == typeof(byte[][]))
+            {
+                T[] buffer4 = ((byte[][])src).ToOneDimensionArray<byte, T>();
+                parentListParam.Value = new SAListValue<T>(buffer4);
+            }
+            else
+            {
+                if (src.GetType() == typeof(T[]))
+                {
+                    parentListParam.Value = new SAListValue<T>((T[])src);
+                }
+                else
+                {
+                    T[] objArray = new T[totalLength];
+                    for (int i = 0; i < totalLength; i++)
+                    {
+                        objArray.SetValue(Convert.ChangeType(src.GetValue(i), typeof(T)), i);
+                    }
+                    parentListParam.Value = new SAListValue<T>(objArray);
+                }
+            }
+        }
+
+        private static void ReplaceColumnDataValue<DST>(Array src, ColumnData<DST> dst)
+        {
+            if (src.GetType() == typeof(float[][]))
+            {
+                ListValueUtil.Copy((float[][])src, dst);
+            }
+            else if (src.GetType() == typeof(double[][]))
+            {
+                ListValueUtil.Copy((double[][])src, dst);
+            }
+            else if (src.GetType() == typeof(int[][]))
+            {
+                ListValueUtil.Copy((int[][])src, dst);
+            }
+            else if (src.GetType() == typeof(byte[][]))
+            {
+                ListValueUtil.Copy((byte[][])src, dst);
+            }
+            else if (src.GetType() == typeof(bool[][]))
+            {
+                ListValueUtil.Copy((bool[][])src, dst);
+            }
+            else if (src.GetType() == typeof(string[][]))
+            {
+                ListValueUtil.Copy((string[][])src, dst);
+            }
+            else if (src.GetType() == typeof(object[][]))
+            {
+                ListValueUtil.Copy((object[][])src, dst);
+            }
+            else if (src.GetType() == typeof(float[]))
+            {
+                ListValueUtil.Copy<float, DST>((float[]) src, dst);
+            }
+            else if (src.GetType() == typeof(double[]))
+            {
+                ListValueUtil.Copy<double, DST>((double[]) src, (ColumnData<DST>) dst);
+            }
+            else if (src.GetType() == typeof(int[]))
+            {
+                ListValueUtil.Copy<int, DST>((int[]) src, (ColumnData<DST>) dst);
+            }
+            else if (src.GetType() == typeof(byte[]))
+            {
+                ListValueUtil.Copy<byte, DST>((byte[]) src, (ColumnData<DST>) dst);
+            }
+            else if (src.GetType() == typeof(bool[]))
+            {
+                ListValueUtil.Copy<bool, DST>((bool[]) src, (ColumnData<DST>) dst);
+            }
+            else if (src.GetType() == typeof(string[]))
+            {
+                ListValueUtil.Copy<string, DST>((string[]) src, (ColumnData<DST>) dst);
+            }
+            else if (src.GetType() == typeof(object[]))
+            {
+                ListValueUtil.Copy<object, DST>((object[]) src, (ColumnData<DST>) dst);
+            }
+            else
+            {
+                AssertUtil.DebugAssert("ReplaceColumnDataValue", false, string.Format("src array type {0} is not supported", src.GetType()), "", null);
+            }
+        }
+
+        private static void SetDataValue(IDataObject obj, object val, bool nonClipping)
+        {
+            try
+            {
+                IListParameter parameter = obj as IListParameter;
+                ISetParameter parameter2 = obj as ISetParameter;
+                if (parameter != null)
+                {
+                    Keysight.Ccl.Api.UI.ListValue value2;
+                    Keysight.Ccl.Api.UI.ListValue value3;
+                    Type type;
+                    Type type2;
+                    Array array2;
+                    int num2;
+                    Array array;
+                    Array array3;
+                    int num4;
+                    if ((val is ListValue))
+                    {
+                        var val2 = val as ListValue;
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(val2.ToArray());
+                        return;
+                    }
+                    else if (((value3 = val as Keysight.Ccl.Api.UI.ListValue) != null))
+                    {
+                        parameter.Value = value3;
+                        return;
+                    }
+
+                    value2 = parameter.Value;
+                    type = value2.ElementType;
+                    array2 = val as Array;
+                    if (type.IsEnum)
+                    {
+                        array = Array.CreateInstance(type, array2.Length);
+                        for (num2 = 0; num2 < array2.Length; num2++)
+                        {
+                            object obj2 = ConvertToEnum((int) array2.GetValue(num2), type);
+                            if (obj2 != null)
+                            {
+                                array.SetValue(obj2, num2);
+                            }
+                        }
+                        if ((parameter.Value.GetType().IsGenericType && (parameter.Value.GetType().GetGenericTypeDefinition() == typeof(ColumnData<>))))
+                        {
+                            type2 = typeof(ColumnData<>).MakeGenericType(new Type[] { type });
+                            parameter.Value = (Keysight.Ccl.Api.UI.ListValue)Activator.CreateInstance(type2, new object[] { array });
+                        }
+                        else
+                        {
+                            parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array);
+                        }
+                    }
+                    else if (((((ISetting) parameter).Key == "AmpcorDescription") || (((ISetting) parameter).Key == "AmpcorComment")))
+                    {
+                        array3 = parameter.DefaultValue.ToArray();
+                        for (num4 = 0; num4 < array2.Length; num4++)
+                        {
+                            array3.SetValue(array2.GetValue(num4), num4);
+                        }
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array3);
+                    }
+                    else if ((parameter.Value.GetType().IsGenericType && (parameter.Value.GetType().GetGenericTypeDefinition() == typeof(ColumnData<>))))
+                    {
+                        if (parameter.Value.GetType() == typeof(ColumnData<bool>))
+                        {
+                            ReplaceColumnDataValue<bool>(array2, (ColumnData<bool>) parameter.Value);
+                        }
+                        else if (parameter.Value.GetType() == typeof(ColumnData<string>))
+                        {
+                            ReplaceColumnDataValue<string>(array2, (ColumnData<string>) parameter.Value);
+                        }
+                        else if (parameter.Value.GetType() == typeof(ColumnData<float>))
+                        {
+                            ReplaceColumnDataValue<float>(array2, (ColumnData<float>) parameter.Value);
+                        }
+                        else if (parameter.Value.GetType() == typeof(ColumnData<double>))
+                        {
+                            ReplaceColumnDataValue<double>(array2, (ColumnData<double>) parameter.Value);
+                        }
+                        else if (parameter.Value.GetType() == typeof(ColumnData<int>))
+                        {
+                            ReplaceColumnDataValue<int>(array2, (ColumnData<int>) parameter.Value);
+                        }
+                        else if (parameter.Value.GetType() == typeof(ColumnData<byte>))
+                        {
+                            ReplaceColumnDataValue<byte>(array2, (ColumnData<byte>) parameter.Value);
+                        }
+                        else if (parameter.Value.GetType() == typeof(ColumnData<System.Enum>))
+                        {
+                            ReplaceColumnDataValue<System.Enum>(array2, (ColumnData<System.Enum>) parameter.Value);
+                        }
+                        else
+                        {
+                            AssertUtil.DebugAssert("SetDataValue:ColumnData<>", false, string.Format("{0} is not supported", parameter.Value.GetType()), "", null);
+                        }
+                    }
+                    else if ((parameter.Value.GetType().IsGenericType && (parameter.Value.GetType().GetGenericTypeDefinition() == typeof(SAListValue<>))))
+                    {
+                        if (parameter.Value.GetType() == typeof(SAListValue<float>))
+                        {
+                            ReplaceSAListValue<float>(array2, parameter);
+                        }
+                        else if (parameter.Value.GetType() == typeof(SAListValue<double>))
+                        {
+                            ReplaceSAListValue<double>(array2, parameter);
+                        }
+                        else if (parameter.Value.GetType() == typeof(SAListValue<int>))
+                        {
+                            ReplaceSAListValue<int>(array2, parameter);
+                        }
+                        else if (parameter.Value.GetType() == typeof(SAListValue<byte>))
+                        {
+                            ReplaceSAListValue<byte>(array2, parameter);
+                        }
+                        else
+                        {
+                            parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array2);
+                        }
+                    }
+                    else if (array2.GetType() == typeof(float[][]))
+                    {
+                        float[] buffer4 = (array2 as float[][]).ToOneDimensionArray<float, float>();
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(buffer4);
+                    }
+                    else if (array2.GetType() == typeof(double[][]))
+                    {
+                        double[] buffer5 = (array2 as double[][]).ToOneDimensionArray<double, double>();
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(buffer5);
+                    }
+                    else if (array2.GetType() == typeof(int[][]))
+                    {
+                        int[] buffer6 = (array2 as int[][]).ToOneDimensionArray<int, int>();
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(buffer6);
+                    }
+                    else if (array2.GetType() == typeof(byte[][]))
+                    {
+                        byte[] buffer7 = (array2 as byte[][]).ToOneDimensionArray<byte, byte>();
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(buffer7);
+                    }
+                    else
+                    {
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array2);
+                    }
+                }
+                else if (parameter2 != null)
+                {
+                    if (nonClipping)
+                    {
+                        foreach (object possibleValue in parameter2.GetKeys())
+                        {
+                            INumericParameter parameter3 = parameter2.GetParameter(possibleValue) as INumericParameter;
+                            if (parameter3 != null)
+                            {
+                                parameter3.MaxValue = double.MaxValue;
+                                parameter3.MinValue = double.MinValue;
+                            }
+                        }
+                    }
+                    parameter2.SetDataValues(val);
+                }
+                else
+                {
+                    object obj5;
+                    if (val is object[])
+                    {
+                        object obj3 = null;
+                        foreach (object obj4 in (object[]) val)
+                        {
+                            if ((obj4 is FrequencySetParameter.SaveRecallEntry) && ((FrequencySetParameter.SaveRecallEntry) obj4).Key.Equals(SignalInput.MW))
+                            {
+                                obj3 = ((FrequencySetParameter.SaveRecallEntry) obj4).Value;
+                                break;
+                            }
+                            if (((obj4 as object[]) != null) && ((obj4 as object[])[0].Equals(0)))
+                            {
+                                obj3 = (obj4 as object[])[1];
+                                break;
+                            }
+                        }
+                        if (obj3 != null)
+                        {
+                            val = obj3;
+                        }
+                    }
+                    Type type3 = obj.Value.GetType();
+                    if (type3.IsEnum)
+                    {
+                        obj5 = ConvertToEnum((int) val, type3);
+                    }
+                    else
+                    {
+                        obj5 = Convert.ChangeType(val, type3);
+                    }
+                    if (obj5 != null)
+                    {
+                        if (nonClipping)
+                        {
+                            INumericParameter numericParameter = obj as INumericParameter;
+                            if (numericParameter != null)
+                            {
+                                numericParameter.MaxValue = double.MaxValue;
+                                numericParameter.MinValue = double.MinValue;
+                            }
+                        }
+                        if (type3.IsEnum)
+                        {
+                            EnumMemberInfo info = ((IEnumParameter) obj).GetEnumMemberInfo((Enum) obj5);
+                            if (((info != null) && !info.Enabled) && info.DefaultEnableState)
+                            {
+                                info.Enabled = true;
+                            }
+                        }
+                        obj.Value = obj5;
+                        if (!obj.Enabled && !obj.Value.Equals(obj5))
+                        {
+                            obj.Enabled = true;
+                            obj.Value = obj5;
+                            obj.Enabled = false;
+                        }
+                    }
+                }
+            }
+            catch (Exception exception)
+            {
+                Trace.WriteLine(exception.ToString() + "\r\nSetDataValue: Failed to set data, key = " + ((ISetting) obj).Key + ", value = " + val.ToString());
+            }
+        }
+
+        public virtual void SetDataCollection(Hashtable table) => this.SetDataCollection(this, table);
+
+        public void SetDataCollection(DataDictionary target, Hashtable table)
+        {
+            try
+            {
+                lock (DataObject.SyncRoot)
+                {
+                    lock (target.SyncRoot)
+                    {
+                        InvokeRecallingEvents(target, table);
+                        DoSetDataCollection(target, table, true);
+                        InvokeRecalledEvents(target, table);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+
+        public static void DoSetDataCollection(DataDictionary target, Hashtable table, bool checkClipping= true)
+        {
+            ConvertKeynames(target, table);
+            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            {
+                object obj3 = target.InnerHashtable[obj2];
+                bool nonClipping = ((target._nonClippingList != null) && target._nonClippingList.Contains(obj2 as string)) && checkClipping;
+                IParameter obj4 = obj3 as IParameter;
+                if (obj4 != null)
+                {
+                    if (table.ContainsKey(((ISetting) obj4).Key))
+                    {
+                        SetDataValue(obj4, table[((ISetting) obj4).Key], nonClipping);
+                    }
+                    continue;
+                }
+
+                IParameterArray array = obj3 as IParameterArray;
+                if (array != null)
+                {
+                    if (!table.ContainsKey(((ISetting) array).Key))
+                    {
+                        continue;
+                    }
+                    object[] objArray;
+                    try
+                    {
+                        objArray = (object[]) table[((ISetting) array).Key];
+                    }
+                    catch (InvalidCastException exception)
+                    {
+                        AssertUtil.DebugAssert("DataDictionary.SetDataCollection()", false, string.Format("{0} key={1}, array.Key={2}, table[array.Key].GetType().ToString()={3}", new object[] { exception.Message, obj2, ((ISetting) array).Key, table[((ISetting) array).Key].GetType() }), exception.StackTrace, null);
+                        continue;
+                    }
+                    for (int i = 0; i < Math.Min(objArray.Length, array.Size); i++)
+                    {
+                        SetDataValue(array.Value[i] as IDataObject, objArray[i], nonClipping);
+                    }
+                    continue;
+                }
+
+                DataDictionary target2 = obj3 as DataDictionary;
+                if (target2 == null)
+                {
+                    IDataContainer container = obj3 as IDataContainer;
+                    if (container != null)
+                    {
+                        target2 = container.DataDictionary as DataDictionary;
+                    }
+                }
+                if (target2 != null && table.Contains(target2.Name))
+                {
+                    DoSetDataCollection(target2, table[target2.Name] as Hashtable);
+                }
+            }
+        }
+
+        private static void ConvertKeynames(DataDictionary target, Hashtable table)
+        {
+            if (target.KeyConversionTable != null)
+            {
+                foreach (KeyValuePair<string, string> pair in target.KeyConversionTable)
+                {
+                    string key = pair.Key;
+                    string str2 = pair.Value;
+                    if (table.Contains(key) && !table.Contains(str2))
+                    {
+                        table.Add(str2, table[key]);
+                        table.Remove(key);
+                    }
+                }
+            }
+        }
+
+        private void DoPreset(Agilent.SA.Serialize.SaveRecallType type)
+        {
+            lock (DataObject.SyncRoot)
+            {
+                lock (base.InnerHashtable.SyncRoot)
+                {
+                    foreach (object obj2 in new ArrayList(base.InnerHashtable.Keys))
+                    {
+                        try
+                        {
+                            object obj3 = base.InnerHashtable[obj2];
+                            IDataObject obj4 = obj3 as IDataObject;
+                            if (obj4 != null)
+                            {
+                                if ((((int) GetSaveRecallFlag(obj4)) & ((int) type)) != 0)
+                                {
+                                    ISetParameter parameter = obj3 as ISetParameter;
+                                    if (parameter != null)
+                                    {
+                                        try
+                                        {
+                                            foreach (object obj5 in parameter.GetKeys())
+                                            {
+                                                IParameter parameter2 = parameter.GetParameter(obj5);
+                                                if(parameter2 != null)
+                                                {
+                                                    ((ISetting)parameter2).Preset();
+                                                }
+                                            }
+                                            continue;
+                                        }
+                                        catch (Exception)
+                                        {
+                                            throw;
+                                        }
+                                    }
+                                    ((ISetting) obj4).Preset();
+                                }
+                                continue;
+                            }
+                            IParameterArray array = obj3 as IParameterArray;
+                            if ((array != null) && (array.Size > 0))
+                            {
+                                if ((((int) GetSaveRecallFlag(array)) & ((int) type)) != 0)
+                                {
+                                    ((ISetting) array).Preset();
+                                }
+                                continue;
+                            }
+
+                            DataDictionary target = obj3 as DataDictionary;
+                            if (target == null)
+                            {
+                                IDataContainer container = obj3 as IDataContainer;
+                                if (container != null)
+                                {
+                                    target = container.DataDictionary as DataDictionary;
+                                }
+                            }
+                            if (target != null)
+                            {
+                                target.DoPreset(type);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            throw;
+                        }
+                    }
+                }
+            }
+        }
+
+        public void PresetDataObjects(Agilent.SA.Serialize.SaveRecallType type)
+        {
+            try
+            {
+                lock (DataObject.SyncRoot)
+                {
+                    lock (this.SyncRoot)
+                    {
+                        this.InvokePresettingEvent(type);
+                        lock (DataObject.SyncRoot)
+                        {
+                            this.DoPreset(type);
+                        }
+                        this.InvokePresettedEvent(type);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+
+        public void Remove(string name)
+        {
+            lock (this.SyncRoot)
+            {
+                base.InnerHashtable.Remove(name);
+            }
+        }
+
+        public object SafeGet(string key)
+        {
+            object obj2 = this[key];
+            if (obj2 == null)
+            {
+                AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGet({1})", this.Name, key), false, string.Format("this[{0}] is null", key), "", null);
+            }
+            return obj2;
+        }
+
+        public object SafeGet(string key, bool searchUpperForThisSearch)
+        {
+            object target = null;
+            if (base.InnerHashtable.ContainsKey(key))
+            {
+                target = base.InnerHashtable[key];
+            }
+            else if ((this.Parent != null) && searchUpperForThisSearch)
+            {
+                target = this.Parent[key];
+            }
+
+            if (target == null)
+            {
+                AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGet({1})", this.Name, key), false, string.Format("this[{0}] is null", key), "", null);
+            }
+            return target;
+        }
+
+        public TOut SafeGet<TOut>(string key) where TOut : class
+        {
+            TOut item = this.SafeGetIfExists<TOut>(key);
+            if (item == null)
+            {
+                string message = string.Format("this[{0}] is null", key);
+                string failedString = string.Format("DataDictionary(Name={0}).SafeGet<{1}>({2})", this.Name, typeof(TOut).Name, key);
+                if (ThrowNullCheckFailExceptions)
+                {
+                    AssertUtil.DebugAssert(failedString, false, message, "", null);
+                    throw new KeyNotFoundException("DataDictionary does not contain the key: " + key);
+                }
+            }
+            return item;
+        }
+
+        public TOut SafeGetIfExists<TOut>(string key) where TOut : class
+        {
+            TOut local;
+            local = default(TOut);
+            object obj2 = this[key];
+            if (obj2 != null)
+            {
+                try
+                {
+                    local = (TOut) obj2;
+                }
+                catch (InvalidCastException exception)
+                {
+                    AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGet<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Cast failed from {0} to {1}", obj2.GetType().ToString(), typeof(TOut).Name), string.Empty, exception);
+                    throw;
+                }
+            }
+            return local;
+        }
+
+        public TOut SafeGetValue<TOut>(string key)
+        {
+            object obj2 = this[key];
+            if (obj2 != null)
+            {
+                Type type = obj2.GetType();
+                try
+                {
+                    if ((typeof(TOut) == type) || typeof(TOut).IsAssignableFrom(type))
+                    {
+                        return (TOut) obj2;
+                    }
+                    if (typeof(IParameter).IsAssignableFrom(type))
+                    {
+                        if (typeof(IDoubleParameter).IsAssignableFrom(type))
+                        {
+                            return (TOut) (object) (obj2 as IDoubleParameter).Value;
+                        }
+                        if (typeof(IIntParameter).IsAssignableFrom(type))
+                        {
+                            return (TOut) (object) (obj2 as IIntParameter).Value;
+                        }
+                        if (typeof(IBooleanParameter).IsAssignableFrom(type))
+                        {
+                            return (TOut) (object) (obj2 as IBooleanParameter).Value;
+                        }
+                        if (typeof(IEnumParameter).IsAssignableFrom(type))
+                        {
+                            if (typeof(TOut) == typeof(string))
+                            {
+                                IEnumParameter param = (IEnumParameter) obj2;
+                                foreach (DictionaryEntry entry in param.Members)
+                                {
+                                    EnumMemberInfo info = (EnumMemberInfo) entry.Value;
+                                    if (info.EnumValue.CompareTo(param.Value) == 0)
+                                    {
+                                        return (TOut) (object) info.SCPIString;
+                                    }
+                                }
+                                AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Cannot find SCPI string for IEnumParameter value: Value={0}", param.Value.ToString()), "", null);
+                                return (TOut) (object) string.Empty;
+                            }
+                            if (typeof(Enum).IsAssignableFrom(typeof(TOut)))
+                            {
+                                return (TOut) (object) (obj2 as IEnumParameter).Value;
+                            }
+                            AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, "The specified type is not supported as the value of the given IEnumParameter.", "", null);
+                            return default(TOut);
+                        }
+                        if (typeof(IStringParameter).IsAssignableFrom(type))
+                        {
+                            return (TOut) (object) (obj2 as IStringParameter).Value;
+                        }
+                        if (typeof(SAListParameter<float>).IsAssignableFrom(type))
+                        {
+                            SAListValue<float> val = (obj2 as SAListParameter<float>).Value;
+                            List<float> list = new List<float>();
+                            ListValueUtil.Copy<float>(val, list);
+                            return (TOut) (object) list;
+                        }
+                        if (typeof(SAListParameter<double>).IsAssignableFrom(type))
+                        {
+                            SAListValue<double> val2 = (obj2 as SAListParameter<double>).Value;
+                            List<double> list2 = new List<double>();
+                            ListValueUtil.Copy<double>(val2, list2);
+                            return (TOut) (object) list2;
+                        }
+                        if (typeof(IListParameter).IsAssignableFrom(type))
+                        {
+                            IListParameter parameter = obj2 as IListParameter;
+                            Type type2 = parameter.ElementType.GetType();
+                            int length = parameter.Value.Length;
+                            if (typeof(IDoubleParameter).IsAssignableFrom(type2))
+                            {
+                                List<double> list3 = new List<double>(length);
+                                for (int i = 0; i < length; i++)
+                                {
+                                    list3.Add((double) parameter.Value[i]);
+                                }
+                                return (TOut) (object) list3;
+                            }
+                            if (typeof(IIntParameter).IsAssignableFrom(type2))
+                            {
+                                List<int> list4 = new List<int>(length);
+                                for (int j = 0; j < length; j++)
+                                {
+                                    list4.Add((int) parameter.Value[j]);
+                                }
+                                return (TOut) (object) list4;
+                            }
+                            if (typeof(IBooleanParameter).IsAssignableFrom(type2))
+                            {
+                                List<bool> list5 = new List<bool>(length);
+                                for (int k = 0; k < length; k++)
+                                {
+                                    list5.Add((bool) parameter.Value[k]);
+                                }
+                                return (TOut) (object) list5;
+                            }
+                            if (typeof(IEnumParameter).IsAssignableFrom(type2))
+                            {
+                                IEnumParameter parameter2 = (IEnumParameter) parameter.ElementType;
+                                List<string> list6 = new List<string>(length);
+                                for (int m = 0; m < length; m++)
+                                {
+                                    bool flag = false;
+                                    foreach (DictionaryEntry entry2 in parameter2.Members)
+                                    {
+                                        EnumMemberInfo info2 = (EnumMemberInfo) entry2.Value;
+                                        if (info2.EnumValue.CompareTo(parameter.Value[m]) == 0)
+                                        {
+                                            list6.Add(info2.SCPIString);
+                                            flag = true;
+                                            break;
+                                        }
+                                    }
+                                    if (!flag)
+                                    {
+                                        AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Cannot find SCPI string for enum IListParameter element: index={0}, Value={1}", m, parameter.Value[m].ToString()), "", null);
+                                        list6.Add(string.Empty);
+                                    }
+                                }
+                                return (TOut) (object) list6;
+                            }
+                            AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("IListParameter with element type {0} is not supported.", type2.ToString()), "", null);
+                            return default(TOut);
+                        }
+                        AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Parameter type {0} is not supported.", type.ToString()), "", null);
+                        return default(TOut);
+                    }
+                    if (typeof(IParameterArray).IsAssignableFrom(type))
+                    {
+                        ArrayList list7 = (obj2 as IParameterArray).Value;
+                        int count = list7.Count;
+                        IList list8 = null;
+                        if (typeof(IDoubleParameterArray).IsAssignableFrom(type))
+                        {
+                            list8 = new List<double>(count);
+                            IDoubleParameterArray array = (IDoubleParameterArray) obj2;
+                            for (int n = 0; n < count; n++)
+                            {
+                                list8.Add(array[n].Value);
+                            }
+                        }
+                        else if (typeof(IIntParameterArray).IsAssignableFrom(type))
+                        {
+                            list8 = new List<int>(count);
+                            IIntParameterArray parameterArray2 = (IIntParameterArray) obj2;
+                            for (int num4 = 0; num4 < count; num4++)
+                            {
+                                list8.Add(parameterArray2[num4].Value);
+                            }
+                        }
+                        else if (typeof(IBooleanParameterArray).IsAssignableFrom(type))
+                        {
+                            list8 = new List<bool>(count);
+                            IBooleanParameterArray array2 = (IBooleanParameterArray) obj2;
+                            for (int num5 = 0; num5 < count; num5++)
+                            {
+                                list8.Add(array2[num5].Value);
+                            }
+                        }
+                        else if (typeof(IStringParameterArray).IsAssignableFrom(type))
+                        {
+                            list8 = new List<string>(count);
+                            IStringParameterArray array3 = (IStringParameterArray) obj2;
+                            for (int num6 = 0; num6 < count; num6++)
+                            {
+                                list8.Add(array3[num6].Value);
+                            }
+                        }
+                        else
+                        {
+                            if (!typeof(IEnumParameterArray).IsAssignableFrom(type))
+                            {
+                                AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("IParameterArray type {0} is not supported.", type.ToString()), "", null);
+                                return default(TOut);
+                            }
+                            list8 = new List<string>(count);
+                            IEnumParameterArray array4 = (IEnumParameterArray) obj2;
+                            for (int num7 = 0; num7 < count; num7++)
+                            {
+                                IEnumParameter param3 = array4[num7];
+                                bool found = false;
+                                foreach (DictionaryEntry entry3 in param3.Members)
+                                {
+                                    EnumMemberInfo info3 = (EnumMemberInfo) entry3.Value;
+                                    if (info3.EnumValue.CompareTo(param3.Value) == 0)
+                                    {
+                                        list8.Add(info3.SCPIString);
+                                        found = true;
+                                        break;
+                                    }
+                                }
+                                if (!found)
+                                {
+                                    AssertUtil.DebugAssert("DataDictionary.SafeGetValue()", false, "Cannot find SCPI string for IEnumParameterArray element.", string.Format("key={0}, index={1}, Value={2}", key, num7, param3.Value.ToString()), null);
+                                    list8.Add(string.Empty);
+                                }
+                            }
+                        }
+                        return (TOut) list8;
+                    }
+                    AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Type {0} is not supported.", type.ToString()), "", null);
+                    return default(TOut);
+                }
+                catch (InvalidCastException exception)
+                {
+                    AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Cast failed to {0}", typeof(TOut).Name), string.Empty, exception);
+                    throw;
+                }
+            }
+            AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Entry for key {0} was not found in the DataDictionary.", key), "", null);
+            return default(TOut);
+        }
+
+        public virtual List<string> NonClippingList => 
+            this._nonClippingList ?? (this._nonClippingList = new List<string>());
+
+        public virtual IDataDictionary Parent { get; set; }
+
+        public bool SearchUpper { get; set; }
+
+        public IDictionary<string, string> KeyConversionTable { get; set; }
+
+        public object this[object key]
+        {
+            get
+            {
+                if (key is string)
+                {
+                    return this[(string) key];
+                }
+                throw new ArgumentException("Can't use non-string keys in data dictionary", "key");
+            }
+            set
+            {
+                if (key is string)
+                {
+                    this[(string) key] = value;
+                }
+                else
+                {
+                    throw new ArgumentException("Can't use non-string keys in data dictionary", "key");
+                }
+            }
+        }
+
+        public object this[string name]
+        {
+            get
+            {
+                if (base.InnerHashtable.ContainsKey(name))
+                {
+                    return base.InnerHashtable[name];
+                }
+                if ((this.Parent != null) && this.SearchUpper)
+                {
+                    return this.Parent[name];
+                }
+                return null;
+            }
+            set
+            {
+                lock (this.SyncRoot)
+                {
+                    if (this.Contains(name))
+                    {
+                        if (base.InnerHashtable.ContainsKey(name))
+                        {
+                            base.InnerHashtable[name] = value;
+                        }
+                        else if ((this.Parent != null) && this.SearchUpper)
+                        {
+                            this.Parent[name] = value;
+                        }
+                        else
+                        {
+                            base.InnerHashtable.Add(name, value);
+                        }
+                    }
+                    else
+                    {
+                        base.InnerHashtable.Add(name, value);
+                    }
+                }
+            }
+        }
+
+        public ICollection Keys =>
+            base.InnerHashtable.Keys;
+
+        public ICollection Values =>
+            base.InnerHashtable.Values;
+
+        public bool IsFixedSize =>
+            base.InnerHashtable.IsFixedSize;
+
+        public bool IsReadOnly =>
+            base.InnerHashtable.IsReadOnly;
+
+        public bool IsSynchronized =>
+            base.InnerHashtable.IsSynchronized;
+
+        public object SyncRoot =>
+            base.InnerHashtable.SyncRoot;
+
+        public event EventHandler Presetting;
+        public event EventHandler Presetted;
+        public event EventHandler Saving;
+        public event EventHandler Saved;
+        public event EventHandler Recalling;
+        public event EventHandler Recalled;
+
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+
+namespace Agilent.SA.Instrument.Shared
+{
+    /// <summary>
+    /// Class that implements the Dispose Pattern
+    /// </summary>
+    public abstract class DisposableBase : IDisposable
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public DisposableBase ()
+        {
+        }
+
+        // public methods
+
+        /// <summary>
+        /// Called by user code at the end. Call implemented Dispose (true) 
+        /// and supress GC finalization.
+        /// </summary>
+        public void Dispose ()
+        {
+            Dispose (true);
+            GC.SuppressFinalize (this);
+        }
+
+        // protected methods
+        
+        /// <summary>
+        /// Override with code to dispose managed resources.
+        /// </summary>
+        /// <param name="disposing">true if intended to dispose managed resources</param>
+        protected virtual void Dispose (bool disposing)
+        {
+        }
+    }
+}
