@@ -3,7 +3,6 @@ using System;
 using System.Reflection;
 using System.Collections.Generic;
 using System.Windows;
-using Agilent.SA.UIBase;
 
 namespace Agilent.SA.Utils
 {

@@ -53,7 +53,7 @@ namespace Agilent.SA.Utils
             {
                 switch (m_supportLevel)
                 {
-                    case MeasEnumSupportLevel.ConflictWithoutWarning:
+                    case MeasEnumSupportLevel.ConflictNoWarning:
                     case MeasEnumSupportLevel.ConflictWithWarning:
                         return true;
                     default:
@@ -72,10 +72,10 @@ namespace Agilent.SA.Utils
                 switch (m_supportLevel)
                 {
                     case MeasEnumSupportLevel.FullSupport:
-                    case MeasEnumSupportLevel.ConflictWithoutWarning:
+                    case MeasEnumSupportLevel.ConflictNoWarning:
                     case MeasEnumSupportLevel.ConflictWithWarning:
                         return true;
-                    case MeasEnumSupportLevel.DisabledVisible:
+                    case MeasEnumSupportLevel.DisabledButVisible:
                     case MeasEnumSupportLevel.DisabledAndInvisible:
                         return false;
                     default:
