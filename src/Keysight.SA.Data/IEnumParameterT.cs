@@ -1,0 +1,12 @@
+namespace Keysight.SA.Data
+{
+    /// <summary>
+    /// An enum parameter of the enum type <typeparamref name="T"/>.
+    /// </summary>
+    public interface IEnumParameter<T> : IEnumParameter
+    {
+        new T Value { get; set; }
+
+        new T DefaultValue { get; set; }
+    }
+}

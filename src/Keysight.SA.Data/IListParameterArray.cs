@@ -1,0 +1,10 @@
+namespace Keysight.SA.Data
+{
+    /// <summary>
+    /// An array of <see cref="IListParameter"/>.
+    /// </summary>
+    public interface IListParameterArray : IParameterArray
+    {
+        new IListParameter this[int index] { get; }
+    }
+}
