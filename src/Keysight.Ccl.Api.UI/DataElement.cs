@@ -5,7 +5,7 @@ namespace Keysight.Ccl.Api.UI
     /// <summary>
     /// The value a parameter carries to the user interface and to SCPI; raises <see cref="ValueChanged"/> when it changes.
     /// </summary>
-    public class DataElement
+    public class DataElement : Keysight.Ccl.Api.UI.Scpi.IScpiSetting
     {
         private object m_Value;
 

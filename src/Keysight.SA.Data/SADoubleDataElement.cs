@@ -1,0 +1,15 @@
+namespace Keysight.SA.Data
+{
+    using Keysight.Ccl.Api.UI;
+
+    /// <summary>
+    /// The data element of a double parameter.
+    /// </summary>
+    public class SADoubleDataElement : DataElement
+    {
+        public SADoubleDataElement()
+            : base(0.0)
+        {
+        }
+    }
+}

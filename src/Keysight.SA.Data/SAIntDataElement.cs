@@ -1,0 +1,15 @@
+namespace Keysight.SA.Data
+{
+    using Keysight.Ccl.Api.UI;
+
+    /// <summary>
+    /// The data element of an int parameter.
+    /// </summary>
+    public class SAIntDataElement : DataElement
+    {
+        public SAIntDataElement()
+            : base(0)
+        {
+        }
+    }
+}
