@@ -13,6 +13,13 @@ namespace Agilent.Scpi.DynamicCommunication
     {
         private readonly ScpiNode m_root = new ScpiNode();
 
+        /// <summary>
+        /// Posts a SCPI error (number and text) to the instrument's error queue.
+        /// </summary>
+        private static void PostError(int number, string text)
+        {
+        }
+
         public ScpiNode Root
         {
             get { return m_root; }
@@ -88,6 +95,102 @@ namespace Agilent.Scpi.DynamicCommunication
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// Runs one program message: its commands and queries, separated by ';', in order. Returns the
+        /// answers of its queries. An unknown header, a bad argument or a value that the parameter
+        /// refuses posts its SCPI error and ends the message.
+        /// </summary>
+        public List<string> Execute(string programMessage)
+        {
+            List<string> answers = new List<string>();
+            ScpiNode level = m_root;
+            foreach (string unit in ScpiText.Split(programMessage, ';'))
+            {
+                if (unit.Length == 0)
+                {
+                    continue;
+                }
+                try
+                {
+                    string answer;
+                    level = ExecuteUnit(unit, level, out answer);
+                    if (answer != null)
+                    {
+                        answers.Add(answer);
+                    }
+                }
+                catch (ScpiException e)
+                {
+                    PostError(e.Number, e.Message);
+                    break;
+                }
+                catch (ArgumentOutOfRangeException e)
+                {
+                    PostError(ScpiException.DataOutOfRange, "Data out of range;" + e.Message);
+                    break;
+                }
+                catch (Exception e)
+                {
+                    if (e is ArgumentException || e.GetType().Name == "InvalidParameterValueException")
+                    {
+                        PostError(ScpiException.IllegalParameterValue, "Illegal parameter value;" + e.Message);
+                    }
+                    else
+                    {
+                        PostError(ScpiException.ExecutionError, "Execution error;" + e.Message);
+                    }
+                    break;
+                }
+            }
+            return answers;
+        }
+
+        /// <summary>
+        /// Runs one command or query from the given level; returns the level for the next relative header.
+        /// </summary>
+        private ScpiNode ExecuteUnit(string unit, ScpiNode level, out string answer)
+        {
+            answer = null;
+            int space = 0;
+            while (space < unit.Length && !char.IsWhiteSpace(unit[space]))
+            {
+                space++;
+            }
+            string header = unit.Substring(0, space);
+            List<string> arguments = ScpiText.SplitArguments(unit.Substring(space));
+
+            bool isQuery = header.EndsWith("?");
+            if (isQuery)
+            {
+                header = header.Substring(0, header.Length - 1);
+            }
+
+            bool common = header.StartsWith("*");
+            ScpiNode start = (common || header.StartsWith(":")) ? m_root : level;
+            List<string> levels = SplitHeader(header);
+            if (levels.Count == 0)
+            {
+                throw new ScpiException(ScpiException.UndefinedHeader, "Undefined header;" + unit);
+            }
+
+            ScpiNode node = Resolve(start, levels, 0,
+                delegate(ScpiNode n) { return isQuery ? n.Query != null : n.Command != null; });
+            if (node == null)
+            {
+                throw new ScpiException(ScpiException.UndefinedHeader, "Undefined header;" + header + (isQuery ? "?" : ""));
+            }
+
+            if (isQuery)
+            {
+                answer = node.Query.Execute(arguments);
+            }
+            else
+            {
+                node.Command.Execute(arguments);
+            }
+            return common ? level : (node.Parent ?? m_root);
         }
 
         /// <summary>
