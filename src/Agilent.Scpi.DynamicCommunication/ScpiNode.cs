@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using Keysight.Ccl.Api.UI;
 using Keysight.Ccl.Api.UI.Scpi;
 
@@ -203,8 +202,7 @@ namespace Agilent.Scpi.DynamicCommunication
         {
             foreach (string mnemonic in m_mnemonics)
             {
-                if (string.Equals(header, mnemonic, StringComparison.OrdinalIgnoreCase) ||
-                    string.Equals(header, ShortForm(mnemonic), StringComparison.OrdinalIgnoreCase))
+                if (ScpiText.MatchesMnemonic(header, mnemonic))
                 {
                     return 1;
                 }
@@ -234,30 +232,12 @@ namespace Agilent.Scpi.DynamicCommunication
             }
             foreach (string mnemonic in m_mnemonics)
             {
-                if (string.Equals(text, mnemonic, StringComparison.OrdinalIgnoreCase) ||
-                    string.Equals(text, ShortForm(mnemonic), StringComparison.OrdinalIgnoreCase))
+                if (ScpiText.MatchesMnemonic(text, mnemonic))
                 {
                     return suffix;
                 }
             }
             return -1;
-        }
-
-        /// <summary>
-        /// The short form of a mnemonic: its upper-case letters, '*', '?' and digits (FREQuency: FREQ);
-        /// a mnemonic with no lower case is its own short form.
-        /// </summary>
-        public static string ShortForm(string mnemonic)
-        {
-            StringBuilder sb = new StringBuilder();
-            foreach (char c in mnemonic)
-            {
-                if (!char.IsLower(c))
-                {
-                    sb.Append(c);
-                }
-            }
-            return sb.ToString();
         }
 
         /// <summary>

@@ -42,6 +42,32 @@ namespace Keysight.Ccl.Api.UI.Scpi
         }
 
         /// <summary>
+        /// The short form of a mnemonic: its characters but the lower-case letters (FREQuency: FREQ);
+        /// a mnemonic with no lower case is its own short form.
+        /// </summary>
+        public static string ShortForm(string mnemonic)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (char c in mnemonic)
+            {
+                if (!char.IsLower(c))
+                {
+                    sb.Append(c);
+                }
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// True when text is the short or the long form of a mnemonic, in any case.
+        /// </summary>
+        public static bool MatchesMnemonic(string text, string mnemonic)
+        {
+            return string.Equals(text, mnemonic, System.StringComparison.OrdinalIgnoreCase) ||
+                string.Equals(text, ShortForm(mnemonic), System.StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
         /// Splits the argument text of a command into its arguments; no text gives no arguments.
         /// </summary>
         public static List<string> SplitArguments(string text)
