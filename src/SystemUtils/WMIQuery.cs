@@ -518,7 +518,7 @@ namespace Agilent.SA.Utils
 				}
 			}
 			string myPersonal = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-			string backupCalibrationFilesPath = Path.Combine(myPersonal, @"AlignmentBackups\");
+			string backupCalibrationFilesPath = Path.Combine(myPersonal, @"AlignmentBackups");
 			if (Directory.Exists(backupCalibrationFilesPath))
 			{
 				try

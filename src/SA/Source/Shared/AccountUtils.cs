@@ -21,7 +21,7 @@ namespace Agilent.SA.Utils
             _isService = false;
 
             _userTag = WindowsIdentity.GetCurrent().Name;
-            _userName = _userTag.Split(new char[] { '\\' })[1].ToLower();
+            _userName = _userTag.Substring(_userTag.IndexOf('\\') + 1).ToLower();
 
             if (_userTag.IndexOf("AGILENT", 0, StringComparison.InvariantCultureIgnoreCase ) != -1
                  ||
