@@ -110,6 +110,7 @@ namespace Agilent.SA.Utils
 
             if (value > .0)
             {
+                value += .0000005; // half a second, so that the truncations below round to the nearest second
                 year = (int)(value / 10000.0);
                 value -= (year * 10000.0);
                 month = (int)(value / 100.0);
