@@ -1,5 +1,8 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using Keysight.Ccl.Api.UI.Scpi;
+using Keysight.SA.Data;
 using Keysight.SA.Data.CdfExtensions;
 
 namespace Keysight.SA.AppCommon
@@ -155,6 +158,53 @@ namespace Keysight.SA.AppCommon
                 m_queries[parameter] = query;
             }
             return query;
+        }
+
+        /// <summary>
+        /// The SCPI form of a parameter's value by its type: ON|OFF for a boolean, a quoted string, an enum
+        /// member by its SCPI name, a whole number, else a number with unit suffixes. Null for a parameter
+        /// with no value type of these.
+        /// </summary>
+        public static ScpiParameter CreateScpiParameter(IParameter parameter)
+        {
+            object value = parameter.DataElement.Value;
+            if (value is bool)
+            {
+                return new BoolParameter(parameter.DataElement);
+            }
+            if (value is string)
+            {
+                return new Keysight.Ccl.Api.UI.Scpi.StringParameter(parameter.DataElement);
+            }
+            if (value is Enum)
+            {
+                Keysight.Ccl.Api.UI.Scpi.EnumParameter enumParameter = new Keysight.Ccl.Api.UI.Scpi.EnumParameter(parameter.DataElement);
+                IEnumParameter enumSetting = parameter as IEnumParameter;
+                if (enumSetting != null && enumSetting.Members.Count > 0)
+                {
+                    Hashtable names = new Hashtable();
+                    foreach (DictionaryEntry entry in enumSetting.Members)
+                    {
+                        EnumMemberInfo info = (EnumMemberInfo)entry.Value;
+                        names[info.EnumValue] = string.IsNullOrEmpty(info.SCPIString) ? info.EnumValue.ToString() : info.SCPIString;
+                    }
+                    enumParameter.ScpiNames = names;
+                }
+                return enumParameter;
+            }
+            if (value is int || value is short || value is byte)
+            {
+                return new ScpiNumericParameter<int>(parameter.DataElement);
+            }
+            if (value is long)
+            {
+                return new ScpiNumericParameter<long>(parameter.DataElement);
+            }
+            if (value is double || value is float)
+            {
+                return new Keysight.Ccl.Api.UI.Scpi.QuantityParameter(parameter.DataElement);
+            }
+            return null;
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Keysight.SA.Data
     /// with the data element that the user interface and SCPI see. A value is converted and checked by
     /// <see cref="Validate"/> before it is taken; a change raises <see cref="ValueChanged"/>.
     /// </summary>
-    public abstract class Parameter : IParameter
+    public abstract class Parameter : IParameter, Keysight.SA.AppCommon.IScpiProvider
     {
         private readonly DataElement m_DataElement;
         private readonly Type m_ValueType;
@@ -280,7 +280,26 @@ namespace Keysight.SA.Data
         {
             if (!m_SettingElement)
             {
-                SyncOnDynamicQuery(m_DataElement.Value);
+                try
+                {
+                    SyncOnDynamicQuery(m_DataElement.Value);
+                }
+                finally
+                {
+                    // the element shows what the parameter took (clamped), or kept when it refused the value
+                    if (!Equals(m_DataElement.Value, m_Value))
+                    {
+                        m_SettingElement = true;
+                        try
+                        {
+                            m_DataElement.Value = m_Value;
+                        }
+                        finally
+                        {
+                            m_SettingElement = false;
+                        }
+                    }
+                }
             }
         }
 
@@ -291,7 +310,7 @@ namespace Keysight.SA.Data
         /// </summary>
         protected virtual ScpiParameter OnCreateScpiParameter()
         {
-            return null;
+            return Keysight.SA.AppCommon.ScpiExtender.CreateScpiParameter(this);
         }
 
         /// <summary>
@@ -308,6 +327,27 @@ namespace Keysight.SA.Data
         protected virtual SAScpiCommand OnCreateScpiCommand(ScpiParameter scpiParameter)
         {
             return new SAScpiCommand(null, new ScpiParameter[] { scpiParameter }, null);
+        }
+
+        private ScpiParameter m_ScpiParameter;
+
+        private ScpiParameter ScpiParameterOnce()
+        {
+            if (m_ScpiParameter == null)
+            {
+                m_ScpiParameter = OnCreateScpiParameter();
+            }
+            return m_ScpiParameter;
+        }
+
+        ScpiQuery Keysight.SA.AppCommon.IScpiProvider.CreateScpiQuery(SANumericSuffixDataElement numericSuffix)
+        {
+            return OnCreateScpiQuery(ScpiParameterOnce());
+        }
+
+        ScpiCommand Keysight.SA.AppCommon.IScpiProvider.CreateScpiCommand(SANumericSuffixDataElement numericSuffix)
+        {
+            return OnCreateScpiCommand(ScpiParameterOnce());
         }
 
         #endregion

@@ -1,0 +1,33 @@
+namespace Keysight.Ccl.Api.UI.Scpi
+{
+    /// <summary>
+    /// A SCPI string argument: quoted text ('...' or "...") in a command, quoted text in a response.
+    /// </summary>
+    public class StringParameter : ScpiParameter
+    {
+        public StringParameter(DataElement dataElement)
+            : base(dataElement)
+        {
+        }
+
+        public DataElement DataElement
+        {
+            get { return (DataElement)Setting; }
+        }
+
+        public override object ParseValue(string text)
+        {
+            if (text.Length < 2 || (text[0] != '"' && text[0] != '\'') || text[text.Length - 1] != text[0])
+            {
+                throw new ScpiException(ScpiException.DataTypeError, "Data type error;string expected: " + text);
+            }
+            return Unquote(text);
+        }
+
+        public override string Format()
+        {
+            object value = Setting.Value;
+            return "\"" + (value == null ? string.Empty : value.ToString().Replace("\"", "\"\"")) + "\"";
+        }
+    }
+}
