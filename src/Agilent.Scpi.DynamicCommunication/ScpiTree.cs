@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Agilent.SA.InstInterfaces;
+using Keysight.Ccl.Api;
 using Keysight.Ccl.Api.UI.Scpi;
 
 namespace Agilent.Scpi.DynamicCommunication
@@ -18,6 +20,11 @@ namespace Agilent.Scpi.DynamicCommunication
         /// </summary>
         private static void PostError(int number, string text)
         {
+            IMessageService messageService = InstrumentServiceProvider.GetService<IMessageService>();
+            if (messageService != null)
+            {
+                messageService.PostErrorMsg((ScpiStatusNumber)number, text);
+            }
         }
 
         public ScpiNode Root

@@ -8,7 +8,6 @@ using Keysight.SA.AppCommon;
 
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Types;
-using Agilent.Scpi.UI;
 using Agilent.Scpi.DynamicCommunication;
 
 namespace Agilent.SA.Utils
