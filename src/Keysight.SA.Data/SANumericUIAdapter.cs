@@ -5,6 +5,7 @@ namespace Keysight.SA.Data
 
     /// <summary>
     /// Formats a numeric parameter's value by its format string and reads numbers typed by the user.
+    /// A format "A&lt;n&gt;" (accuracy) shows n digits after the point; other formats are .NET numeric formats.
     /// </summary>
     public class SANumericUIAdapter
     {
@@ -18,6 +19,11 @@ namespace Keysight.SA.Data
             IFormatProvider provider = FormatProvider ?? CultureInfo.InvariantCulture;
             if (formattable != null && !string.IsNullOrEmpty(FormatString))
             {
+                int digits;
+                if (FormatString[0] == 'A' && int.TryParse(FormatString.Substring(1), NumberStyles.None, CultureInfo.InvariantCulture, out digits))
+                {
+                    return formattable.ToString("F" + digits, provider);
+                }
                 return formattable.ToString(FormatString, provider);
             }
             return Convert.ToString(value, provider);

@@ -1,5 +1,4 @@
 using System;
-using BlockMemoryManager;
 
 namespace Agilent.SA.Instrument
 {

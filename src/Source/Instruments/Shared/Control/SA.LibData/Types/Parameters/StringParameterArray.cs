@@ -1,7 +1,6 @@
 using System;
 using Agilent.SA.InstInterfaces;
 using System.ComponentModel;
-using Agilent.SA.SystemInternal.Utilities;
 
 namespace Keysight.SA.Data
 {

@@ -1,0 +1,125 @@
+namespace Keysight.SA.Data
+{
+    using System;
+    using System.Collections;
+    using System.ComponentModel;
+    using Keysight.Ccl.Api.UI.Scpi;
+    using Keysight.SA.Data.CdfExtensions;
+
+    /// <summary>
+    /// An array of parameters of one kind saved under one key. Growing it adds parameters made by
+    /// <see cref="CreateParameter"/>; unless <see cref="MaintainValuesOnResize"/>, a resize presets every element.
+    /// </summary>
+    [DesignerCategory("")]
+    public abstract class ParameterArray : IParameterArray
+    {
+        protected ArrayList m_Data = new ArrayList();
+
+        public string Key { get; set; }
+
+        public int SaveRecallType { get; set; }
+
+        public bool Enabled { get; set; } = true;
+
+        public object DefaultValue { get; set; }
+
+        public ArrayList Value
+        {
+            get { return m_Data; }
+        }
+
+        public int Size
+        {
+            get { return m_Data.Count; }
+            set
+            {
+                while (m_Data.Count > value)
+                {
+                    m_Data.RemoveAt(m_Data.Count - 1);
+                }
+                while (m_Data.Count < value)
+                {
+                    IParameter parameter = CreateParameter();
+                    parameter.ParameterArray = this;
+                    m_Data.Add(parameter);
+                }
+                if (!MaintainValuesOnResize)
+                {
+                    Preset();
+                }
+            }
+        }
+
+        public IParameter this[int index]
+        {
+            get { return (IParameter)m_Data[index]; }
+        }
+
+        protected virtual bool MaintainValuesOnResize
+        {
+            get { return false; }
+        }
+
+        public void Preset()
+        {
+            foreach (IParameter parameter in m_Data)
+            {
+                parameter.Preset();
+            }
+        }
+
+        /// <summary>
+        /// The index of the first element holding the value; -1 when none does.
+        /// </summary>
+        public int FindIndex(object val)
+        {
+            for (int i = 0; i < m_Data.Count; i++)
+            {
+                if (Equals(((IParameter)m_Data[i]).Value, val))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        public bool IsValid(object value)
+        {
+            return CreateParameter().IsValid(value);
+        }
+
+        public object Validate(object value)
+        {
+            return CreateParameter().Validate(value);
+        }
+
+        protected virtual IParameterArray CreateSimilar()
+        {
+            return (IParameterArray)Activator.CreateInstance(GetType());
+        }
+
+        protected abstract IParameter CreateParameter();
+
+        #region SCPI
+
+        /// <summary>
+        /// The numeric suffix of the array's SCPI node selects an element: suffixes run from 1 to <see cref="Size"/>.
+        /// </summary>
+        protected virtual void OnCreatingScpiNode(SANumericSuffixDataElement numericSuffix)
+        {
+            numericSuffix.MaxValue = Math.Max(1, Size);
+        }
+
+        protected virtual ScpiQuery OnCreateScpiQuery(ScpiParameterArray parameterArray, SANumericSuffixDataElement numericSuffixDataElement)
+        {
+            return new ScpiQuery(null, null, parameterArray);
+        }
+
+        protected virtual SAScpiCommand OnCreateScpiCommand(ScpiParameterArray parameterArray, SANumericSuffixDataElement numericSuffixDataElement)
+        {
+            return new SAScpiCommand(null, new ScpiParameter[] { parameterArray }, null);
+        }
+
+        #endregion
+    }
+}
