@@ -353,7 +353,7 @@ namespace Agilent.SA.Utils
 				curr = line.IndexOf(' ', index);
 				if (curr >= 0)
 					index = curr + 1;
-				if ((curr > prev && curr < maxLineLength) || curr < 0)
+				if (curr > prev && curr < maxLineLength)
 					prev = curr;
 			} while (curr >= 0 && curr < maxLineLength);
 			if (prev < 0) // odd, no space

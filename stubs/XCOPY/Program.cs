@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 
 namespace XCopy
@@ -129,7 +130,7 @@ namespace XCopy
 				Directory.CreateDirectory(Path.GetDirectoryName(dst));
 				Console.WriteLine(src.FullName);
 				File.Copy(src.FullName, dst, true);
-				File.SetLastWriteTimeUtc(dst, src.LastWriteTimeUtc);
+				SetLastWriteTimeUtc(dst, src.LastWriteTimeUtc);
 				if (!_keepAttrs)
 					File.SetAttributes(dst, File.GetAttributes(dst) & ~FileAttributes.ReadOnly);
 				_copied++;
@@ -142,6 +143,31 @@ namespace XCopy
 					throw new OperationCanceledException();
 			}
 		}
+
+		// XCOPY keeps a file's write time to the 100 ns tick; Mono's File.SetLastWriteTimeUtc keeps microseconds only
+		private static void SetLastWriteTimeUtc(string path, DateTime time)
+		{
+			long unixTicks = time.Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
+			Timespec[] times = new Timespec[2];
+			times[0].tv_nsec = UTIME_OMIT;
+			times[1].tv_sec = unixTicks / TimeSpan.TicksPerSecond;
+			times[1].tv_nsec = (unixTicks % TimeSpan.TicksPerSecond) * 100;
+			if (utimensat(AT_FDCWD, path, times, 0) != 0)
+				File.SetLastWriteTimeUtc(path, time);
+		}
+
+		private const int AT_FDCWD = -100;
+		private const long UTIME_OMIT = (1L << 30) - 2;
+
+		[StructLayout(LayoutKind.Sequential)]
+		private struct Timespec
+		{
+			public long tv_sec;
+			public long tv_nsec;
+		}
+
+		[DllImport("libc", SetLastError = true)]
+		private static extern int utimensat(int dirfd, string pathname, [In] Timespec[] times, int flags);
 
 		private static bool AskOverwrite(string dst)
 		{

@@ -3,18 +3,13 @@
 using System;
 using System.IO;
 
-using Agilent.Ldc.Configuration;
-using Agilent.Platform;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.PlatformDatabase;
-using Agilent.SA.PlatformDatabase.Interfaces;
 using Agilent.SA.SystemInternal;
 using Agilent.SA.Types;
 
 using Keysight.Ccl.Api;
 using Keysight.SA.InstConfInterfaces;
-using Keysight.SA.InstCoreInterfaces;
-using Keysight.SA.VersionFileProcessing;
 using Agilent.Scpi.DynamicCommunication;
 using System.Security.AccessControl;
 

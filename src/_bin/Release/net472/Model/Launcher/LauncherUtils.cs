@@ -607,7 +607,8 @@ namespace Agilent.SA.Utils
                 int procId = proc.Id;
                 bool handled = true;
                 hWnd = proc.MainWindowHandle;
-                handled &= (PostMessage(hWnd, 0x8010, IntPtr.Zero, IntPtr.Zero));
+                try { handled &= (PostMessage(hWnd, 0x8010, IntPtr.Zero, IntPtr.Zero)); }
+                catch (Exception) { handled = false; } // no user32 (Mono): CloseMainWindow and Kill end it
                 handled &= proc.CloseMainWindow();
                 DateTime timeout = DateTime.Now.AddSeconds(timeoutSec);
                 while (timeout > DateTime.Now)
@@ -747,7 +748,7 @@ namespace Agilent.SA.Utils
             try
             {
                 // get path of selected configuration or default if no process config specified
-                string defaultPath = Application.StartupPath;
+                string defaultPath = System.Windows.Forms.Application.StartupPath;
                 string path;
                 RegHelper.TryGetKeyValue(RegistryKeys.OneKey_PathTree,
                     "FirmwarePath",
