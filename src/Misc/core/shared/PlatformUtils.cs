@@ -2,12 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Agilent.Common.DSP.Interop;
 
-using Agilent.SA.DriverInterfaces;
-using Agilent.SA.DriverInterfaces.DataNames;
 using Agilent.SA.InstInterfaces;
-using Agilent.SA.LibraryInterfaces;
 using Agilent.SA.SystemInternal;
 using Agilent.SA.Types;
 using Agilent.SA.View;

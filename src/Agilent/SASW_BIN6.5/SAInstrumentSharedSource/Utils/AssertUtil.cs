@@ -1,10 +1,7 @@
 using System;
-using Agilent.Common.Helpers;
 using Agilent.SA.SystemInternal;
 using System.Windows.Forms;
 using System.Diagnostics;
-using Agilent.SA.Dsp;
-using Agilent.SA.WindowsAPI;
 using Agilent.SA.Utils;
 
 namespace Agilent.SA.Utils

@@ -119,7 +119,7 @@ namespace Agilent.SA.Utils
         /// Returns false if none of the listed features is active or if the features are unknown to the license server.
         /// </returns>
         //====================================================================================
-        public static bool IsAnyFeatureLicensed(string[] featureKeyList)
+        public static bool IsAnyFeatureLicensed(params string[] featureKeyList)
         {
             bool featureActive = false;
 

@@ -11,7 +11,6 @@ namespace Agilent.SA.Utils
     using System.Windows.Forms;
 
     using Agilent.SA.InstInterfaces;
-    using Agilent.SA.Logging;
 
     internal class AssertWarningForm : Form
     {

@@ -1,4 +1,4 @@
-namespace Agilent.SA.Types
+namespace Agilent.SA.LogicalLicenseInterfaces
 {
 	/// <summary>
 	/// The level of noise floor extension the licence property grants; higher values include the lower ones.
