@@ -167,7 +167,7 @@ namespace Keysight.SA.Data
                 return _uiSaveRecallType[ui];
             }
             else
-                return SaveRecallType.OnAllTime;
+                return Agilent.SA.Serialize.SaveRecallType.OnAllTime;
         }
         public IEnumerable<Themes> GetUiThemes()
         {

@@ -1,0 +1,28 @@
+namespace Agilent.SA.Types
+{
+    using System;
+    using System.Reflection;
+    using Keysight.Ccl.Api.UI;
+
+    /// <summary>
+    /// The attributes of one enum member, read once: its SCPI name and GUI name.
+    /// </summary>
+    public class EnumValueAttributeEntry
+    {
+        public string ScpiName { get; private set; }
+
+        public GuiNameAttribute GuiNameAttr { get; private set; }
+
+        public virtual void Initialize(Enum value)
+        {
+            FieldInfo field = value.GetType().GetField(value.ToString());
+            if (field == null)
+            {
+                return;
+            }
+            ScpiNameAttribute scpiName = (ScpiNameAttribute)Attribute.GetCustomAttribute(field, typeof(ScpiNameAttribute));
+            ScpiName = scpiName != null ? scpiName.Name : null;
+            GuiNameAttr = (GuiNameAttribute)Attribute.GetCustomAttribute(field, typeof(GuiNameAttribute));
+        }
+    }
+}
