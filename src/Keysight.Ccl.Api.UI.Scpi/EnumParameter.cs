@@ -18,9 +18,9 @@ namespace Keysight.Ccl.Api.UI.Scpi
         {
         }
 
-        public DataElement DataElement
+        public EnumDataElement DataElement
         {
-            get { return (DataElement)Setting; }
+            get { return Setting as EnumDataElement; }
         }
 
         /// <summary>

@@ -28,7 +28,13 @@ namespace Keysight.Ccl.Api.UI.Scpi
 
         public override string Format()
         {
-            return Convert.ToDouble(Setting.Value, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture);
+            double value = Convert.ToDouble(Setting.Value, CultureInfo.InvariantCulture);
+            TimeDataElement time = Setting as TimeDataElement;
+            if (time != null && time.Accuracy != null)
+            {
+                return value.ToString("F" + time.Accuracy.Digits, CultureInfo.InvariantCulture);
+            }
+            return value.ToString("R", CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -10,9 +10,9 @@ namespace Keysight.Ccl.Api.UI.Scpi
         {
         }
 
-        public DataElement DataElement
+        public StringDataElement DataElement
         {
-            get { return (DataElement)Setting; }
+            get { return Setting as StringDataElement; }
         }
 
         public override object ParseValue(string text)
