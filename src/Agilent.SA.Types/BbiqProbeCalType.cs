@@ -1,0 +1,11 @@
+namespace Agilent.SA.Types
+{
+	/// <summary>
+	/// The baseband IQ probe a probe calibration is for.
+	/// </summary>
+	public enum BbiqProbeCalType
+	{
+		IProbe,
+		QProbe,
+	}
+}
