@@ -12,10 +12,10 @@ using Keysight.SA.Data;
 using Keysight.Ccl.Api;
 using Agilent.SA.Application.ResourceCatalog;
 using Agilent.SA.Application;
-using Common = Agilent.SA.Application.ResourceCatalog.files.Common;
 
 namespace Agilent.SA.Utils
 {
+    using Common = Agilent.SA.Application.ResourceCatalog.files.Common;
     public static class ExtMixUtil
     {
         //Physics stuff

@@ -1,15 +1,5 @@
-using Agilent.SA.Backplanes;
 
-using Agilent.SA.Common.Services.HostIntegration;
-using Agilent.SA.Diagnostics.Pdl;
-using Agilent.SA.DriverInterfaces;
-using Agilent.SA.DriverInterfaces.DataFormat;
-using Agilent.SA.DriverInterfaces.DataNames;
-using Agilent.SA.Instruments;
-using Agilent.SA.Instruments.DataFormat;
 using Agilent.SA.InstInterfaces;
-using Agilent.SA.LibraryInterfaces;
-using Agilent.SA.Physics.PSA;
 using Agilent.SA.Types;
 using Agilent.SA.View;
 using Agilent.SA.SystemInternal;

@@ -1,5 +1,4 @@
 using Agilent.SA.InstInterfaces;
-using Agilent.SA.LibraryInterfaces;
 using Agilent.SA.SystemInternal;
 using Agilent.SA.Types;
 using Agilent.SA.View;

@@ -6,7 +6,6 @@ using Agilent.SA.Utils;
 using Agilent.SA.Application;
 using Agilent.SA.InstInterfaces;
 using Keysight.SA.Data;
-using Agilent.SA.Dsp;
 using Agilent.SA.SystemInternal;
 using Keysight.Ccl.Api.UI;
 

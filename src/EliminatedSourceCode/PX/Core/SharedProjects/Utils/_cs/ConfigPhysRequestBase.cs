@@ -7,9 +7,7 @@ using Agilent.Physics;
 using Agilent.SA.InstInterfaces;
 
 using Agilent.SA.Types;
-using Agilent.SA.Data;
 
-using Agilent.SA.SystemInternal.Phys.Helpers;
 using Agilent.SA.SystemInternal;
 
 namespace Agilent.SA.Instrument.Shared.Utils
@@ -37,6 +35,24 @@ namespace Agilent.SA.Instrument.Shared.Utils
         where TReq : PhysicsRequest
     {        
         #region Constructor & Destructor
+
+        protected ConfigPhysRequestBase()
+        {
+            _stateLock = new object();
+            DataAvailableEvent = new ManualResetEvent(false);
+            try
+            {
+                IPhysicsRequestFactories factories = InstrumentServiceProvider.GetService<IPhysicsRequestFactories>();
+                PhysicsRequestFactory factory = (PhysicsRequestFactory)factories.SAPhysicsRequestFactory;
+                _physicsRequest = (TReq)factory.ConstructRequest(RequestName);
+            }
+            catch (Exception e)
+            {
+                String msg = String.Format("{0}: Failed to construct request '{1}'", this.GetType().Name, RequestName);
+                MessageLogger.Instance.PublishException(msg, e, EventLogEntryType.Error);
+            }
+            SubscribeToRequestCompleteEvent();
+        }
 
         protected abstract void SubscribeToRequestCompleteEvent();
         protected abstract void UnsubscribeFromRequestCompleteEvent();
