@@ -205,7 +205,7 @@ namespace Agilent.SA.Application
             CultureInfo enUs = new CultureInfo("en-US");
             ISAResourceManagerFactory factory = InstrumentServiceProvider.GetService<ISAResourceManagerFactory>();
             ISAResourceManager mgr = factory.GetResourceManager("Application");
-            return mgr.GetMessage(theKey, enUs);
+            return mgr.GetMessage(theKey, enUs, list);
         }
 
 
@@ -219,7 +219,7 @@ namespace Agilent.SA.Application
 
         public static ResourceManager GetResourceManager(Enum enumId)
         {
-            if (enumId.ToString().StartsWith("Common_"))
+            if (enumId.GetType().Name.StartsWith("Common"))
                 return _appResourceMgr;
 
             AssertUtil.DebugAssert("Agilent.SA.Instrument.Shared.ApplicationHelper.GetResourceManager()", false);

@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
+using System.IO;
 using System.Resources;
 using System.Threading;
+using Agilent.SA.InstInterfaces;
 using Agilent.SA.SystemInternal;
+using Agilent.SA.Utils;
 using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
@@ -16,9 +21,11 @@ namespace Agilent.SA.Instrument.Shared.Tests
 
     public class SAResourceManagerTests
     {
+        internal static readonly string LibraryPath = typeof(SAResourceManager).Assembly.Location;
+
         private static SAResourceManager NewManager()
         {
-            return new SAResourceManager(typeof(SAResourceManager).Assembly.Location);
+            return new SAResourceManager(LibraryPath);
         }
 
         [Fact]
@@ -82,6 +89,98 @@ namespace Agilent.SA.Instrument.Shared.Tests
         {
             Assert.Throws<Exception>(() => new SAResourceManager(""));
             Assert.Throws<System.IO.FileNotFoundException>(() => new SAResourceManager("/no/such/Resources.dll"));
+        }
+    }
+
+    [Collection("InstrumentServices")]
+    public class SAResourceManagerFactoryTests
+    {
+        // Records what the factory reports to the diagnostics service.
+        private class RecordingDiagData : IDiagRuntimeData
+        {
+            public readonly List<string> Entries = new List<string>();
+            public TraceSwitch DebugSwitch { get; } = new TraceSwitch("RecordingDiagData", "test") { Level = TraceLevel.Verbose };
+            public void AddCodeMarker(DiagRuntimeCategory category, string title, string message) { Entries.Add(title + ": " + message); }
+            public void AddCodeMarkerIf(bool condition, DiagRuntimeCategory category, string message) { if (condition) Entries.Add(message); }
+            public void AddElapsedMsIf(TraceLevel level, DiagRuntimeCategory category, string message, double elapsedMs) { Entries.Add(message); }
+            public string GetRecentEntriesForEventLog() { return string.Join(Environment.NewLine, Entries); }
+        }
+
+        [Fact]
+        public void CreatesManagersByNameThatTheServiceHandsOut()
+        {
+            SAResourceManagerFactory factory = new SAResourceManagerFactory();
+            InstrumentServiceProvider.AddService<ISAResourceManagerFactory>(factory);
+            try
+            {
+                ISAResourceManager created = factory.CreateResourceManager("Application", SAResourceManagerTests.LibraryPath);
+
+                ISAResourceManager mgr = InstrumentServiceProvider.GetService<ISAResourceManagerFactory>().GetResourceManager("Application");
+                Assert.Same(created, mgr);
+                Assert.Equal("Settings conflict", mgr.GetMessage((short)-221));
+                Assert.Equal("SAResourceManagerFactoryService", factory.Name);
+            }
+            finally
+            {
+                InstrumentServiceProvider.AddService<ISAResourceManagerFactory>(null);
+            }
+        }
+
+        [Fact]
+        public void ReplacesAManagerOfTheSameNameAndHasNoneForUnknownNames()
+        {
+            SAResourceManagerFactory factory = new SAResourceManagerFactory();
+            ISAResourceManager first = factory.CreateResourceManager("common", SAResourceManagerTests.LibraryPath);
+            ISAResourceManager second = factory.CreateResourceManager("common", SAResourceManagerTests.LibraryPath);
+
+            Assert.NotSame(first, second);
+            Assert.Same(second, factory.GetResourceManager("common"));
+            Assert.Null(factory.GetResourceManager("BaseInstrument"));
+        }
+
+        [Fact]
+        public void AFailedCreationIsReportedAndRegistersNothing()
+        {
+            RecordingDiagData diag = new RecordingDiagData();
+            InstrumentServiceProvider.AddService<IDiagRuntimeData>(diag);
+            try
+            {
+                SAResourceManagerFactory factory = new SAResourceManagerFactory();
+
+                Assert.Throws<FileNotFoundException>(() => factory.CreateResourceManager("Application", "/no/such/Resources.dll"));
+
+                Assert.Null(factory.GetResourceManager("Application"));
+                Assert.Contains(diag.Entries, e => e.StartsWith("SAResourceManager.CreateResourceManager, Application, FileNotFoundException"));
+                Assert.Contains("SAResourceManager.GetResourceManager(Application) not found", diag.Entries);
+            }
+            finally
+            {
+                InstrumentServiceProvider.AddService<IDiagRuntimeData>(null);
+            }
+        }
+    }
+
+    [Collection("InstrumentServices")]
+    public class WebPasswordUtilTests
+    {
+        [Fact]
+        public void GetsMessagesFromTheCommonResourceManager()
+        {
+            SAResourceManagerFactory factory = new SAResourceManagerFactory();
+            InstrumentServiceProvider.AddService<ISAResourceManagerFactory>(factory);
+            try
+            {
+                // Without a "common" manager there is nothing to ask.
+                Assert.Throws<NullReferenceException>(() => WebPasswordUtil.GetCommonMessage("SaveRecall.DirectoryNotFound"));
+
+                factory.CreateResourceManager("common", SAResourceManagerTests.LibraryPath);
+
+                Assert.Equal("Directory not found", WebPasswordUtil.GetCommonMessage("SaveRecall.DirectoryNotFound"));
+            }
+            finally
+            {
+                InstrumentServiceProvider.AddService<ISAResourceManagerFactory>(null);
+            }
         }
     }
 }

@@ -66,13 +66,13 @@ namespace CodeTimer
                         {
                             try
                             {
-                                folder = folder + "\\" + DateTime.Now.ToString("MM_dd_yyyy");
+                                folder = folder + "/" + DateTime.Now.ToString("MM_dd_yyyy");
                                 if (!System.IO.Directory.Exists(folder))
                                 {
                                     System.IO.Directory.CreateDirectory(folder);
                                 }
                                 filename = DateTime.Now.ToString("HHmmssfff");
-                                mStreamWriter = File.AppendText(folder + "\\" + filename + ".txt");
+                                mStreamWriter = File.AppendText(folder + "/" + filename + ".txt");
                             }
                             catch (Exception ex)
                             {

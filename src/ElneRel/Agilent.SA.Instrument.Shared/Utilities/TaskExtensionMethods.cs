@@ -64,7 +64,7 @@ namespace Agilent.SA.Utils
             }
 
             // A Windows Forms message loop is running on this thread.
-            if (Application.MessageLoop)
+            if (System.Windows.Forms.Application.MessageLoop)
             {
                 return true;
             }
@@ -110,7 +110,7 @@ namespace Agilent.SA.Utils
         {
             // First tests use Windows Form instrument
             // Based on my test, it will enter here when we execute scripts
-            Application.DoEvents();
+            System.Windows.Forms.Application.DoEvents();
         }
     }
 }
