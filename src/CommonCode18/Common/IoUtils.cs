@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Collections;
 using System.IO;
 using Microsoft.Win32;
-using Agilent.SA.Physics;
 using Agilent.SA.InstInterfaces;
 using Keysight.SA.Data;
 using Agilent.SA.Types;

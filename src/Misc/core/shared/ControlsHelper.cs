@@ -9,7 +9,6 @@ using System.Windows.Threading;
 
 using Keysight.SA.InstConfInterfaces;
 using Agilent.SA.InstInterfaces;
-using Agilent.SA.LibraryInterfaces;
 using Agilent.SA.SystemInternal;
 using Agilent.SA.Types;
 

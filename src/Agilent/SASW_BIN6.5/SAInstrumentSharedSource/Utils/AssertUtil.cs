@@ -2,6 +2,7 @@ using System;
 using Agilent.SA.SystemInternal;
 using System.Windows.Forms;
 using System.Diagnostics;
+using Agilent.SA.WindowsAPI;
 using Agilent.SA.Utils;
 
 namespace Agilent.SA.Utils
