@@ -185,3 +185,21 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
     }
 }
+
+namespace Agilent.SA.Instrument.Shared.Tests
+{
+    using System.Threading.Tasks;
+
+    public class RemoteVarSettingTests
+    {
+        [Fact]
+        public void AWaitingReaderResumesWhenTheTransactionCompletes()
+        {
+            var load = new Agilent.SA.Utils.LoadDataFromStorage { StartIndex = 10, StopIndex = 20 };
+            Task waiter = Task.Run(() => load.WaitForData());
+            Assert.False(waiter.Wait(100));
+            load.TransactionComplete();
+            Assert.True(waiter.Wait(5000));
+        }
+    }
+}
