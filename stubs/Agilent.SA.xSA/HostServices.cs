@@ -1,0 +1,50 @@
+// Stands in for the instrument application's service set-up (Agilent.SA.xSA.exe): creates the host's
+// services and hands them to InstrumentServiceProvider, where the library finds them.
+using System;
+using System.Threading;
+using Agilent.SA.InstInterfaces;
+using Agilent.SA.LicenseHandlerInterfaces;
+using Agilent.SA.LicenseServer;
+using Keysight.SA.InstConfInterfaces;
+using Xsa.InstConfiguration;
+
+namespace Agilent.SA.xSA
+{
+	public class HostServices
+	{
+		public HostServices(XsaConfiguration config, MainForm form)
+		{
+			Config = config;
+			Form = form;
+			SystemApplication = new SystemApplication(config);
+			MessageService = new MessageService();
+			DiagRuntimeData = new DiagRuntimeData();
+		}
+
+		public XsaConfiguration Config { get; private set; }
+
+		public MainForm Form { get; private set; }
+
+		public SystemApplication SystemApplication { get; private set; }
+
+		public MessageService MessageService { get; private set; }
+
+		public DiagRuntimeData DiagRuntimeData { get; private set; }
+
+		/// <summary>Registers every service; call on the UI thread once the main window exists.</summary>
+		public void Register()
+		{
+			InstrumentServiceProvider.AddService<IxSAConfiguration>(Config);
+			InstrumentServiceProvider.AddService<IContainerForm>(Form);
+			InstrumentServiceProvider.AddService<IApplicationContainer>(Form);
+			InstrumentServiceProvider.AddService<IPresentation>(Form);
+			// the UI thread's context, for ControlsHelper and TaskExtensionMethods
+			InstrumentServiceProvider.AddService<SynchronizationContext>(SynchronizationContext.Current);
+			InstrumentServiceProvider.AddService<ISystemApplication>(SystemApplication);
+			InstrumentServiceProvider.AddService<ISystemState>(SystemApplication);
+			InstrumentServiceProvider.AddService<IMessageService>(MessageService);
+			InstrumentServiceProvider.AddService<IDiagRuntimeData>(DiagRuntimeData);
+			InstrumentServiceProvider.AddService<ILicenseHandler>(new RefusingLicenseHandler());
+		}
+	}
+}

@@ -1,0 +1,54 @@
+// Stands in for the instrument application's main window (Agilent.SA.xSA.exe): the container form
+// that dialogs open beside, the application container, and the WinForms presentation.
+using System;
+using System.Drawing;
+using System.Text;
+using System.Windows.Forms;
+using Agilent.SA.InstInterfaces;
+using Agilent.SA.Types;
+using Xsa.InstConfiguration;
+
+namespace Agilent.SA.xSA
+{
+	public class MainForm : Form, IContainerForm, IApplicationContainer, IPresentation
+	{
+		private readonly TextBox _info = new TextBox();
+		private object _currentApplication;
+
+		public MainForm(XsaConfiguration config)
+		{
+			// LaunchXSA finds a running configuration by its display name in this title
+			Text = string.Format("Agilent.SA.xSA - {0} ({1})", config.CurrentProcessConfig.DisplayName, config.CurrentProcessConfigName);
+			ClientSize = new Size(640, 480);
+			_info.Multiline = true;
+			_info.ReadOnly = true;
+			_info.ScrollBars = ScrollBars.Both;
+			_info.WordWrap = false;
+			_info.Font = new Font(FontFamily.GenericMonospace, 9f);
+			_info.Dock = DockStyle.Fill;
+			Controls.Add(_info);
+		}
+
+		/// <summary>Shows the configuration the application runs as, and its measurement.</summary>
+		public void ShowHost(HostServices host)
+		{
+			StringBuilder sb = new StringBuilder();
+			sb.AppendFormat("Process configuration: {0} ({1})", host.Config.CurrentProcessConfig.DisplayName, host.Config.CurrentProcessConfigName).AppendLine();
+			sb.AppendFormat("Instrument: {0} {1}, serial {2}, firmware {3}", host.SystemApplication.Model, host.SystemApplication.ModelDescription,
+				host.SystemApplication.SerialNumber, host.SystemApplication.FirmwareLevel).AppendLine();
+			_info.Text = sb.ToString().Replace("\n", Environment.NewLine).Replace("\r" + Environment.NewLine, Environment.NewLine);
+			_info.Select(0, 0);
+		}
+
+		/// <summary>The measurement application that runs in this window.</summary>
+		public object CurrentApplication
+		{
+			get { return _currentApplication; }
+		}
+
+		public UiType CurrentPresentation
+		{
+			get { return UiType.Winforms; }
+		}
+	}
+}

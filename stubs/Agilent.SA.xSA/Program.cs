@@ -1,0 +1,67 @@
+// Stands in for the instrument application Agilent.SA.xSA.exe, which hosts this library and is not in
+// this repository: it takes LaunchXSA's arguments, registers the host's services, builds one
+// measurement and shows its main window until that is closed.
+using System;
+using System.Threading;
+using System.Windows.Forms;
+using Xsa.InstConfiguration;
+
+namespace Agilent.SA.xSA
+{
+	public static class Program
+	{
+		/// <summary>The configuration, services and measurement of this process, for what extends the host.</summary>
+		public static HostServices Host { get; private set; }
+
+		[STAThread]
+		public static int Main(string[] args)
+		{
+			string processConfigName = null;
+			int launchDelayMs = 0;
+			foreach (string arg in args)
+			{
+				// "/Process:<name>" and "/LaunchDelay:<ms>" from LaunchXSA; other arguments are not used here
+				string value;
+				if (TryGetArgument(arg, "Process", out value))
+					processConfigName = value;
+				else if (!TryGetArgument(arg, "LaunchDelay", out value))
+					Console.Error.WriteLine("Agilent.SA.xSA: argument not used: " + arg);
+				else if (!int.TryParse(value, out launchDelayMs))
+					Console.Error.WriteLine("Agilent.SA.xSA: /LaunchDelay needs milliseconds: " + arg);
+			}
+
+			XsaConfiguration config = new XsaConfiguration();
+			if (!config.SelectCurrentProcessConfig(processConfigName))
+			{
+				Console.Error.WriteLine("Agilent.SA.xSA: unknown or disabled process configuration: " + processConfigName);
+				return 1;
+			}
+
+			// LaunchXSA staggers the start of several configurations
+			if (launchDelayMs > 0)
+				Thread.Sleep(launchDelayMs);
+
+			System.Windows.Forms.Application.EnableVisualStyles();
+			MainForm form = new MainForm(config);
+			Host = new HostServices(config, form);
+			Host.Register();
+			form.ShowHost(Host);
+
+			System.Windows.Forms.Application.Run(form);
+			return 0;
+		}
+
+		private static bool TryGetArgument(string arg, string key, out string value)
+		{
+			value = null;
+			string prefix = key + ":";
+			if (arg.Length > prefix.Length && (arg[0] == '/' || arg[0] == '-') &&
+				string.Compare(arg, 1, prefix, 0, prefix.Length, StringComparison.OrdinalIgnoreCase) == 0)
+			{
+				value = arg.Substring(1 + prefix.Length);
+				return true;
+			}
+			return false;
+		}
+	}
+}
