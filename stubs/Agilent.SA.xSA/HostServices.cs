@@ -5,6 +5,7 @@ using System.Threading;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.LicenseHandlerInterfaces;
 using Agilent.SA.LicenseServer;
+using Agilent.SA.SystemInternal;
 using Keysight.SA.InstConfInterfaces;
 using Xsa.InstConfiguration;
 
@@ -45,6 +46,11 @@ namespace Agilent.SA.xSA
 			InstrumentServiceProvider.AddService<IMessageService>(MessageService);
 			InstrumentServiceProvider.AddService<IDiagRuntimeData>(DiagRuntimeData);
 			InstrumentServiceProvider.AddService<ILicenseHandler>(new RefusingLicenseHandler());
+
+			// the library's message catalogs, under the name the library asks for
+			SAResourceManagerFactory resources = new SAResourceManagerFactory();
+			resources.CreateResourceManager("Application", typeof(SAResourceManagerFactory).Assembly.Location);
+			InstrumentServiceProvider.AddService<ISAResourceManagerFactory>(resources);
 		}
 	}
 }
