@@ -758,6 +758,7 @@ namespace Agilent.SA.Utils
           break;
       }
 
+      if (ifTypes != Physics.IFTypes.WBDIF) return ipm;
       // if isFlexPath and ifBw == specific bw value, set the ipm appropriately
       double maxBw = (double)m_WBMaxBw["MaxIFBw"];
       if (maxBw < 145E6)

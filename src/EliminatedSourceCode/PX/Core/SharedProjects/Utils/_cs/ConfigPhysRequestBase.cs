@@ -51,7 +51,8 @@ namespace Agilent.SA.Instrument.Shared.Utils
                 String msg = String.Format("{0}: Failed to construct request '{1}'", this.GetType().Name, RequestName);
                 MessageLogger.Instance.PublishException(msg, e, EventLogEntryType.Error);
             }
-            SubscribeToRequestCompleteEvent();
+            if (_physicsRequest != null)
+                SubscribeToRequestCompleteEvent();
         }
 
         protected abstract void SubscribeToRequestCompleteEvent();
