@@ -15,6 +15,8 @@ namespace Keysight.SA.Data
     {
         protected ArrayList m_Data = new ArrayList();
 
+        private int m_Size;
+
         public string Key { get; set; }
 
         public int SaveRecallType { get; set; }
@@ -28,11 +30,16 @@ namespace Keysight.SA.Data
             get { return m_Data; }
         }
 
+        /// <summary>
+        /// The number of elements. A derived array that adds an element to <c>m_Data</c> itself then
+        /// raises the size by one: elements are made only for the ones still missing.
+        /// </summary>
         public int Size
         {
-            get { return m_Data.Count; }
+            get { return m_Size; }
             set
             {
+                m_Size = value;
                 while (m_Data.Count > value)
                 {
                     m_Data.RemoveAt(m_Data.Count - 1);
