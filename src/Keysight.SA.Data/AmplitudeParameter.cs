@@ -16,7 +16,7 @@ namespace Keysight.SA.Data
         private const double DefaultImpedance = 50.0;
 
         public AmplitudeParameter()
-            : base(new SADoubleDataElement(), "G")
+            : base(new SAQuantityDataElement(), "G")
         {
             InternalUnit = AntennaAmplitudeUnit.dBm;
         }

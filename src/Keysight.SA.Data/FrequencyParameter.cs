@@ -13,7 +13,7 @@ namespace Keysight.SA.Data
         private int m_Precision;
 
         public FrequencyParameter()
-            : base(new SADoubleDataElement(), "G")
+            : base(new SAQuantityDataElement(), "G")
         {
         }
 

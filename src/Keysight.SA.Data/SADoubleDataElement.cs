@@ -5,7 +5,7 @@ namespace Keysight.SA.Data
     /// <summary>
     /// The data element of a double parameter.
     /// </summary>
-    public class SADoubleDataElement : DataElement
+    public class SADoubleDataElement : DoubleDataElement
     {
         public SADoubleDataElement()
             : base(0.0)
