@@ -7,7 +7,7 @@ namespace Keysight.Ccl.Api.UI.Scpi
     /// <summary>
     /// A SCPI enumerated argument: one of the SCPI names of the enum's members in its short or long form;
     /// answered with the short form. The names come from the ScpiNames table (enum value to name) when it
-    /// is given, else from the enum's members themselves.
+    /// is given, else from the enum members (their ScpiName attribute, else their own name).
     /// </summary>
     public class EnumParameter : ScpiParameter
     {
@@ -69,7 +69,8 @@ namespace Keysight.Ccl.Api.UI.Scpi
             {
                 foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static))
                 {
-                    choices[field.GetValue(null)] = field.Name;
+                    ScpiNameAttribute name = (ScpiNameAttribute)Attribute.GetCustomAttribute(field, typeof(ScpiNameAttribute));
+                    choices[field.GetValue(null)] = name == null ? field.Name : name.Name;
                 }
             }
             return choices;

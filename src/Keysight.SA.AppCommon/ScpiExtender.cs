@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Keysight.Ccl.Api.UI;
 using Keysight.Ccl.Api.UI.Scpi;
 using Keysight.SA.Data;
 using Keysight.SA.Data.CdfExtensions;
@@ -162,7 +163,7 @@ namespace Keysight.SA.AppCommon
 
         /// <summary>
         /// The SCPI form of a parameter's value by its type: ON|OFF for a boolean, a quoted string, an enum
-        /// member by its SCPI name, a whole number, else a number with unit suffixes. Null for a parameter
+        /// member by its SCPI name (its ScpiName attribute, else its member info's), a whole number, else a number with unit suffixes. Null for a parameter
         /// with no value type of these.
         /// </summary>
         public static ScpiParameter CreateScpiParameter(IParameter parameter)
@@ -186,7 +187,10 @@ namespace Keysight.SA.AppCommon
                     foreach (DictionaryEntry entry in enumSetting.Members)
                     {
                         EnumMemberInfo info = (EnumMemberInfo)entry.Value;
-                        names[info.EnumValue] = string.IsNullOrEmpty(info.SCPIString) ? info.EnumValue.ToString() : info.SCPIString;
+                        System.Reflection.FieldInfo field = info.EnumValue.GetType().GetField(info.EnumValue.ToString());
+                        ScpiNameAttribute scpiName = field == null ? null : (ScpiNameAttribute)Attribute.GetCustomAttribute(field, typeof(ScpiNameAttribute));
+                        names[info.EnumValue] = scpiName != null ? scpiName.Name :
+                            string.IsNullOrEmpty(info.SCPIString) ? info.EnumValue.ToString() : info.SCPIString;
                     }
                     enumParameter.ScpiNames = names;
                 }
