@@ -2,9 +2,11 @@
 // services and hands them to InstrumentServiceProvider, where the library finds them.
 using System;
 using System.Threading;
+using Agilent.Physics;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.LicenseHandlerInterfaces;
 using Agilent.SA.LicenseServer;
+using Agilent.SA.PlatformDatabase;
 using Agilent.SA.SystemInternal;
 using Keysight.SA.InstConfInterfaces;
 using Xsa.InstConfiguration;
@@ -20,6 +22,8 @@ namespace Agilent.SA.xSA
 			SystemApplication = new SystemApplication(config);
 			MessageService = new MessageService();
 			DiagRuntimeData = new DiagRuntimeData();
+			Physics = new PhysicsRequestFactory();
+			PlatformDatabase = new SimulatedPlatformDatabase(Physics.Instrument.PlatformDatabase);
 		}
 
 		public XsaConfiguration Config { get; private set; }
@@ -31,6 +35,11 @@ namespace Agilent.SA.xSA
 		public MessageService MessageService { get; private set; }
 
 		public DiagRuntimeData DiagRuntimeData { get; private set; }
+
+		/// <summary>The hardware: the physics layer's simulated instrument.</summary>
+		public PhysicsRequestFactory Physics { get; private set; }
+
+		public SimulatedPlatformDatabase PlatformDatabase { get; private set; }
 
 		/// <summary>Registers every service; call on the UI thread once the main window exists.</summary>
 		public void Register()
@@ -46,6 +55,9 @@ namespace Agilent.SA.xSA
 			InstrumentServiceProvider.AddService<IMessageService>(MessageService);
 			InstrumentServiceProvider.AddService<IDiagRuntimeData>(DiagRuntimeData);
 			InstrumentServiceProvider.AddService<ILicenseHandler>(new RefusingLicenseHandler());
+			InstrumentServiceProvider.AddService<IPhysicsRequestFactories>(new SimulatedPhysicsRequestFactories(Physics));
+			InstrumentServiceProvider.AddService<IPlatformDatabase>(PlatformDatabase);
+			InstrumentServiceProvider.AddService<IFpgaData>(new FpgaData());
 
 			// the library's message catalogs, under the name the library asks for
 			SAResourceManagerFactory resources = new SAResourceManagerFactory();
