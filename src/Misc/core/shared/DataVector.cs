@@ -2,13 +2,6 @@ using System;
 using System.Collections.Generic;
 using Keysight.NativeMemory.Arrays;
 
-using Agilent.SA.Backplanes;
-using Agilent.SA.DriverInterfaces.DataFormat;
-using Agilent.SA.Instruments;
-using Agilent.SA.Instruments.DataFormat;
-using Agilent.SA.LibraryInterfaces;
-using Agilent.SA.LibraryInterfaces.DataFormat;
-using Agilent.SA.Physics.PSA;
 using Agilent.SA.SystemInternal;
 using Agilent.SA.Types;
 
