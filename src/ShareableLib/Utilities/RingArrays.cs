@@ -208,7 +208,7 @@ namespace Agilent.SA.Utils
             {   
                 if((m_YAmpArrays != null) && (numberOfArrays <= m_YAmpArrays.MaxRingSize))
                 {// If the data has already been initialized, but we need to resize down.
-                    if(widthOfArrays > m_YAmpArrays[0].Length)
+                    if((m_YAmpArrays[0] == null) || (widthOfArrays > m_YAmpArrays[0].Length))
                     {// If the new data we are storing is going to be bigger then the array elements
                         // we are going to delete the storage and allocate again.  Otherwise we will just
                         // use the old storage.

@@ -110,8 +110,8 @@ namespace Agilent.SA.Utils
         {
             // Convert library data to virtual instrument data, because we no longer directly publish to data dictionary
             int indexAtIScan = (iScan < 0) ? 0 : (m_firstScan + iScan) % m_allocScans;
-            int lengthToCopy = sizeOfArray > m_dataScans.Length ? m_dataScans.Length : sizeOfArray;
-            Buffer.BlockCopy(m_array, 0, m_dataScans[indexAtIScan], 0, lengthToCopy);
+            int lengthToCopy = sizeOfArray > m_dataScans[indexAtIScan].Length ? m_dataScans[indexAtIScan].Length : sizeOfArray;
+            for (int i = 0; i < lengthToCopy; i++) m_dataScans[indexAtIScan][i] = (float)m_array[i];
         }
 
         public int ScanId
