@@ -47,6 +47,10 @@ namespace Keysight.SA.Data
 
         public int MaxLength { get; set; }
 
+        /// <summary>
+        /// Takes a list value; one of another kind than the parameter holds (a plain list for a typed
+        /// one) is copied into a list of the kind held, its elements converted to that kind's element type.
+        /// </summary>
         public override object Validate(object value)
         {
             ListValue list = (ListValue)base.Validate(value);
@@ -54,12 +58,23 @@ namespace Keysight.SA.Data
             {
                 throw new InvalidParameterValueException(string.Format(CultureInfo.InvariantCulture, "{0}: {1} elements, at most {2} allowed", Key, list.Length, MaxLength), value);
             }
-            return list;
+            ListValue held = (ListValue)(InternalCachedValue ?? base.DefaultValue);
+            if (list == null || held == null || held.GetType().IsInstanceOfType(list))
+            {
+                return list;
+            }
+            Array elements = list.ToArray();
+            Array array = Array.CreateInstance(held.ElementType, elements.Length);
+            for (int i = 0; i < elements.Length; i++)
+            {
+                array.SetValue(ToElementType(elements.GetValue(i), held.ElementType, value), i);
+            }
+            return Activator.CreateInstance(held.GetType(), array);
         }
 
         /// <summary>
         /// Reads a comma-separated list: each element through <see cref="ElementType"/> (converted and
-        /// limited as that parameter does), into a list value of the kind the parameter holds.
+        /// limited as that parameter does).
         /// </summary>
         public override void Parse(string parseString)
         {
@@ -68,11 +83,29 @@ namespace Keysight.SA.Data
             Array array = Array.CreateInstance(elementType, texts.Length);
             for (int i = 0; i < texts.Length; i++)
             {
-                object element = m_ElementType.Validate(texts[i].Trim());
-                array.SetValue(elementType.IsInstanceOfType(element) ? element : Convert.ChangeType(element, elementType, CultureInfo.InvariantCulture), i);
+                array.SetValue(ToElementType(m_ElementType.Validate(texts[i].Trim()), elementType, parseString), i);
             }
-            Type listType = Value != null ? Value.GetType() : typeof(ListValue);
-            Value = (ListValue)Activator.CreateInstance(listType, array);
+            Value = new ListValue(array);
+        }
+
+        private static object ToElementType(object element, Type elementType, object value)
+        {
+            if (element == null || elementType.IsInstanceOfType(element))
+            {
+                return element;
+            }
+            try
+            {
+                if (elementType.IsEnum)
+                {
+                    return Enum.ToObject(elementType, element);
+                }
+                return Convert.ChangeType(element, elementType, CultureInfo.InvariantCulture);
+            }
+            catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException || e is ArgumentException)
+            {
+                throw new InvalidParameterValueException(e.Message, value);
+            }
         }
 
         /// <summary>
