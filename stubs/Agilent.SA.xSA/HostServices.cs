@@ -62,6 +62,8 @@ namespace Agilent.SA.xSA
 			// the library's message catalogs, under the name the library asks for
 			SAResourceManagerFactory resources = new SAResourceManagerFactory();
 			resources.CreateResourceManager("Application", typeof(SAResourceManagerFactory).Assembly.Location);
+			resources.CreateResourceManager("BaseInstrument", typeof(SAResourceManagerFactory).Assembly.Location);
+			resources.CreateResourceManager("common", typeof(SAResourceManagerFactory).Assembly.Location);
 			InstrumentServiceProvider.AddService<ISAResourceManagerFactory>(resources);
 		}
 	}

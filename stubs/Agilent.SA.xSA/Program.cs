@@ -4,6 +4,8 @@
 using System;
 using System.Threading;
 using System.Windows.Forms;
+using Agilent.SA.InstInterfaces;
+using Agilent.SA.Instrument.Shared.Logging;
 using Xsa.InstConfiguration;
 
 namespace Agilent.SA.xSA
@@ -13,9 +15,17 @@ namespace Agilent.SA.xSA
 		/// <summary>The configuration, services and measurement of this process, for what extends the host.</summary>
 		public static HostServices Host { get; private set; }
 
+		/// <summary>The SCPI server of this process, blocked when the application crashes.</summary>
+		public static ScpiServer ScpiServer { get; } = new ScpiServer();
+
 		[STAThread]
 		public static int Main(string[] args)
 		{
+			// a crash is reported through ErrorReporter.exe, which ends the application
+			InstrumentServiceProvider.AddService<IScpiServer>(ScpiServer);
+			AppDomain.CurrentDomain.UnhandledException += (sender, e) => OnCrash(e.ExceptionObject as Exception);
+			System.Windows.Forms.Application.ThreadException += (sender, e) => OnCrash(e.Exception);
+
 			string processConfigName = null;
 			int launchDelayMs = 0;
 			foreach (string arg in args)
@@ -49,6 +59,15 @@ namespace Agilent.SA.xSA
 
 			System.Windows.Forms.Application.Run(form);
 			return 0;
+		}
+
+		/// <summary>Writes the crash report and hands it to ErrorReporter, which ends the application.</summary>
+		private static void OnCrash(Exception exception)
+		{
+			string report = "Agilent.SA.xSA ended by an unhandled exception:" + Environment.NewLine + exception + Environment.NewLine;
+			if (Host != null)
+				report += "Recent diagnostics:" + Environment.NewLine + Host.DiagRuntimeData.GetRecentEntriesForEventLog();
+			ErrorReporter.LaunchErrorReporter(report, exception);
 		}
 
 		private static bool TryGetArgument(string arg, string key, out string value)
