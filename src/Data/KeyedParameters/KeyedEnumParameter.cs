@@ -6,6 +6,7 @@ using System.Collections;
 using Agilent.SA.Types;
 using Keysight.Ccl.Api.UI.Scpi;
 using Keysight.Ccl.Api.UI;
+using UIAdapters = Keysight.Ccl.Api.UI.UIAdapters;
 
 namespace Keysight.SA.Data
 {
