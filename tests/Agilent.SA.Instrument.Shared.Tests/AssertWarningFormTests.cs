@@ -1,0 +1,85 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Agilent.SA.InstInterfaces;
+using Agilent.SA.Utils;
+using Xunit;
+
+namespace Agilent.SA.Instrument.Shared.Tests
+{
+    [Collection("Event log")]
+    public class AssertWarningFormTests
+    {
+        private class ContainerForm : Form, IContainerForm
+        {
+        }
+
+        [Fact]
+        public void WarningsOpenTheWindowBesideTheContainerAndMergeRepeats()
+        {
+            int count = 0;
+            bool shown = false;
+            Rectangle container = Rectangle.Empty, window = Rectangle.Empty;
+            string title = null, written = null;
+            Icon icon = null;
+
+            var ui = new Thread(() =>
+            {
+                using (var main = new ContainerForm { StartPosition = FormStartPosition.Manual, Location = new Point(100, 100), Size = new Size(400, 300) })
+                {
+                    InstrumentServiceProvider.AddService<IContainerForm>(main);
+                    var poll = new System.Windows.Forms.Timer { Interval = 100 };
+                    int ticks = 0;
+                    main.Shown += delegate
+                    {
+                        for (int i = 0; i < 2; i++)
+                            AssertUtil.DebugAssertWarning(false, new AssertWarningEntry("Markers", "peak not found"));
+                        AssertUtil.DebugAssertWarning(false, new AssertWarningEntry("Trace", new InvalidOperationException("no data")));
+                        AssertUtil.DebugAssertWarning(true, new AssertWarningEntry("Trace", "holds"));
+                        poll.Start();
+                    };
+                    poll.Tick += delegate
+                    {
+                        Form form = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "AssertWarningForm");
+                        if ((AssertWarningForm.WarningCount < 2 || form == null) && ++ticks < 100)
+                            return;
+                        poll.Stop();
+                        count = AssertWarningForm.WarningCount;
+                        written = AssertWarningForm.WriteWarnings();
+                        if (form != null)
+                        {
+                            shown = form.Visible;
+                            window = form.DesktopBounds;
+                            title = form.Text;
+                            icon = form.Icon;
+                            form.Close();
+                        }
+                        container = main.DesktopBounds;
+                        AssertWarningForm.Clear();
+                        main.Close();
+                    };
+                    System.Windows.Forms.Application.Run(main);
+                    InstrumentServiceProvider.AddService<IContainerForm>(null);
+                }
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ui.Join(TimeSpan.FromSeconds(60)));
+
+            Assert.True(shown);
+            Assert.Equal("Debug Assert Warnings", title);
+            Assert.Equal(new Size(16, 16), icon.Size);
+            Assert.True(window.IntersectsWith(container));
+            Assert.NotEqual(container.Location, window.Location);
+
+            Assert.Equal(2, count);
+            Assert.Contains("Category: Markers", written);
+            Assert.Contains("Category: Trace", written);
+            Assert.Contains("===================", written);
+            Assert.Contains("no data", written);
+            Assert.DoesNotContain("holds", written);
+        }
+    }
+}
