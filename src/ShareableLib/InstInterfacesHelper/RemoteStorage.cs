@@ -77,12 +77,12 @@ namespace Agilent.SA.Utils
             }
             else
             {
-                AssertUtil.DebugAssert("Number of remote storages must be greater than 0");
+                AssertUtil.DebugAssert(m_name, false, "Number of remote storages must be greater than 0");
             }
 
             if (_hasRemoteStorageAccess.Length != numOfStorages)
             {
-                AssertUtil.DebugAssert("Number of remote storages must be equal number of storages to be accessed.");
+                AssertUtil.DebugAssert(m_name, false, "Number of remote storages must be equal number of storages to be accessed.");
             }
 
             m_localStorageSize = new int[numOfStorages];
@@ -676,7 +676,7 @@ namespace Agilent.SA.Utils
 
                         if (m_localStopIndex[storageIndex] < m_previousStopIndex[storageIndex])
                         {
-                            AssertUtil.DebugAssert("The stopIndex is less than previous value");
+                            AssertUtil.DebugAssert(m_name, false, "The stopIndex is less than previous value");
                         }
 
                         long loopBound = (long)Math.Min(GetLocalStopIndex(storageIndex), m_loadedIndexes[storageIndex].Length);
