@@ -29,6 +29,11 @@ namespace Keysight.SA.Data
             set { base.Value = value; }
         }
 
+        public new SADoubleDataElement DataElement
+        {
+            get { return (SADoubleDataElement)base.DataElement; }
+        }
+
         public new double DefaultValue
         {
             get { return (double)base.DefaultValue; }

@@ -3,7 +3,7 @@ namespace Keysight.SA.Data
     /// <summary>
     /// An enum parameter of the enum type <typeparamref name="T"/>.
     /// </summary>
-    public interface IEnumParameter<T> : IEnumParameter
+    public interface IEnumParameter<T> : IEnumParameter, IParameter<T>
     {
         new T Value { get; set; }
 

@@ -19,6 +19,11 @@ namespace Keysight.SA.Data
             set { base.Value = value; }
         }
 
+        public new SAIntDataElement DataElement
+        {
+            get { return (SAIntDataElement)base.DataElement; }
+        }
+
         public new int DefaultValue
         {
             get { return (int)base.DefaultValue; }

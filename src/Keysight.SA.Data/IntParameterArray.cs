@@ -15,6 +15,16 @@ namespace Keysight.SA.Data
             base.DefaultValue = 0;
         }
 
+        /// <summary>
+        /// The lower limit of the elements the array makes.
+        /// </summary>
+        public int MinimumValue { get; set; } = int.MinValue;
+
+        /// <summary>
+        /// The upper limit of the elements the array makes.
+        /// </summary>
+        public int MaximumValue { get; set; } = int.MaxValue;
+
         public new IIntParameter this[int index]
         {
             get { return (IIntParameter)m_Data[index]; }
@@ -29,6 +39,8 @@ namespace Keysight.SA.Data
         protected override IParameter CreateParameter()
         {
             IntParameter parameter = new IntParameter();
+            parameter.MinValue = MinimumValue;
+            parameter.MaxValue = MaximumValue;
             parameter.DefaultValue = DefaultValue;
             parameter.Value = parameter.DefaultValue;
             parameter.Key = Key;

@@ -11,5 +11,11 @@ namespace Keysight.SA.Data
             : base(0)
         {
         }
+
+        public new int Value
+        {
+            get { return (int)base.Value; }
+            set { base.Value = value; }
+        }
     }
 }
