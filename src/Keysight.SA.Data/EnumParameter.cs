@@ -23,7 +23,7 @@ namespace Keysight.SA.Data
         }
 
         protected EnumParameter(Type enumType, bool autoGenerateMembers, EnumDisplayNameDelegate displayNameGetMethod)
-            : base(new DataElement(), enumType, null)
+            : base(new EnumDataElement(null), enumType, null)
         {
             m_DisplayNameGetMethod = displayNameGetMethod;
             m_Members = autoGenerateMembers ? new EnumMemberInfoHashtable(enumType, displayNameGetMethod) : new EnumMemberInfoHashtable();
@@ -50,6 +50,11 @@ namespace Keysight.SA.Data
         {
             get { return (Enum)base.DefaultValue; }
             set { base.DefaultValue = value; }
+        }
+
+        public new EnumDataElement DataElement
+        {
+            get { return (EnumDataElement)base.DataElement; }
         }
 
         public EnumMemberInfoHashtable Members

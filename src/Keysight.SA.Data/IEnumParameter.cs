@@ -1,6 +1,7 @@
 namespace Keysight.SA.Data
 {
     using System;
+    using Keysight.Ccl.Api.UI;
 
     /// <summary>
     /// A parameter whose value is one member of an enum; <see cref="Members"/> holds the
@@ -11,6 +12,8 @@ namespace Keysight.SA.Data
         new Enum Value { get; set; }
 
         new Enum DefaultValue { get; set; }
+
+        new EnumDataElement DataElement { get; }
 
         EnumMemberInfoHashtable Members { get; }
 

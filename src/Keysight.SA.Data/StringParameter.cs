@@ -10,7 +10,7 @@ namespace Keysight.SA.Data
     public class StringParameter : Parameter, IStringParameter
     {
         public StringParameter()
-            : base(new DataElement(string.Empty), typeof(string), null)
+            : base(new StringDataElement(string.Empty), typeof(string), null)
         {
             base.Value = string.Empty;
             base.DefaultValue = string.Empty;
@@ -20,6 +20,11 @@ namespace Keysight.SA.Data
         {
             get { return (string)base.Value; }
             set { base.Value = value; }
+        }
+
+        public new StringDataElement DataElement
+        {
+            get { return (StringDataElement)base.DataElement; }
         }
 
         public new string DefaultValue
