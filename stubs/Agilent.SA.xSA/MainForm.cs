@@ -6,6 +6,8 @@ using System.Text;
 using System.Windows.Forms;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Types;
+using Agilent.SA.Utils;
+using Keysight.SA.InstConfInterfaces;
 using Xsa.InstConfiguration;
 
 namespace Agilent.SA.xSA
@@ -17,8 +19,6 @@ namespace Agilent.SA.xSA
 
 		public MainForm(XsaConfiguration config)
 		{
-			// LaunchXSA finds a running configuration by its display name in this title
-			Text = string.Format("Agilent.SA.xSA - {0} ({1})", config.CurrentProcessConfig.DisplayName, config.CurrentProcessConfigName);
 			ClientSize = new Size(640, 480);
 			_info.Multiline = true;
 			_info.ReadOnly = true;
@@ -32,6 +32,8 @@ namespace Agilent.SA.xSA
 		/// <summary>Shows the configuration the application runs as, and its measurement.</summary>
 		public void ShowHost(HostServices host)
 		{
+			// the title names the configuration when several are enabled; LaunchXSA looks for that name in it
+			Text = ControlsHelper.AddConfigNameToTitle(ProductNames.CompanyName + " " + host.SystemApplication.ModelDescription);
 			StringBuilder sb = new StringBuilder();
 			sb.AppendFormat("Process configuration: {0} ({1})", host.Config.CurrentProcessConfig.DisplayName, host.Config.CurrentProcessConfigName).AppendLine();
 			sb.AppendFormat("Instrument: {0} {1}, serial {2}, firmware {3}", host.SystemApplication.Model, host.SystemApplication.ModelDescription,
