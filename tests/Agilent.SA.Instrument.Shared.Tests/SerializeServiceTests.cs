@@ -7,6 +7,7 @@ using System.Resources;
 using System.Threading;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Serialize;
+using Agilent.SA.SystemInternal;
 using Keysight.Ccl.Api;
 using Xunit;
 
@@ -34,7 +35,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
 
         public void PostErrorMsg(ScpiStatusNumber status, ResourceManager resourceManager, string key, params object[] args)
         {
-            Errors.Add(new KeyValuePair<ScpiStatusNumber, string>(status, key));
+            Errors.Add(new KeyValuePair<ScpiStatusNumber, string>(status, string.Format(resourceManager.GetString(key), args)));
         }
 
         public void PostAdvisoryMsg(string message)
@@ -46,6 +47,10 @@ namespace Agilent.SA.Instrument.Shared.Tests
             SaveRecallHost app = new SaveRecallHost();
             InstrumentServiceProvider.AddService<ISystemApplication>(app);
             InstrumentServiceProvider.AddService<IMessageService>(app);
+            SAResourceManagerFactory resources = new SAResourceManagerFactory();
+            resources.CreateResourceManager("Application", typeof(SAResourceManagerFactory).Assembly.Location);
+            resources.CreateResourceManager("BaseInstrument", typeof(SAResourceManagerFactory).Assembly.Location);
+            InstrumentServiceProvider.AddService<ISAResourceManagerFactory>(resources);
             return app;
         }
     }
@@ -65,6 +70,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
         {
             InstrumentServiceProvider.AddService<ISystemApplication>(null);
             InstrumentServiceProvider.AddService<IMessageService>(null);
+            InstrumentServiceProvider.AddService<ISAResourceManagerFactory>(null);
             Directory.Delete(_folder, true);
         }
 

@@ -516,7 +516,7 @@ namespace Agilent.SA.Serialize
                         InstInterfaces.InstrumentServiceProvider.GetService<InstInterfaces.IMessageService>();
                     msgService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.FileNameError, 
                         Application.ApplicationResourceHelper.GetResourceManager(Application.ResourceCatalog.files.Common.CommonResources.UnexpectedFileExtension),
-                        Application.ResourceCatalog.files.Common.CommonResources.UnexpectedFileExtension, 
+                        Application.ResourceCatalog.files.Common.CommonResources.UnexpectedFileExtension.ToString(), 
                         GetValidFileExtensions(index, false));
                     return false;
                 }
@@ -589,7 +589,7 @@ namespace Agilent.SA.Serialize
                         InstInterfaces.InstrumentServiceProvider.GetService<InstInterfaces.IMessageService>();
                     msgService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.FileNameError,
                         Application.ApplicationResourceHelper.GetResourceManager(Application.ResourceCatalog.files.Common.CommonResources.UnexpectedFileExtension),
-                        Application.ResourceCatalog.files.Common.CommonResources.UnexpectedFileExtension, 
+                        Application.ResourceCatalog.files.Common.CommonResources.UnexpectedFileExtension.ToString(), 
                         GetValidFileExtensions(index, true));
                     return false;
                 }
@@ -791,7 +791,7 @@ namespace Agilent.SA.Serialize
                         InstInterfaces.InstrumentServiceProvider.GetService<InstInterfaces.IMessageService>();
                 msgService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.MassStorageError, 
                     Application.ApplicationResourceHelper.GetResourceManager(Application.ResourceCatalog.files.Common.CommonResources.DirectoryNotFoundCommon),
-                    Application.ResourceCatalog.files.Common.CommonResources.DirectoryNotFoundCommon, 
+                    Application.ResourceCatalog.files.Common.CommonResources.DirectoryNotFoundCommon.ToString(), 
                     dir);
                 return false;
             }
@@ -833,7 +833,7 @@ namespace Agilent.SA.Serialize
                 InstInterfaces.ISystemDataService sysData = InstrumentServiceProvider.GetService<InstInterfaces.ISystemDataService>();
                 if (sysData != null)
                 {
-                    Keysight.SA.Data.IDataItem item = sysData.DataDictionary["Error Verbosity"];
+                    Keysight.SA.Data.IDataItem item = sysData.DataDictionary["Error Verbosity"] as Keysight.SA.Data.IDataItem;
                     Keysight.SA.Data.IBooleanParameter errorVerbosity = item as Keysight.SA.Data.IBooleanParameter;
 
 
