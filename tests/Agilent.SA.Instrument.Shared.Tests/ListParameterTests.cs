@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Agilent.Common.MemoryManager;
+using Agilent.SA.Instrument.Shared.Utils;
 using Agilent.SA.Types;
 using Keysight.NativeMemory.Arrays;
 using Keysight.SA.Data;
@@ -98,6 +99,80 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Equal(1, ((Keysight.Ccl.Api.UI.ListValue)trace.Value).Length);
             ((IResourceLifeCycle)trace).Prepare();
             Assert.Equal(3, ((Keysight.Ccl.Api.UI.ListValue)trace.Value).Length);
+        }
+    }
+
+    public class ListValueUtilTests
+    {
+        [Fact]
+        public void ListValuesAreCopiedIntoListsAndSpannedArrays()
+        {
+            var src = new SAListValue<double>(new[] { 1.0, 2.0, 3.0 });
+            var list = new List<double>();
+            ListValueUtil.Copy(src, list);
+            SpannedArray<float> spanned = null;
+            ListValueUtil.Copy<float>(src, ref spanned);
+            Assert.Equal(new[] { 1.0, 2.0, 3.0 }, list);
+            Assert.Equal(3, spanned.Length);
+            Assert.Equal(2f, spanned[1]);
+        }
+
+        [Fact]
+        public void SnapshotsAreTakenIntoTheirOwnBuffers()
+        {
+            var snapshot = new ArraySegmentEx<double>(new double[3], 0, 3);
+            SAListValue<double> value = ListValueUtil.CopyAndGetSAListValue(new float[] { 1, 2, 3 }, (IArraySegmentEx<double>)snapshot);
+            Assert.Equal(new[] { 1.0, 2.0, 3.0 }, (double[])value.ToArray());
+            NativeDoubleListValue native = ListValueUtil.CopyAndGetListValue(new[] { 5.0, 6.0 }, new NativeArray<double>(2));
+            Assert.Equal(6.0, native[1]);
+        }
+
+        [Fact]
+        public void FillSkipsAListThatLooksFilledAtTheSampledPoints()
+        {
+            var backing = new ArraySegmentEx<int>(new int[20], 0, 20);
+            var list = new SAListParameter<int>();
+            list.Value = new SAListValue<int>(backing);
+            ListValueUtil.Fill(list, backing, 3);
+            Assert.Equal(3, list.Value[19]);
+            backing[5] = 0;
+            ListValueUtil.Fill(list, backing, 3);
+            Assert.Equal(0, list.Value[5]);
+        }
+
+        [Fact]
+        public void ColumnsAreFilledFromJaggedOrFlatSourcesWithConversion()
+        {
+            var column = new ColumnData<double>(new double[4]);
+            ListValueUtil.Copy(new[] { new[] { 1, 2 }, new[] { 3, 4, 5 } }, column);
+            Assert.Equal(new[] { 1.0, 2, 3, 4 }, (double[])column.ToArray());
+            ListValueUtil.Copy<float, double>(new float[] { 7 }, column);
+            Assert.Equal(7.0, column[0]);
+        }
+
+        [Fact]
+        public void TheListFieldsAndEntriesOfAMeasurementAreNamed()
+        {
+            var dic = new DataDictionary("Meas");
+            dic.Add("Trace", new SAListParameter<float>());
+            dic.Add("Span", new DoubleParameter());
+            Assert.Equal(new[] { "Trace" }, ListValueUtil.ListValueDump(typeof(SAListParameterTests), dic));
+        }
+    }
+
+    public class ColumnDataTests
+    {
+        [Fact]
+        public void CellsAreFormattedAsTheirColumnsParameter()
+        {
+            var column = new ColumnData<double>(new[] { 1.5e9, -10, 0.02, 20240305, 10205 }) { FormatString = "F3" };
+            column.AmplitudeUnit[1] = AntennaAmplitudeUnit.Volts;
+            Assert.Equal("1.500 GHz", column.GetFormattedValue(typeof(IFrequencyParameter), 0));
+            Assert.Equal("70.711 mV", column.GetFormattedValue(typeof(IAmplitudeParameter), 1, 50));
+            Assert.Equal("20.000 ms", column.GetFormattedValue(typeof(ITimeParameter), 2));
+            Assert.Equal("2024/03/05", column.GetFormattedValue(typeof(DateParameter), 3));
+            Assert.Equal("01:02:05", column.GetFormattedValue(typeof(ITimeOfDayParameter), 4));
+            Assert.Equal("", new ColumnData<double>(new[] { double.NaN }).GetFormattedValue(typeof(IFrequencyParameter), 0));
         }
     }
 

@@ -1,6 +1,5 @@
 namespace Keysight.SA.Data
 {
-    using Agilent.Cdf.DataAccess;
     using Agilent.Common.MemoryManager;
     using Agilent.SA.InstInterfaces;
     using Agilent.SA.Instrument.Shared.Utils;

@@ -2,7 +2,6 @@ using System;
 using Agilent.Common.MemoryManager;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Types;
-using Agilent.SA.DataAccess;
 namespace Keysight.SA.Data
 {
     public class ColumnData<T> : SAListValue<T>
