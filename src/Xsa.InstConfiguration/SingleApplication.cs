@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Agilent.SA.InstInterfaces;
@@ -25,16 +26,13 @@ namespace Xsa.InstConfiguration
 		public static bool IsAlreadyRunning(string exeName, string procConfigName, bool includeCurrentProcess, bool matchProcessConfig)
 		{
 			int currentId = Process.GetCurrentProcess().Id;
-			foreach (Process proc in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(exeName)))
+			foreach (Process proc in GetProcessesByName(Path.GetFileNameWithoutExtension(exeName)))
 			{
 				try
 				{
 					if ((proc.Id == currentId && !includeCurrentProcess) || proc.HasExited)
 						continue;
-					if (!matchProcessConfig || string.IsNullOrEmpty(procConfigName))
-						return true;
-					string running = GetRunningProcConfigName(proc.Id);
-					if (running == null || running == procConfigName)
+					if (!matchProcessConfig || string.IsNullOrEmpty(procConfigName) || RunsProcConfig(proc, procConfigName))
 						return true;
 				}
 				catch (InvalidOperationException)
@@ -47,6 +45,41 @@ namespace Xsa.InstConfiguration
 				}
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// The running processes of an exe, by its name without extension. Under Mono a managed exe's
+		/// process is named after the runtime ("mono-sgen"), so there it is found by the exe that the
+		/// runtime runs, the first argument of its command line that is not a runtime option.
+		/// </summary>
+		public static Process[] GetProcessesByName(string processName)
+		{
+			List<Process> found = new List<Process>(Process.GetProcessesByName(processName));
+			if (Type.GetType("Mono.Runtime") == null)
+				return found.ToArray();
+
+			foreach (Process proc in Process.GetProcesses())
+			{
+				string[] args = GetCommandLine(proc.Id);
+				string exe = args == null ? null : Array.Find(args, arg => arg.EndsWith(".exe", StringComparison.OrdinalIgnoreCase));
+				if (exe != null && args[0] != exe && Path.GetFileName(args[0]).StartsWith("mono", StringComparison.Ordinal) &&
+					string.Equals(Path.GetFileNameWithoutExtension(exe), processName, StringComparison.OrdinalIgnoreCase) &&
+					!found.Exists(p => p.Id == proc.Id))
+					found.Add(proc);
+				else
+					proc.Dispose();
+			}
+			return found.ToArray();
+		}
+
+		/// <summary>
+		/// True if the process was started for the process configuration ("/Process:" on its command line,
+		/// the first enabled configuration without it), or if its command line cannot be read.
+		/// </summary>
+		public static bool RunsProcConfig(Process proc, string procConfigName)
+		{
+			string running = GetRunningProcConfigName(proc.Id);
+			return running == null || running == procConfigName;
 		}
 
 		/// <summary>The display name of the process configuration; empty when it is unknown.</summary>
@@ -84,11 +117,11 @@ namespace Xsa.InstConfiguration
 		/// </summary>
 		private static string GetRunningProcConfigName(int processId)
 		{
-			string cmdLinePath = string.Format("/proc/{0}/cmdline", processId);
-			if (!File.Exists(cmdLinePath))
+			string[] args = GetCommandLine(processId);
+			if (args == null)
 				return null;
 
-			foreach (string arg in File.ReadAllText(cmdLinePath).Split('\0'))
+			foreach (string arg in args)
 			{
 				if (arg.Length < 2 || (arg[0] != '/' && arg[0] != '-'))
 					continue;
@@ -102,6 +135,20 @@ namespace Xsa.InstConfiguration
 			IxSAConfiguration sConfig = InstrumentServiceProvider.GetService<IxSAConfiguration>();
 			string[] enabled = sConfig != null ? sConfig.GetEnabledConfigurationNames() : new string[0];
 			return enabled.Length > 0 ? enabled[0] : string.Empty;
+		}
+
+		/// <summary>A process's command line (Linux's /proc); null where it cannot be read.</summary>
+		private static string[] GetCommandLine(int processId)
+		{
+			try
+			{
+				string cmdLine = File.ReadAllText(string.Format("/proc/{0}/cmdline", processId));
+				return cmdLine.TrimEnd('\0').Split('\0');
+			}
+			catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+			{
+				return null;
+			}
 		}
 	}
 }

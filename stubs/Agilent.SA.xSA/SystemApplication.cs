@@ -5,6 +5,7 @@ using System.Collections;
 using System.IO;
 using System.Reflection;
 using Agilent.SA.InstInterfaces;
+using Agilent.SA.Utils;
 using Xsa.InstConfiguration;
 
 namespace Agilent.SA.xSA
@@ -57,7 +58,7 @@ namespace Agilent.SA.xSA
 			return software;
 		}
 
-		/// <summary>Where the last screen image was saved.</summary>
-		public string SavedPath { get; set; } = string.Empty;
+		/// <summary>Where the last screen image was saved; the default quick save path to begin with.</summary>
+		public string SavedPath { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), SaveRecallHelper.GetQuickSaveDefaultSubpath());
 	}
 }

@@ -553,7 +553,7 @@ namespace Agilent.SA.Utils
             Process[] p;
             try
             {
-                p = Process.GetProcessesByName(name);
+                p = SingleApplication.GetProcessesByName(name);
             }
             catch (Exception exc)
             {
@@ -568,7 +568,7 @@ namespace Agilent.SA.Utils
             {
                 if (pm.HasExited) { continue; }
 
-                if (string.IsNullOrEmpty(friendlyProcessDisplayName) || string.IsNullOrEmpty(pm.MainWindowTitle) ||
+                if (string.IsNullOrEmpty(friendlyProcessDisplayName) || (pm.MainWindowHandle == IntPtr.Zero ? SingleApplication.RunsProcConfig(pm, procName) : string.IsNullOrEmpty(pm.MainWindowTitle)) ||
                     pm.MainWindowTitle.Contains(friendlyProcessDisplayName))
                 {
                     // attempt to gracefully close instead!
@@ -843,14 +843,14 @@ namespace Agilent.SA.Utils
 
             try
             {
-                Process[] processes = Process.GetProcesses();
+                Process[] processes = SingleApplication.GetProcessesByName(procName);
                 if (processes != null && processes.Length > 0)
                 {
                     foreach (Process proc in processes)
                     {
                         try
                         {
-                            if (proc.ProcessName.Contains(procName) && !proc.HasExited)
+                            if (!proc.HasExited)
                             {
                                 return true;
                             }
