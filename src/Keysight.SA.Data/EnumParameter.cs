@@ -23,7 +23,7 @@ namespace Keysight.SA.Data
         }
 
         protected EnumParameter(Type enumType, bool autoGenerateMembers, EnumDisplayNameDelegate displayNameGetMethod)
-            : base(new EnumDataElement(null), enumType, null)
+            : base(new SAEnumDataElement(null), enumType, null)
         {
             m_DisplayNameGetMethod = displayNameGetMethod;
             m_Members = autoGenerateMembers ? new EnumMemberInfoHashtable(enumType, displayNameGetMethod) : new EnumMemberInfoHashtable();

@@ -5,14 +5,11 @@ namespace Keysight.SA.Data
 	using System.Collections;
 	using System.Diagnostics;
 	using System.Text;
-	using Agilent.SA.Utils.Reflection;
 	using Agilent.SA.Utils;
 	using Agilent.SA.Serialize;
 	using Agilent.SA.InstInterfaces;
-	using Agilent.SA.Utils.SCPI;
 	using Agilent.SA.Types;
 	using Keysight.SA.AppCommon;
-	using Keysight.SA.UserApplicationManager;
 	using Agilent.SA.SystemInternal;
 
 	/// <summary>
@@ -516,7 +513,7 @@ namespace Keysight.SA.Data
 		public virtual void DisableSaveRecall()
 		{
 			ISetParameter curSr;
-			SaveRecallType noSaveRecall = SaveRecallType.NoSaveRecall;
+			int noSaveRecall = (int)Agilent.SA.Serialize.SaveRecallType.NoSaveRecall;
 			// turn off ours
 			this.SaveRecallType = noSaveRecall;
 

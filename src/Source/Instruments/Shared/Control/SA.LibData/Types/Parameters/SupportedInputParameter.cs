@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using Agilent.SA.InstInterfaces;
-using Agilent.SA.InstrumentCommon;
 using Agilent.SA.SystemInternal;
 using Agilent.SA.Types;
 using Agilent.SA.Utils;
