@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
 {
+    [Collection("InstrumentServices")]
     public class ArrayUtilTests
     {
         [Fact]

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
 {
+    [Collection("InstrumentServices")]
     public class DataDictionaryTests
     {
         public enum Detector { Normal, Peak, Sample }

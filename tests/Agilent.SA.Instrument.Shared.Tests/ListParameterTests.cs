@@ -102,6 +102,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
     }
 
+    [Collection("InstrumentServices")]
     public class ListValueUtilTests
     {
         [Fact]
