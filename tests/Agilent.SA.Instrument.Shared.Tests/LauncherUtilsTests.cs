@@ -89,5 +89,13 @@ namespace Agilent.SA.Instrument.Shared.Tests
 					Directory.Delete(Path.Combine(personal, sub), true);
 			}
 		}
+
+		[Fact]
+		public void FrontPanelTypeFollowsTheAttachedUsbDevices()
+		{
+			// no Keysight front panel (VID 0957) is attached to this machine: neither type is found
+			Assert.False(LauncherUtils.IsSassiFp());
+			Assert.False(LauncherUtils.IsSoftkeyFp());
+		}
 	}
 }
