@@ -9,7 +9,8 @@ using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
 {
-    [Collection("InstrumentServices")]
+    // a failure is logged: these tests run alone, with their own event log
+    [Collection("Event log")]
     public class DeviceDataSerializerBaseTests : IDisposable
     {
         private sealed class TraceSerializer : DeviceDataSerializerBase
@@ -48,6 +49,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
         private readonly string _file = Path.Combine(Path.GetTempPath(), "DeviceDataSerializerBaseTests_" + Guid.NewGuid().ToString("N") + ".trace");
         private readonly SaveRecallHost _app = SaveRecallHost.Register();
         private readonly DeviceData _data = new DeviceData();
+        private readonly LocalEventLog _log = new LocalEventLog();
 
         public DeviceDataSerializerBaseTests()
         {
@@ -61,6 +63,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
             InstrumentServiceProvider.AddService<IMessageService>(null);
             InstrumentServiceProvider.AddService<ISAResourceManagerFactory>(null);
             File.Delete(_file);
+            _log.Dispose();
         }
 
         [Fact]
@@ -100,6 +103,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
 
             Assert.Equal(new[] { ScpiStatusNumber.ExecutionError, ScpiStatusNumber.ExecutionError, ScpiStatusNumber.DataCorruptOrStale },
                 _app.Errors.ConvertAll(e => e.Key).ToArray());
+            Assert.Contains(_log.Entries, e => e.Message.Contains("DeviceDataSerializerBase::DoImport") && e.Message.Contains("device busy"));
         }
     }
 }

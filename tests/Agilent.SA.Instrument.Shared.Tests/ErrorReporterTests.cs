@@ -42,6 +42,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 process.BeginErrorReadLine();
                 output = process.StandardOutput.ReadToEnd();
                 Assert.True(process.WaitForExit(60000));
+                process.WaitForExit(); // and for the standard error lines still being read
                 output += error;
                 return process.ExitCode;
             }
