@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
 {
-    [Collection("InstrumentServices")]
+    [Collection("Physics layer")]
     public class BbiqCalUtilsTests
     {
         private static BooleanParameter Bool(bool value)

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
 {
-    [Collection("InstrumentServices")]
+    [Collection("Physics layer")]
     public class FpgaUtilTests
     {
         private class FpgaData : IFpgaData

@@ -4,9 +4,16 @@ using System.Collections.Generic;
 using Agilent.Physics;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.PlatformDatabase;
+using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
 {
+    /// <summary>Tests that register the physics layer and system services run one at a time, alone.</summary>
+    [CollectionDefinition("Physics layer", DisableParallelization = true)]
+    public class PhysicsLayerCollection
+    {
+    }
+
     /// <summary>
     /// Registers, as the application does at start-up, the simulated instrument's physics factories and platform
     /// database, and a system data service holding the given system parameters; takes them away on Dispose.
