@@ -38,15 +38,12 @@ namespace Agilent.SA.xSA
 			Console.Error.WriteLine(message);
 		}
 
-		/// <summary>Takes the oldest error from the queue: "0,\"No error\"" when it is empty.</summary>
-		public string NextError()
+		/// <summary>Takes the oldest error from the queue: 0, "No error" when it is empty.</summary>
+		public KeyValuePair<int, string> NextError()
 		{
 			lock (_lock)
 			{
-				if (_errors.Count == 0)
-					return "0,\"No error\"";
-				KeyValuePair<int, string> error = _errors.Dequeue();
-				return string.Format("{0},\"{1}\"", error.Key, error.Value);
+				return _errors.Count == 0 ? new KeyValuePair<int, string>(0, "No error") : _errors.Dequeue();
 			}
 		}
 

@@ -1,6 +1,7 @@
 // Stands in for the instrument application Agilent.SA.xSA.exe, which hosts this library and is not in
 // this repository: it takes LaunchXSA's arguments, registers the host's services, builds one
-// measurement and shows its main window until that is closed.
+// measurement, runs the SCPI program messages of its standard input and shows its main window until
+// that input ends or the window is closed.
 using System;
 using System.Threading;
 using System.Windows.Forms;
@@ -17,6 +18,9 @@ namespace Agilent.SA.xSA
 
 		/// <summary>The SCPI server of this process, blocked when the application crashes.</summary>
 		public static ScpiServer ScpiServer { get; } = new ScpiServer();
+
+		/// <summary>The SCPI tree of this process and the standard input that it reads program messages from.</summary>
+		public static ScpiInput ScpiInput { get; private set; }
 
 		[STAThread]
 		public static int Main(string[] args)
@@ -56,6 +60,8 @@ namespace Agilent.SA.xSA
 			Host = new HostServices(config, form);
 			Host.Register();
 			form.ShowHost(Host);
+			ScpiInput = new ScpiInput(Host.MessageService, new Keysight.SA.Data.DataDictionary("Measurement"));
+			form.Shown += delegate { ScpiInput.Start(form, ScpiServer); };
 
 			System.Windows.Forms.Application.Run(form);
 			return 0;
