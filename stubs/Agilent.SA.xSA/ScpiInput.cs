@@ -44,6 +44,7 @@ namespace Agilent.SA.xSA
 				new ScpiNumericParameter<int>(number), new Keysight.Ccl.Api.UI.Scpi.StringParameter(text)));
 
 			RegisterParameters();
+			new SaveRecallCommands(_measurement).AddTo(_factory.ScpiTree);
 		}
 
 		public ScpiTree ScpiTree
