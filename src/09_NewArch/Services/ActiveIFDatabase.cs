@@ -895,6 +895,7 @@ namespace Agilent.SA.Utils
     public double GetMaxSampleRate()
     {
       // default is max sample rate defined within curretnPath
+      UpdateCurrentPath();
       double MaxSampleRate = (double)m_CurrentPath["MaxSampleRate"];
 
       if (m_External != null)
