@@ -1,0 +1,129 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Agilent.SA.Utils;
+using Keysight.SA.Data;
+using Xunit;
+
+namespace Agilent.SA.Instrument.Shared.Tests
+{
+    [Collection("Physics layer")]
+    public class AmpcorGroupUtilTests
+    {
+        // Two ranges of the correction group: 1-3 GHz with two files, 3-6 GHz with one.
+        private static DataDictionary Ranges(int current)
+        {
+            var data = new DataDictionary("Meas");
+            var start = new FrequencyParameterArray { Size = 2 };
+            var stop = new FrequencyParameterArray { Size = 2 };
+            start[0].Value = 1e9; stop[0].Value = 3e9;
+            start[1].Value = 3e9; stop[1].Value = 6e9;
+            var files = new SAListParameterArray<string> { Size = 2 };
+            files[0].Value = new SAListValue<string>(new[] { "cable.csv", "horn.csv", "", "", "", "", "", "" });
+            files[1].Value = new SAListValue<string>(new[] { "lna.csv", "", "", "", "", "", "", "" });
+            data.Add("AmpcorGroupRangeStart", start);
+            data.Add("AmpcorGroupRangeStop", stop);
+            data.Add("AmpcorGroupRangeCorrFile", files);
+            data.Add("AmpcorGroupRangeNum", new IntParameter { Value = current });
+            data.Add("IsAmpcorGroupBreak", new BooleanParameter { Value = true });
+            return data;
+        }
+
+        private static Control Find(Form form, string name)
+        {
+            return form.Controls.Find(name, true).Single();
+        }
+
+        // Shows the break dialog on a UI thread; once it is up, 'act' works it and names the button that closes it.
+        private static bool Prompt(DataDictionary data, Func<Form, string> act)
+        {
+            bool result = false;
+            Exception failure = null;
+            var ui = new Thread(() =>
+            {
+                var poll = new System.Windows.Forms.Timer { Interval = 100 };
+                poll.Tick += delegate
+                {
+                    Form form = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "AmpcorGroupBreakForm");
+                    if (form == null || !form.Visible)
+                        return;
+                    poll.Stop();
+                    string close = "_btnStop";
+                    try
+                    {
+                        close = act(form);
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                    }
+                    ((Button)Find(form, close)).PerformClick();
+                };
+                poll.Start();
+                result = AmpcorGroupUtil.PromptBreakMessage(data, "Resume Scan", "Stop Scan");
+                poll.Dispose();
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ui.Join(TimeSpan.FromSeconds(60)));
+            if (failure != null)
+                throw failure;
+            return result;
+        }
+
+        [Fact]
+        public void TheBreakDialogShowsTheRangesAndResumeGoesOn()
+        {
+            string caption = null, title = null, details = null;
+            bool detailsShown = false, detailsHiddenAgain = false;
+
+            bool resumed = Prompt(Ranges(1), form =>
+            {
+                caption = form.Text;
+                title = Find(form, "_lblTitle").Text;
+                details = Find(form, "_txtBoxDetails").Text;
+                Button toggle = (Button)Find(form, "_btnDetails");
+                toggle.PerformClick();
+                detailsShown = Find(form, "_txtBoxDetails").Visible && toggle.Text == "Hide Details <<";
+                toggle.PerformClick();
+                detailsHiddenAgain = !Find(form, "_txtBoxDetails").Visible && toggle.Text == "Show Details >>";
+                return "_btnResume";
+            });
+
+            Assert.True(resumed);
+            Assert.Equal("Correction Group", caption);
+            Assert.Equal("Range 2", title);
+            Assert.StartsWith("Now Entering - Range 2:\r\n\r\nStart Freq: 3", details);
+            Assert.Contains("File 1: lna.csv", details);
+            Assert.Contains("-----\r\nJust Finished - Range 1:", details);
+            Assert.Contains("File 2: horn.csv", details);
+            Assert.DoesNotContain("File 3", details);
+            Assert.True(detailsShown);
+            Assert.True(detailsHiddenAgain);
+        }
+
+        [Fact]
+        public void StopEndsTheScan()
+        {
+            string details = null;
+            Assert.False(Prompt(Ranges(0), form => { details = Find(form, "_txtBoxDetails").Text; return "_btnStop"; }));
+            Assert.DoesNotContain("Just Finished", details);    // the first range has none before it
+        }
+
+        [Fact]
+        public void ClosingTheDialogFromCodeNeedsUser32()
+        {
+            DataDictionary data = Ranges(1);
+            var inBreak = (BooleanParameter)data["IsAmpcorGroupBreak"];
+
+            // the window is looked up through user32, which is not there under Mono: the error reaches the caller
+            Assert.ThrowsAny<TypeLoadException>(() => AmpcorGroupUtil.CloseBreakMessage(data, true));
+            Assert.True(inBreak.Value);
+
+            // outside a break nothing is looked for
+            inBreak.Value = false;
+            Assert.False(AmpcorGroupUtil.CloseBreakMessage(data, false));
+        }
+    }
+}
