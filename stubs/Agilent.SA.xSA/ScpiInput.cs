@@ -45,6 +45,7 @@ namespace Agilent.SA.xSA
 
 			RegisterParameters();
 			new SaveRecallCommands(_measurement).AddTo(_factory.ScpiTree);
+			new DataExportCommands(_measurement).AddTo(_factory.ScpiTree);
 		}
 
 		public ScpiTree ScpiTree
