@@ -21,7 +21,13 @@ namespace Keysight.Ccl.Api.UI.Scpi
             {
                 throw new ScpiException(ScpiException.DataTypeError, "Data type error;string expected: " + text);
             }
-            return Unquote(text);
+            string value = Unquote(text);
+            StringDataElement element = DataElement;
+            if (element != null && (value.Length < element.MinLength || value.Length > element.MaxLength))
+            {
+                throw new ScpiException(ScpiException.StringDataError, "String data error;length " + value.Length + " outside " + element.MinLength + " to " + element.MaxLength);
+            }
+            return value;
         }
 
         public override string Format()

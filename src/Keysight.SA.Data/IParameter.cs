@@ -25,6 +25,9 @@ namespace Keysight.SA.Data
 
         IParameterArray ParameterArray { get; set; }
 
+        /// <summary>True when the parameter is shown to customers (its metadata is published without an API attribute).</summary>
+        bool CustomerVisible { get; set; }
+
         event EventHandler ValueChanged;
 
         event EventHandler DefaultValueChanged;

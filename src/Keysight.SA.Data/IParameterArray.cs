@@ -13,6 +13,9 @@ namespace Keysight.SA.Data
 
         object DefaultValue { get; set; }
 
+        /// <summary>True when the array is shown to customers (its metadata is published without an API attribute).</summary>
+        bool CustomerVisible { get; set; }
+
         IParameter this[int index] { get; }
     }
 }

@@ -152,6 +152,8 @@ namespace Keysight.SA.Data
 
         public IParameterArray ParameterArray { get; set; }
 
+        public bool CustomerVisible { get; set; }
+
         public event EventHandler ValueChanged;
 
         public event EventHandler DefaultValueChanged;

@@ -23,6 +23,8 @@ namespace Keysight.SA.Data
 
         public bool Enabled { get; set; } = true;
 
+        public bool CustomerVisible { get; set; }
+
         public object DefaultValue { get; set; }
 
         public ArrayList Value

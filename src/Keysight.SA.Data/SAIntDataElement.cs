@@ -5,7 +5,7 @@ namespace Keysight.SA.Data
     /// <summary>
     /// The data element of an int parameter.
     /// </summary>
-    public class SAIntDataElement : DataElement
+    public class SAIntDataElement : SADataElement
     {
         public SAIntDataElement()
             : base(0)

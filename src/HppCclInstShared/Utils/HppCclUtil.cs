@@ -6,6 +6,7 @@ using Keysight.SA.Data;
 using Keysight.Ccl.Api.UI;
 using Keysight.Ccl.Api.UI.Scpi;
 using Keysight.Ccl.Api.UI.UIAdapters;
+using StringParameter = Keysight.Ccl.Api.UI.Scpi.StringParameter;
 using Agilent.SA.InstInterfaces;
 
 using System.IO;
