@@ -57,6 +57,7 @@ namespace Agilent.SA.xSA
 			InstrumentServiceProvider.AddService<ILicenseHandler>(new RefusingLicenseHandler());
 			InstrumentServiceProvider.AddService<IPhysicsRequestFactories>(new SimulatedPhysicsRequestFactories(Physics));
 			InstrumentServiceProvider.AddService<IPlatformDatabase>(PlatformDatabase);
+			InstrumentServiceProvider.AddService<IActiveDatabase>(new ActiveDatabase(PlatformDatabase.Table));
 			InstrumentServiceProvider.AddService<IFpgaData>(new FpgaData());
 
 			// the library's message catalogs, under the name the library asks for
