@@ -11,7 +11,7 @@ namespace Keysight.SA.Data
     /// <see cref="CreateParameter"/>; unless <see cref="MaintainValuesOnResize"/>, a resize presets every element.
     /// </summary>
     [DesignerCategory("")]
-    public abstract class ParameterArray : IParameterArray
+    public abstract class ParameterArray : IParameterArray, Keysight.SA.AppCommon.IScpiProvider, IEnumerable
     {
         protected ArrayList m_Data = new ArrayList();
 
@@ -107,6 +107,11 @@ namespace Keysight.SA.Data
 
         protected abstract IParameter CreateParameter();
 
+        public IEnumerator GetEnumerator()
+        {
+            return m_Data.GetEnumerator();
+        }
+
         #region SCPI
 
         /// <summary>
@@ -125,6 +130,66 @@ namespace Keysight.SA.Data
         protected virtual SAScpiCommand OnCreateScpiCommand(ScpiParameterArray parameterArray, SANumericSuffixDataElement numericSuffixDataElement)
         {
             return new SAScpiCommand(null, new ScpiParameter[] { parameterArray }, null);
+        }
+
+        /// <summary>
+        /// The values of all elements, as the SCPI form of the whole array reads and writes them.
+        /// </summary>
+        private class ElementValues : IScpiSetting
+        {
+            private readonly ParameterArray m_array;
+
+            public ElementValues(ParameterArray array)
+            {
+                m_array = array;
+            }
+
+            public object Value
+            {
+                get
+                {
+                    ArrayList values = new ArrayList();
+                    foreach (IParameter parameter in m_array.m_Data)
+                    {
+                        values.Add(parameter.Value);
+                    }
+                    return values.ToArray();
+                }
+                set
+                {
+                    object[] values = (object[])value;
+                    if (values.Length != m_array.m_Data.Count)
+                    {
+                        throw new ScpiException(ScpiException.DataOutOfRange, "Data out of range;" + m_array.m_Data.Count + " values expected");
+                    }
+                    for (int i = 0; i < values.Length; i++)
+                    {
+                        ((IParameter)m_array.m_Data[i]).Value = values[i];
+                    }
+                }
+            }
+        }
+
+        private ScpiParameterArray m_ScpiParameterArray;
+
+        private ScpiParameterArray ScpiParameterArrayOnce(SANumericSuffixDataElement numericSuffix)
+        {
+            if (m_ScpiParameterArray == null)
+            {
+                OnCreatingScpiNode(numericSuffix);
+                m_ScpiParameterArray = new ScpiParameterArray(Keysight.SA.AppCommon.ScpiExtender.CreateScpiParameter(CreateParameter()), new ElementValues(this));
+            }
+            return m_ScpiParameterArray;
+        }
+
+        ScpiQuery Keysight.SA.AppCommon.IScpiProvider.CreateScpiQuery(SANumericSuffixDataElement numericSuffix)
+        {
+            return OnCreateScpiQuery(ScpiParameterArrayOnce(numericSuffix), numericSuffix);
+        }
+
+        ScpiCommand Keysight.SA.AppCommon.IScpiProvider.CreateScpiCommand(SANumericSuffixDataElement numericSuffix)
+        {
+            return OnCreateScpiCommand(ScpiParameterArrayOnce(numericSuffix), numericSuffix);
         }
 
         #endregion

@@ -9,6 +9,8 @@ namespace Keysight.SA.Data
     {
         public const int None = (int)SaveRecallType.None;
 
+        public const int Measurement = (int)SaveRecallType.Measurement;
+
         public const int SaveRecallTypeByteArray = (int)SaveRecallType.ByteArray;
     }
 }

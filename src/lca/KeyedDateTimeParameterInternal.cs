@@ -29,8 +29,8 @@ namespace Keysight.SA.Data
 			m_epochSeconds.Key = LxiNames.alarmSecondsKey;
 			m_epochFraction.Key = LxiNames.alarmFractionKey;
 
-			m_epochSeconds.SaveRecallType = SaveRecallType.None;
-			m_epochFraction.SaveRecallType = SaveRecallType.None;
+			m_epochSeconds.SaveRecallType = SaveRecallTypes.None;
+			m_epochFraction.SaveRecallType = SaveRecallTypes.None;
 		}
 
 		private string m_epochSecondScpi = ":TRIGger[:SEQuence]:LXI:ALARm[:SET]:TIME:SEConds";
@@ -123,8 +123,8 @@ namespace Keysight.SA.Data
 			m_epochSeconds.Accuracy = 0;
 			m_epochFraction = epochFraction;
 
-			m_epochSeconds.SaveRecallType = SaveRecallType.None;
-			m_epochFraction.SaveRecallType = SaveRecallType.None;
+			m_epochSeconds.SaveRecallType = SaveRecallTypes.None;
+			m_epochFraction.SaveRecallType = SaveRecallTypes.None;
 		}
 
 		public void AddExactKeyedIParameter( string key, IParameter p )
@@ -194,7 +194,7 @@ namespace Keysight.SA.Data
 			p.RpgProvider = new Keysight.SA.Application.ScpiUIAdapters.TimeOfDayStepProvider();
 			p.StepProvider = new Keysight.SA.Application.ScpiUIAdapters.TimeOfDayStepProvider();
 			p.ValueChanged += OnSecondChanged;
-			p.SaveRecallType = SaveRecallType.None;
+			p.SaveRecallType = SaveRecallTypes.None;
 			p.Key = exactKey;
 			m_Data.Add( p );
 			Size += 1;
@@ -206,7 +206,7 @@ namespace Keysight.SA.Data
 			epochSecondP.DefaultValue = timeSinceLxi1970.TotalSeconds;
 			epochSecondP.Value = epochSecondP.DefaultValue;
 			epochSecondP.DisplayName = "Epoch Second";
-			epochSecondP.SaveRecallType = SaveRecallType.None;
+			epochSecondP.SaveRecallType = SaveRecallTypes.None;
 			epochSecondP.ValueChanged += OnEpochSecondChanged;
 			DateTime newBase = new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Local );
 			TimeSpan ts = DateTime.MaxValue.Subtract( newBase + TimeZone.CurrentTimeZone.GetUtcOffset( newBase ) );
@@ -217,7 +217,7 @@ namespace Keysight.SA.Data
 			epochSecondP.MaxValue = 0.999999999;
 			epochSecondP.FormatString = "{0:F9}s";
 			epochSecondP.DisplayName = "Epoch Fraction";
-			epochSecondP.SaveRecallType = SaveRecallType.None;
+			epochSecondP.SaveRecallType = SaveRecallTypes.None;
 			epochSecondP.ValueChanged += OnEpochFractionChanged;
 			m_epochFraction.AddExactKeyedParameter( exactKey, epochSecondP );
 
@@ -228,7 +228,7 @@ namespace Keysight.SA.Data
 			yp.ValueChanged += OnYearChanged;
 			yp.RpgProvider = new DateStepProvider();
 			yp.StepProvider = new DateStepProvider();
-			yp.SaveRecallType = SaveRecallType.None;
+			yp.SaveRecallType = SaveRecallTypes.None;
 			m_ymd.AddExactKeyedParameter( exactKey, yp );
 			m_suppressErrors = true;
 			this.CalculateDateTime( exactKey );
@@ -268,7 +268,7 @@ namespace Keysight.SA.Data
 			epochSecondP.DefaultValue = timeSinceLxi1970.TotalSeconds;
 			epochSecondP.Value = epochSecondP.DefaultValue;
 			epochSecondP.DisplayName = "Epoch Second";
-			epochSecondP.SaveRecallType = SaveRecallType.None;
+			epochSecondP.SaveRecallType = SaveRecallTypes.None;
 			epochSecondP.ValueChanged += OnEpochSecondChanged;
 			DateTime newBase = new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Local );
 			TimeSpan ts = DateTime.MaxValue.Subtract( newBase + TimeZone.CurrentTimeZone.GetUtcOffset( newBase ) );
@@ -278,7 +278,7 @@ namespace Keysight.SA.Data
 			epochSecondP.MinValue = 0;
 			epochSecondP.MaxValue = 0.999999999;
 			epochSecondP.DisplayName = "Epoch Fraction";
-			epochSecondP.SaveRecallType = SaveRecallType.None;
+			epochSecondP.SaveRecallType = SaveRecallTypes.None;
 			epochSecondP.ValueChanged += OnEpochFractionChanged;
 			m_epochFraction.AddKeyedParameter( key, epochSecondP );
 
@@ -286,7 +286,7 @@ namespace Keysight.SA.Data
 			yp.MinValue = DateTime.Now.Year;
 			yp.DisplayName = "Year Month Day";
 			yp.ValueChanged += OnYearChanged;
-			yp.SaveRecallType = SaveRecallType.None;
+			yp.SaveRecallType = SaveRecallTypes.None;
 			m_ymd.AddKeyedParameter( key, yp );
 		}
 
@@ -303,14 +303,14 @@ namespace Keysight.SA.Data
 				m_saveTime = true;		// set this flag so we only do this once.
 				foreach ( TimeParameter p in m_epochSeconds )
 				{
-					p.SaveRecallType = SaveRecallType.Measurement;
+					p.SaveRecallType = SaveRecallTypes.Measurement;
 				}
 				foreach ( TimeParameter p in m_epochFraction )
 				{
-					p.SaveRecallType = SaveRecallType.Measurement;
+					p.SaveRecallType = SaveRecallTypes.Measurement;
 				}
-				m_epochSeconds.SaveRecallType = SaveRecallType.Measurement;
-				m_epochFraction.SaveRecallType = SaveRecallType.Measurement;
+				m_epochSeconds.SaveRecallType = SaveRecallTypes.Measurement;
+				m_epochFraction.SaveRecallType = SaveRecallTypes.Measurement;
 			}
 		}
 
@@ -782,24 +782,24 @@ namespace Keysight.SA.Data
 
 		protected override ScpiQuery OnCreateScpiQuery( ScpiParameterArray parameterArray, SANumericSuffixDataElement numericSuffixDataElement )
 		{
-			StringParameter keyP = new StringParameter(new StringDataElement( "" ) );
-			StringParameter valueP = new StringParameter(new StringDataElement( "" ) );
+			Ccl.Api.UI.Scpi.StringParameter keyP = new Ccl.Api.UI.Scpi.StringParameter(new StringDataElement( "" ) );
+			Ccl.Api.UI.Scpi.StringParameter valueP = new Ccl.Api.UI.Scpi.StringParameter(new StringDataElement( "" ) );
 			GetKeyedValueDelegate getObj = new GetKeyedValueDelegate( GetKeyedValue );
 			Keysight.Ccl.Api.UI.StringDataElement dummyDataElement = valueP.DataElement;
 			QueryUIAction queryAction = new QueryUIAction( getObj, dummyDataElement, keyP.DataElement );
-			return new ScpiQuery( new StringParameter[] { keyP }, queryAction, new StringParameter[] { valueP } );
+			return new ScpiQuery( new Ccl.Api.UI.Scpi.StringParameter[] { keyP }, queryAction, new Ccl.Api.UI.Scpi.StringParameter[] { valueP } );
 		}
 
 		protected override SAScpiCommand OnCreateScpiCommand( ScpiParameterArray parameterArray, SANumericSuffixDataElement numericSuffixDataElement )
 		{
-			StringParameter keyP = new StringParameter(new StringDataElement( "" ) );
-			StringParameter dateP = new StringParameter(new StringDataElement( "1970/1/1" ) );
-			StringParameter timeP = new StringParameter(new StringDataElement( "00:00:00.000000" ) );
+			Ccl.Api.UI.Scpi.StringParameter keyP = new Ccl.Api.UI.Scpi.StringParameter(new StringDataElement( "" ) );
+			Ccl.Api.UI.Scpi.StringParameter dateP = new Ccl.Api.UI.Scpi.StringParameter(new StringDataElement( "1970/1/1" ) );
+			Ccl.Api.UI.Scpi.StringParameter timeP = new Ccl.Api.UI.Scpi.StringParameter(new StringDataElement( "00:00:00.000000" ) );
 
 			SetKeyedValueDelegate setObj = new SetKeyedValueDelegate( SetKeyedValue );
 			Keysight.Ccl.Api.UI.UIAdapters.CommandUIAction commandAction = new Keysight.Ccl.Api.UI.UIAdapters.CommandUIAction(setObj, null,  keyP.DataElement, dateP.DataElement, timeP.DataElement);
 			ImmediateAction immediateAction = new ImmediateAction();
-			return new SAScpiCommand( immediateAction, new StringParameter[] { keyP, dateP, timeP }, commandAction );
+			return new SAScpiCommand( immediateAction, new Ccl.Api.UI.Scpi.StringParameter[] { keyP, dateP, timeP }, commandAction );
 		}
 
 		private delegate string GetKeyedValueDelegate( string key );

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Agilent.SA.AppCommon;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.SystemInternal;
 using Agilent.SA.Types;
@@ -274,7 +273,7 @@ namespace Keysight.SA.Data
             SANumericSuffixDataElement numericSuffixDataElement)
         {
             Keysight.Ccl.Api.UI.Scpi.StringParameter strParm = new Keysight.Ccl.Api.UI.Scpi.StringParameter(new StringDataElement(""));
-            QuantityParameter doubleParm = new QuantityParameter(new TimeDataElement(0.0, AccuracyFactory.Fixed(m_accuracy)));
+            Ccl.Api.UI.Scpi.QuantityParameter doubleParm = new Ccl.Api.UI.Scpi.QuantityParameter(new TimeDataElement(0.0, AccuracyFactory.Fixed(m_accuracy)));
 
             GetKeyedValueDelegate getKeyedValueDelegate = new GetKeyedValueDelegate(GetKeyedValue);
 
@@ -291,7 +290,7 @@ namespace Keysight.SA.Data
             SANumericSuffixDataElement numericSuffixDataElement)
         {
              Keysight.Ccl.Api.UI.Scpi.StringParameter strParm = new Keysight.Ccl.Api.UI.Scpi.StringParameter(new StringDataElement(""));
-            QuantityParameter doubleParm = new QuantityParameter(new TimeDataElement(0.0, AccuracyFactory.Fixed(6)));
+            Ccl.Api.UI.Scpi.QuantityParameter doubleParm = new Ccl.Api.UI.Scpi.QuantityParameter(new TimeDataElement(0.0, AccuracyFactory.Fixed(6)));
 
             SetKeyedValueDelegate setKeyedValueDelegate = new SetKeyedValueDelegate(SetKeyedValue);
             CommandUIAction setUI = new CommandUIAction(setKeyedValueDelegate, null,

@@ -277,7 +277,7 @@ namespace Keysight.SA.Data
         /// <returns></returns>
         protected override ScpiQuery OnCreateScpiQuery(ScpiParameterArray parameterArray, SANumericSuffixDataElement numericSuffixDataElement)
         {
-            StringParameter keyParam = new StringParameter(new StringDataElement(""));
+            Ccl.Api.UI.Scpi.StringParameter keyParam = new Ccl.Api.UI.Scpi.StringParameter(new StringDataElement(""));
             BoolParameter returnVal = new BoolParameter(new BooleanDataElement(false));//ReturnValue
             GetKeyedValueDelegate nameCallback = GetKeyedValue;
 
@@ -294,7 +294,7 @@ namespace Keysight.SA.Data
         /// <returns></returns>
         protected override SAScpiCommand OnCreateScpiCommand(ScpiParameterArray parameterArray, SANumericSuffixDataElement numericSuffixDataElement)
         {
-            StringParameter keyParam = new StringParameter(new StringDataElement(""));
+            Ccl.Api.UI.Scpi.StringParameter keyParam = new Ccl.Api.UI.Scpi.StringParameter(new StringDataElement(""));
             HookEnumBoolScpiParameter param = new HookEnumBoolScpiParameter(new EnumDataElement(OnOffValue.Off), OnOffValue.On, OnOffValue.Off);
             SetKeyedValueDelegate setCallback = SetKeyedValue;
 
