@@ -63,9 +63,9 @@ namespace Agilent.SA.Instrument.Shared.Tests
             using (CodeTimer.Timer timer = new CodeTimer.Timer())
             {
                 timer.Start();
-                Thread.Sleep(30);
-                Assert.InRange(timer.Stop(), 0.025, 5.0);
-                Assert.InRange(timer.Stop("again"), 0.0, 0.025);
+                Thread.Sleep(300);
+                Assert.InRange(timer.Stop(), 0.29, 5.0);
+                Assert.InRange(timer.Stop("again"), 0.0, 0.2);
             }
 
             string log = File.ReadAllText(Directory.GetFiles(logFolder, "*.txt", SearchOption.AllDirectories)[0]);
