@@ -40,7 +40,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
         {
             bool result = false;
             Exception failure = null;
-            var ui = new Thread(() =>
+            // on the tests' one UI thread (WinForms on Mono takes no new one once one has ended)
+            UiThread.Instance.Invoke(() =>
             {
                 var poll = new System.Windows.Forms.Timer { Interval = 100 };
                 poll.Tick += delegate
@@ -63,10 +64,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 poll.Start();
                 result = AmpcorGroupUtil.PromptBreakMessage(data, "Resume Scan", "Stop Scan");
                 poll.Dispose();
+                return result;
             });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            Assert.True(ui.Join(TimeSpan.FromSeconds(60)));
             if (failure != null)
                 throw failure;
             return result;

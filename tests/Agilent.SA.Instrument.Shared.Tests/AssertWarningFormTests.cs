@@ -25,48 +25,48 @@ namespace Agilent.SA.Instrument.Shared.Tests
             string title = null, written = null;
             Icon icon = null;
 
-            var ui = new Thread(() =>
+            var done = new ManualResetEventSlim();
+            // on the tests' one UI thread (WinForms on Mono takes no new one once one has ended)
+            UiThread.Instance.Control.BeginInvoke((Action)(() =>
             {
-                using (var main = new ContainerForm { StartPosition = FormStartPosition.Manual, Location = new Point(100, 100), Size = new Size(400, 300) })
+                var main = new ContainerForm { StartPosition = FormStartPosition.Manual, Location = new Point(100, 100), Size = new Size(400, 300) };
+                InstrumentServiceProvider.AddService<IContainerForm>(main);
+                var poll = new System.Windows.Forms.Timer { Interval = 100 };
+                int ticks = 0;
+                main.Shown += delegate
                 {
-                    InstrumentServiceProvider.AddService<IContainerForm>(main);
-                    var poll = new System.Windows.Forms.Timer { Interval = 100 };
-                    int ticks = 0;
-                    main.Shown += delegate
+                    for (int i = 0; i < 2; i++)
+                        AssertUtil.DebugAssertWarning(false, new AssertWarningEntry("Markers", "peak not found"));
+                    AssertUtil.DebugAssertWarning(false, new AssertWarningEntry("Trace", new InvalidOperationException("no data")));
+                    AssertUtil.DebugAssertWarning(true, new AssertWarningEntry("Trace", "holds"));
+                    poll.Start();
+                };
+                poll.Tick += delegate
+                {
+                    Form form = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "AssertWarningForm");
+                    if ((AssertWarningForm.WarningCount < 2 || form == null) && ++ticks < 100)
+                        return;
+                    poll.Stop();
+                    count = AssertWarningForm.WarningCount;
+                    written = AssertWarningForm.WriteWarnings();
+                    if (form != null)
                     {
-                        for (int i = 0; i < 2; i++)
-                            AssertUtil.DebugAssertWarning(false, new AssertWarningEntry("Markers", "peak not found"));
-                        AssertUtil.DebugAssertWarning(false, new AssertWarningEntry("Trace", new InvalidOperationException("no data")));
-                        AssertUtil.DebugAssertWarning(true, new AssertWarningEntry("Trace", "holds"));
-                        poll.Start();
-                    };
-                    poll.Tick += delegate
-                    {
-                        Form form = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "AssertWarningForm");
-                        if ((AssertWarningForm.WarningCount < 2 || form == null) && ++ticks < 100)
-                            return;
-                        poll.Stop();
-                        count = AssertWarningForm.WarningCount;
-                        written = AssertWarningForm.WriteWarnings();
-                        if (form != null)
-                        {
-                            shown = form.Visible;
-                            window = form.DesktopBounds;
-                            title = form.Text;
-                            icon = form.Icon;
-                            form.Close();
-                        }
-                        container = main.DesktopBounds;
-                        AssertWarningForm.Clear();
-                        main.Close();
-                    };
-                    System.Windows.Forms.Application.Run(main);
+                        shown = form.Visible;
+                        window = form.DesktopBounds;
+                        title = form.Text;
+                        icon = form.Icon;
+                        form.Close();
+                    }
+                    container = main.DesktopBounds;
+                    AssertWarningForm.Clear();
+                    main.Close();
+                    main.Dispose();
                     InstrumentServiceProvider.AddService<IContainerForm>(null);
-                }
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            Assert.True(ui.Join(TimeSpan.FromSeconds(60)));
+                    done.Set();
+                };
+                main.Show();
+            }));
+            Assert.True(done.Wait(TimeSpan.FromSeconds(60)));
 
             Assert.True(shown);
             Assert.Equal("Debug Assert Warnings", title);
