@@ -61,7 +61,7 @@ namespace Agilent.SA.xSA
 
 		/// <summary>
 		/// Puts every parameter of the measurement on the tree: a parameter that builds its own nodes
-		/// (CreateScpi with an extender) does so, any other gets a command and query at a node named after its key.
+		/// (CreateScpi with an extender) does so, any other gets a command and query at a node named after its key, without its spaces.
 		/// </summary>
 		private void RegisterParameters()
 		{
@@ -77,8 +77,10 @@ namespace Agilent.SA.xSA
 				}
 				else if (entry.Value is IScpiProvider)
 				{
-					extender.SetScpiCommand(entry.Value, ":" + entry.Key);
-					extender.SetScpiQuery(entry.Value, ":" + entry.Key);
+					// a SCPI mnemonic has no spaces: "Center Frequency" is :CenterFrequency (short form :CF)
+					string node = ":" + entry.Key.ToString().Replace(" ", "");
+					extender.SetScpiCommand(entry.Value, node);
+					extender.SetScpiQuery(entry.Value, node);
 				}
 			}
 			_factory.AddScpiExtender(extender);
