@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
 {
+    [Collection("Physics layer")]
     public class HppCclUtilTests
     {
         [Fact]
@@ -27,6 +28,27 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Equal(3, HppCclUtil.GetListValue(list, 7));
             HppCclUtil.SetListValue(list, 5, 4);
             Assert.Equal(new double[] { 0.5, 20, 3, 4 }, (double[])list.Value.ToArray());
+        }
+
+        [Fact]
+        public void AStringArrayRecordIsWrittenAndReadByItsSuffixAndATooLongStringIsRefused()
+        {
+            string[] titles = { "", "", "" };
+            NumericSuffixDataElement index = new NumericSuffixDataElement(1, 1, 3);
+            Keysight.Ccl.Api.UI.Scpi.ScpiCommand command;
+            Keysight.Ccl.Api.UI.Scpi.ScpiQuery query;
+            HppCclUtil.StringParmArray((i, text) => titles[i - 1] = text, 8, "", index, i => titles[i - 1], out command, out query);
+            Agilent.Scpi.DynamicCommunication.ScpiTree tree = new Agilent.Scpi.DynamicCommunication.ScpiTree();
+            Agilent.Scpi.DynamicCommunication.ScpiNode title = new Agilent.Scpi.DynamicCommunication.ScpiNode("TITLe", command, query);
+            title.NumericSuffix = index;
+            tree.Root.AddChild(title);
+            using (ScpiHost scpi = new ScpiHost())
+            {
+                Assert.Equal(new[] { "\"Sweep\"" }, tree.Execute(":TITL2 'Sweep';:TITL2?").ToArray());
+                tree.Execute(":TITL3 'Too long a title'");
+                Assert.Equal(new[] { "", "Sweep", "" }, titles);
+                Assert.Equal(new[] { "-150,String data error;length 16 outside 0 to 8" }, scpi.Errors);
+            }
         }
 
         [Fact]
