@@ -24,6 +24,7 @@ namespace Agilent.SA.xSA
 			DiagRuntimeData = new DiagRuntimeData();
 			Physics = new PhysicsRequestFactory();
 			PlatformDatabase = new SimulatedPlatformDatabase(Physics.Instrument.PlatformDatabase);
+			SystemData = new SystemDataService(Physics.Instrument.PlatformDatabase);
 		}
 
 		public XsaConfiguration Config { get; private set; }
@@ -40,6 +41,12 @@ namespace Agilent.SA.xSA
 		public PhysicsRequestFactory Physics { get; private set; }
 
 		public SimulatedPlatformDatabase PlatformDatabase { get; private set; }
+
+		/// <summary>The system parameters and the system data dictionary.</summary>
+		public SystemDataService SystemData { get; private set; }
+
+		/// <summary>The measurement of this process, built once the services are registered.</summary>
+		public Measurement Measurement { get; private set; }
 
 		/// <summary>Registers every service; call on the UI thread once the main window exists.</summary>
 		public void Register()
@@ -58,6 +65,7 @@ namespace Agilent.SA.xSA
 			InstrumentServiceProvider.AddService<IPhysicsRequestFactories>(new SimulatedPhysicsRequestFactories(Physics));
 			InstrumentServiceProvider.AddService<IPlatformDatabase>(PlatformDatabase);
 			InstrumentServiceProvider.AddService<IFpgaData>(new FpgaData());
+			InstrumentServiceProvider.AddService<ISystemDataService>(SystemData);
 
 			// the library's message catalogs, under the name the library asks for
 			SAResourceManagerFactory resources = new SAResourceManagerFactory();
@@ -65,6 +73,12 @@ namespace Agilent.SA.xSA
 			resources.CreateResourceManager("BaseInstrument", typeof(SAResourceManagerFactory).Assembly.Location);
 			resources.CreateResourceManager("common", typeof(SAResourceManagerFactory).Assembly.Location);
 			InstrumentServiceProvider.AddService<ISAResourceManagerFactory>(resources);
+		}
+
+		/// <summary>Builds the measurement over the registered services; the window then hosts it.</summary>
+		public void BuildMeasurement()
+		{
+			Measurement = Measurement.Build(Config.CurrentProcessConfig.DisplayName, SystemData);
 		}
 	}
 }

@@ -1,12 +1,14 @@
 // Stands in for the instrument application's main window (Agilent.SA.xSA.exe): the container form
 // that dialogs open beside, the application container, and the WinForms presentation.
 using System;
+using System.Collections;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Types;
 using Agilent.SA.Utils;
+using Keysight.SA.Data;
 using Keysight.SA.InstConfInterfaces;
 using Xsa.InstConfiguration;
 
@@ -38,8 +40,29 @@ namespace Agilent.SA.xSA
 			sb.AppendFormat("Process configuration: {0} ({1})", host.Config.CurrentProcessConfig.DisplayName, host.Config.CurrentProcessConfigName).AppendLine();
 			sb.AppendFormat("Instrument: {0} {1}, serial {2}, firmware {3}", host.SystemApplication.Model, host.SystemApplication.ModelDescription,
 				host.SystemApplication.SerialNumber, host.SystemApplication.FirmwareLevel).AppendLine();
+			if (host.Measurement != null)
+			{
+				// the measurement's parameters and their values, by name
+				_currentApplication = host.Measurement;
+				sb.AppendLine().AppendFormat("Measurement: {0}", host.Measurement).AppendLine();
+				ArrayList names = new ArrayList(host.Measurement.DataDictionary.Keys);
+				names.Sort(StringComparer.Ordinal);
+				foreach (string name in names)
+					sb.AppendFormat("  {0} = {1}", name, FormatItem(host.Measurement.DataDictionary[name])).AppendLine();
+			}
 			_info.Text = sb.ToString().Replace("\n", Environment.NewLine).Replace("\r" + Environment.NewLine, Environment.NewLine);
 			_info.Select(0, 0);
+		}
+
+		private static string FormatItem(object item)
+		{
+			IParameterArray array = item as IParameterArray;
+			if (array == null)
+				return Convert.ToString(item);
+			string[] values = new string[array.Size];
+			for (int i = 0; i < values.Length; i++)
+				values[i] = Convert.ToString(array[i]);
+			return "{" + string.Join(", ", values) + "}";
 		}
 
 		/// <summary>The measurement application that runs in this window.</summary>

@@ -55,6 +55,7 @@ namespace Agilent.SA.xSA
 			MainForm form = new MainForm(config);
 			Host = new HostServices(config, form);
 			Host.Register();
+			Host.BuildMeasurement();
 			form.ShowHost(Host);
 
 			System.Windows.Forms.Application.Run(form);

@@ -1,0 +1,120 @@
+// Stands in for the instrument application's measurement (Agilent.SA.xSA.exe): the one measurement of
+// the running application, a data dictionary holding one parameter of each kind that the library
+// offers, limited as the platform database limits the hardware, and the measurement's IF paths
+// (ActiveIFDatabase). Its parent is the system data dictionary. SCPI, *RST, *SAV and *RCL act on it.
+using System;
+using System.Collections;
+using Agilent.SA.InstInterfaces;
+using Agilent.SA.Serialize;
+using Agilent.SA.Types;
+using Agilent.SA.Utils;
+using Keysight.SA.Data;
+
+namespace Agilent.SA.xSA
+{
+	public class Measurement : IHostedApplication
+	{
+		private readonly Hashtable _pdb;
+
+		private Measurement(string name, ISystemDataService system)
+		{
+			DataDictionary = new DataDictionary(name) { Parent = system.DataDictionary };
+			_pdb = system.DataDictionary.SafeGet<Hashtable>("PlatformDatabase");
+		}
+
+		/// <summary>The measurement's parameters by name, and through its parent the system's.</summary>
+		public DataDictionary DataDictionary { get; private set; }
+
+		/// <summary>The IF paths of the measurement; it keeps "IFPathSelection" in the data dictionary.</summary>
+		public ActiveIFDatabase ActiveIFDatabase { get; private set; }
+
+		/// <summary>
+		/// Builds the measurement named <paramref name="name"/> over the registered system data service:
+		/// its parameters at their defaults, then its IF paths.
+		/// </summary>
+		public static Measurement Build(string name, ISystemDataService system)
+		{
+			Measurement meas = new Measurement(name, system);
+			meas.AddParameters();
+			meas.ActiveIFDatabase = new ActiveIFDatabase(meas.DataDictionary);
+			return meas;
+		}
+
+		/// <summary>One parameter of each kind in the library; a parameter file added to it adds its line here.</summary>
+		private void AddParameters()
+		{
+			double freqMin = _pdb.SafeGet<double>("FreqMin"), freqMax = _pdb.SafeGet<double>("FreqMax");
+
+			// Keysight.SA.Data
+			Add("Center Frequency", new FrequencyParameter { MinValue = freqMin, MaxValue = freqMax, DefaultValue = (freqMin + freqMax) / 2 });
+			Add("Marker Frequency", new FrequencyParameterArray(), (freqMin + freqMax) / 2, 12);
+			Add("Reference Level", new AmplitudeParameter { DefaultValue = 0.0 });
+			Add("Y Axis Unit", new AmplitudeUnitParameter());
+			Add("Reference Level Offset", new RelativeAmplitudeParameter { DefaultValue = 0.0 });
+			Add("IF Gain", new DoubleParameter { MinValue = _pdb.SafeGet<double>("MinIfGainInDb"), MaxValue = _pdb.SafeGet<double>("MaxIfGainInDb") });
+			Add("Limit Line Offset", new DoubleParameterArray(), 0.0, 6);
+			Add("IQ Points", new IntParameter { MinValue = 1, MaxValue = _pdb.SafeGet<int>("MaxIQPoints"), DefaultValue = 1001 });
+			Add("Average Count", new IntParameterArray(), 100, 6);
+			Add("Sweep Time", new TimeParameter { DefaultValue = 1e-3 });
+			Add("Gate Delay", new TimeParameterArray(), 0.0, 4);
+			Add("Gate Length", new TimeFreqParameter());
+			Add("Input Z Correction", new ImpedanceParameter { DefaultValue = 50.0 });
+			Add("Title", new StringParameter { DefaultValue = string.Empty });
+			Add("Averaging", new BooleanParameter());
+			Add("Trace Update", new BooleanParameterArray(), true, 6);
+			Add("Trigger Source", new EnumParameter<TriggerSource>(true));
+			Add("Trace Display", new EnumParameterArray<OnOffValue>(), OnOffValue.On, 6);
+			Add("Aux IF Out", new EnumParameter(typeof(AuxIFOutMode)));
+			Add("Limit Line Data", new ListParameter { ElementType = new DoubleParameter() });
+
+			// parameters of the shared library
+			Add("Free Memory", new Int64Parameter());
+			Add("Cal Date", new DateParameter { DefaultValue = Today() });
+			Add("Print Date", new DateFormatParameter { DefaultValue = Today() });
+			Add("Cal Dates", new DateParameterArray(), Today(), 4);
+			Add("Start Time", new TimeOfDayParameter());
+			Add("Marker Names", new StringParameterArray(), string.Empty, 12);
+			Add("Theme", new UiThemeParameter());
+			Add("Duty Cycle", new RatioToOneParameter());
+			Add("Probe Current", new AmpereParameter());
+			Add("Correction Frequencies", new SAListParameter<double>());
+			Add("Correction Amplitudes", new SAListParameterArray<double>(), null, 6);
+			Add("Trace Data", new NativeDoubleListParameter());
+			Add("Trace Data Array", new NativeDoubleListParameterArray(), null, 6);
+			Add("IQ Data", new NativeSingleListParameter());
+			Add("IQ Data Array", new NativeSingleListParameterArray(), null, 2);
+		}
+
+		/// <summary>Adds a parameter at its default value; one that names no save/recall flags of its own is saved with the measurement.</summary>
+		private void Add(string name, ISetting parameter)
+		{
+			parameter.Key = name;
+			if (parameter.SaveRecallType == (int)SaveRecallType.None)
+				parameter.SaveRecallType = (int)SaveRecallType.Measurement;
+			parameter.Preset();
+			DataDictionary.Add(name, parameter);
+		}
+
+		/// <summary>Adds an array of <paramref name="size"/> elements at the default value (the elements' own default when null).</summary>
+		private void Add(string name, IParameterArray array, object defaultValue, int size)
+		{
+			array.Key = name;
+			if (defaultValue != null)
+				array.DefaultValue = defaultValue;
+			array.Size = size;
+			Add(name, (ISetting)array);
+		}
+
+		private static int Today()
+		{
+			DateTime today = DateTime.Today;
+			return today.Year * 10000 + today.Month * 100 + today.Day;
+		}
+
+		/// <summary>The measurement's name, as the application container shows it.</summary>
+		public override string ToString()
+		{
+			return DataDictionary.Name;
+		}
+	}
+}

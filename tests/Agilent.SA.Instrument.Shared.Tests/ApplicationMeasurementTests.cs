@@ -1,0 +1,41 @@
+using System;
+using System.Collections;
+using Agilent.SA.InstInterfaces;
+using Agilent.SA.Serialize;
+using Agilent.SA.Types;
+using Agilent.SA.xSA;
+using Keysight.SA.Data;
+using Xunit;
+
+namespace Agilent.SA.Instrument.Shared.Tests
+{
+    [Collection("InstrumentServices")]
+    public class ApplicationMeasurementTests
+    {
+        [Fact]
+        public void TheApplicationsMeasurementHoldsItsParametersAndIFPathsOverTheSystemData()
+        {
+            using (var host = new PhysicsTestHost())
+            {
+                // as the application registers its system data service and builds its measurement
+                var system = new SystemDataService(host.PlatformDatabase);
+                InstrumentServiceProvider.AddService<ISystemDataService>(system);
+                Measurement meas = Measurement.Build("Signal Analyzer", system);
+                DataDictionary data = meas.DataDictionary;
+
+                Assert.Same(host.PlatformDatabase, data.SafeGet<Hashtable>("PlatformDatabase"));
+                Assert.IsType<EnumParameter<SignalInput>>(data["Input Port"]);
+                Assert.Equal(IFPathSelection.B10MMaxBw, data.SafeGetValue<IFPathSelection>("IFPathSelection"));
+                // the simulated external digitizer is ready, and ActiveIFDatabase finds it available
+                Assert.True(((IBooleanParameter)system["ExternalDifAvailable"]).Value);
+
+                var center = data.SafeGet<FrequencyParameter>("Center Frequency");
+                center.Value = 100e9;
+                Assert.Equal((double)host.PlatformDatabase["FreqMax"], center.Value);
+                data.PresetDataObjects(SaveRecallType.Measurement);
+                Assert.Equal(center.DefaultValue, center.Value);
+                Assert.Equal("Signal Analyzer", meas.ToString());
+            }
+        }
+    }
+}
