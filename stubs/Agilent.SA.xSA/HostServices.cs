@@ -64,6 +64,7 @@ namespace Agilent.SA.xSA
 			InstrumentServiceProvider.AddService<ILicenseHandler>(new RefusingLicenseHandler());
 			InstrumentServiceProvider.AddService<IPhysicsRequestFactories>(new SimulatedPhysicsRequestFactories(Physics));
 			InstrumentServiceProvider.AddService<IPlatformDatabase>(PlatformDatabase);
+			InstrumentServiceProvider.AddService<IActiveDatabase>(new ActiveDatabase(PlatformDatabase.Table));
 			InstrumentServiceProvider.AddService<IFpgaData>(new FpgaData());
 			InstrumentServiceProvider.AddService<ISystemDataService>(SystemData);
 
