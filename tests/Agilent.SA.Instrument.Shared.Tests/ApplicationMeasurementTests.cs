@@ -20,6 +20,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 // as the application registers its system data service and builds its measurement
                 var system = new SystemDataService(host.PlatformDatabase);
                 InstrumentServiceProvider.AddService<ISystemDataService>(system);
+                InstrumentServiceProvider.AddService<IActiveDatabase>(new ActiveDatabase(host.PlatformDatabase));
                 Measurement meas = Measurement.Build("Signal Analyzer", system);
                 DataDictionary data = meas.DataDictionary;
 
