@@ -47,6 +47,13 @@ namespace Keysight.Ccl.Api.UI.Scpi
         public static void Assign(ScpiParameter[] parameters, IList<string> arguments)
         {
             int count = parameters == null ? 0 : parameters.Length;
+            if (count > 0 && parameters[count - 1] is ScpiParameterArray && arguments.Count > count)
+            {
+                // an array takes the rest of the list as its elements
+                List<string> joined = new List<string>(arguments).GetRange(0, count - 1);
+                joined.Add(string.Join(",", new List<string>(arguments).GetRange(count - 1, arguments.Count - count + 1).ToArray()));
+                arguments = joined;
+            }
             if (arguments.Count > count)
             {
                 throw new ScpiException(ScpiException.ParameterNotAllowed, "Parameter not allowed");

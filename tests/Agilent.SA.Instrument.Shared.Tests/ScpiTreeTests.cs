@@ -162,5 +162,25 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.True(frequency.DeleteGrandchild(frequency.FindChild("AUTO")));
             Assert.Null(m_tree.FindNode("FREQ:AUTO"));
         }
+    
+        [Fact]
+        public void AParameterArrayAnswersEveryElementAndTakesOneValueEach()
+        {
+            var errors = new ErrorQueue();
+            IntParameterArray counts = new IntParameterArray();
+            counts.Size = 3;
+            ScpiExtender extender = new ScpiExtender();
+            extender.SetScpiCommand(counts, ":AVERage:COUNt");
+            extender.SetScpiQuery(counts, ":AVERage:COUNt");
+            new SAScpiFactory(m_tree).AddScpiExtender(extender);
+
+            List<string> answers = Run(":AVER:COUN 5,6,7;COUN?", errors);
+            Assert.Empty(errors.Errors);
+            Assert.Equal(new[] { "5,6,7" }, answers);
+            Assert.Equal(7, counts[2].Value);
+            Assert.Empty(Run(":AVER:COUN 1,2;COUN?", errors));
+            Assert.Equal(new[] { "-222,Data out of range;3 values expected" }, errors.Errors);
+            Assert.Equal(5, counts[0].Value);
+        }
     }
 }
