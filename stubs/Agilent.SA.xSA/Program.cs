@@ -59,6 +59,7 @@ namespace Agilent.SA.xSA
 			MainForm form = new MainForm(config);
 			Host = new HostServices(config, form);
 			Host.Register();
+			Host.BuildMeasurement();
 			form.ShowHost(Host);
 			ScpiInput = new ScpiInput(Host.MessageService, new Keysight.SA.Data.DataDictionary("Measurement"));
 			form.Shown += delegate { ScpiInput.Start(form, ScpiServer); };
