@@ -30,13 +30,13 @@ namespace Agilent.SA.xSA
 
 		/// <summary>
 		/// Builds the measurement named <paramref name="name"/> over the registered system data service:
-		/// its parameters at their defaults, then its IF paths.
+		/// its IF paths, then its parameters at their defaults.
 		/// </summary>
 		public static Measurement Build(string name, ISystemDataService system)
 		{
 			Measurement meas = new Measurement(name, system);
-			meas.AddParameters();
 			meas.ActiveIFDatabase = new ActiveIFDatabase(meas.DataDictionary);
+			meas.AddParameters();
 			return meas;
 		}
 
@@ -46,7 +46,7 @@ namespace Agilent.SA.xSA
 			double freqMin = _pdb.SafeGet<double>("FreqMin"), freqMax = _pdb.SafeGet<double>("FreqMax");
 
 			// Keysight.SA.Data
-			Add("Center Frequency", new FrequencyParameter { MinValue = freqMin, MaxValue = freqMax, DefaultValue = (freqMin + freqMax) / 2 });
+			Add("Span", new FrequencyParameter { MinValue = 0.0, MaxValue = freqMax - freqMin, DefaultValue = freqMax - freqMin });
 			Add("Marker Frequency", new FrequencyParameterArray(), (freqMin + freqMax) / 2, 12);
 			Add("Reference Level", new AmplitudeParameter { DefaultValue = 0.0 });
 			Add("Y Axis Unit", new AmplitudeUnitParameter());
@@ -62,17 +62,30 @@ namespace Agilent.SA.xSA
 			Add("Title", new StringParameter { DefaultValue = string.Empty });
 			Add("Averaging", new BooleanParameter());
 			Add("Trace Update", new BooleanParameterArray(), true, 6);
-			Add("Trigger Source", new EnumParameter<TriggerSource>(true));
 			Add("Trace Display", new EnumParameterArray<OnOffValue>(), OnOffValue.On, 6);
 			Add("Aux IF Out", new EnumParameter(typeof(AuxIFOutMode)));
-			Add("Limit Line Data", new ListParameter { ElementType = new DoubleParameter() });
+			Add("Limit Line Data", new ListParameter { ElementType = new DoubleParameter(), DefaultValue = new Keysight.Ccl.Api.UI.ListValue(new double[0]) });
 
-			// parameters of the shared library
+			// parameters of the shared library, through their factories where they have one
+			InputFreqSetParameter center = InputFreqSetParameter.CreateInputFreqSetParameter("[:SENSe]:FREQuency", ":CENTer", ActiveIFDatabase, DataDictionary, _pdb, SaveRecallType.Measurement, "Center Frequency");
+			((IParameter<double>)center.SelectedFreqParm).DefaultValue = (freqMin + freqMax) / 2;	// the RF input's, mid-range
+			Add("Center Frequency", center);
+			Add("SupportedInputs", new SupportedInputParameter(SupportedInputParameter.RfAndBbAndEmInputSet, "SupportedInputs"));
+			Add("Trigger Source", TriggerSourceSetParameter.CreateTriggerSourceSetParameter(":TRIGger[:SEQuence]", ":SOURce", DataDictionary));
+			Add("BBIQ I Range", new BBIQGainRangeParameter(true, "BBIQ I Range"));
 			Add("Free Memory", new Int64Parameter());
 			Add("Cal Date", new DateParameter { DefaultValue = Today() });
 			Add("Print Date", new DateFormatParameter { DefaultValue = Today() });
 			Add("Cal Dates", new DateParameterArray(), Today(), 4);
 			Add("Start Time", new TimeOfDayParameter());
+			Add("Stop Times", new TimeOfDayParameterArray(), null, 4);
+			Add("LxiBool", new KeyedBooleanParameter(), "LAN0");
+			Add("LxiInt", new KeyedIntParameter(), "LAN0");
+			Add("LxiString", new KeyedStringParameter(), "LAN0");
+			Add("LxiEnum", new KeyedEnumParameter<TriggerSource>(), "LAN0");
+			Add("LxiTime", new KeyedTimeParameter(), "LAN0");
+			Add("LxiDate", new KeyedDateParameter(), "LAN0");
+			Add("LxiAlarm", new KeyedDateTimeParameter(), "ALARM1");
 			Add("Marker Names", new StringParameterArray(), string.Empty, 12);
 			Add("Theme", new UiThemeParameter());
 			Add("Duty Cycle", new RatioToOneParameter());
@@ -103,6 +116,13 @@ namespace Agilent.SA.xSA
 				array.DefaultValue = defaultValue;
 			array.Size = size;
 			Add(name, (ISetting)array);
+		}
+
+		/// <summary>Adds a keyed parameter holding the one key given.</summary>
+		private void Add(string name, IKeyedParameter parameter, string key)
+		{
+			Add(name, (ISetting)parameter);
+			parameter.AddKeyedParameter(key);
 		}
 
 		private static int Today()

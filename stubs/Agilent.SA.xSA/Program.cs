@@ -61,7 +61,7 @@ namespace Agilent.SA.xSA
 			Host.Register();
 			Host.BuildMeasurement();
 			form.ShowHost(Host);
-			ScpiInput = new ScpiInput(Host.MessageService, new Keysight.SA.Data.DataDictionary("Measurement"));
+			ScpiInput = new ScpiInput(Host.MessageService, Host.Measurement.DataDictionary);
 			form.Shown += delegate { ScpiInput.Start(form, ScpiServer); };
 
 			System.Windows.Forms.Application.Run(form);

@@ -20,6 +20,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 // as the application registers its system data service and builds its measurement
                 var system = new SystemDataService(host.PlatformDatabase);
                 InstrumentServiceProvider.AddService<ISystemDataService>(system);
+                InstrumentServiceProvider.AddService<IActiveDatabase>(new ActiveDatabase(host.PlatformDatabase));
                 Measurement meas = Measurement.Build("Signal Analyzer", system);
                 DataDictionary data = meas.DataDictionary;
 
@@ -29,9 +30,10 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 // the simulated external digitizer is ready, and ActiveIFDatabase finds it available
                 Assert.True(((IBooleanParameter)system["ExternalDifAvailable"]).Value);
 
-                var center = data.SafeGet<FrequencyParameter>("Center Frequency");
+                // the center frequency follows the input port, limited by the platform for each input
+                var center = data.SafeGet<InputFreqSetParameter>("Center Frequency");
                 center.Value = 100e9;
-                Assert.Equal((double)host.PlatformDatabase["FreqMax"], center.Value);
+                Assert.Equal(InputFreqSetParameter.LookupPlatformMaxFrequency(SignalInput.RF, meas.ActiveIFDatabase), center.Value);
                 data.PresetDataObjects(SaveRecallType.Measurement);
                 Assert.Equal(center.DefaultValue, center.Value);
                 Assert.Equal("Signal Analyzer", meas.ToString());

@@ -59,7 +59,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
             string[] output = Run(":MMEM:STOR:RES \"" + _name + ".csv\"\n:MMEM:STOR:RES \"\"\n:MMEM:STOR:RES \"\"\n:MMEM:STOR:RES \"" + _name + ".txt\"\n:SYST:ERR?\n:SYST:ERR?\n");
 
             string[] lines = File.ReadAllLines(Path.Combine(Data, _name + ".csv"));
-            Assert.Equal(new[] { "Meas Result", "Measurement", "" }, new[] { lines[0], lines[1], lines[2] });
+            Assert.Equal(new[] { "Meas Result", "Signal Analyzer", "" }, new[] { lines[0], lines[1], lines[2] });
             Assert.EndsWith(",01", lines[4]);
             Assert.Equal(lines, File.ReadAllLines(Path.Combine(Data, _name + "_0000.csv")));
             Assert.True(File.Exists(Path.Combine(Data, _name + "_0001.csv")));
