@@ -96,10 +96,6 @@ namespace Agilent.SA.xSA
 			Add("Trace Data Array", new NativeDoubleListParameterArray(), null, 6);
 			Add("IQ Data", new NativeSingleListParameter());
 			Add("IQ Data Array", new NativeSingleListParameterArray(), null, 2);
-			Add("SupportedInputs", new SupportedInputParameter(SupportedInputParameter.RfAndBbAndEmInputSet, "SupportedInputs"));
-			Add("Center Frequency Set", InputFreqSetParameter.CreateInputFreqSetParameter("[:SENSe]:FREQuency", ":CENTer", _pdb, "Center Frequency Set"));
-			Add("Trigger Source Set", TriggerSourceSetParameter.CreateTriggerSourceSetParameter(":TRIGger[:SEQuence]", ":SOURce", DataDictionary));
-			Add("BBIQ I Range", new BBIQGainRangeParameter(true, "BBIQ I Range"));
 		}
 
 		/// <summary>Adds a parameter at its default value; one that names no save/recall flags of its own is saved with the measurement.</summary>
