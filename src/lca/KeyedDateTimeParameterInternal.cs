@@ -757,7 +757,7 @@ namespace Keysight.SA.Data
 			DoubleParameter t = GetKeyedParameter( key ) as DoubleParameter;
 
 			TimeOfDayParameter tod = new TimeOfDayParameter();
-			tod.Value = t.Value;
+			if ( t != null ) tod.Value = t.Value;
 			string s = "";
 			if ( !DateTimeMatchesEpochTime( key ) )
 			{

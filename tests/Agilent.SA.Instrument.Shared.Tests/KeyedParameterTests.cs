@@ -112,6 +112,11 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 "-224,Invalid argument '25:00:00'.",
             }, m_errors.Errors);
             Assert.Equal(new[] { "-1", "0" }, answers);
+
+            // an unknown alarm key answers as such, after its key error
+            Assert.Equal(new[] { "\"Invalid Key\"" }, Run(":LXIALARM? \"NOPE\""));
+            Assert.Contains("-224,Key 'NOPE' does not exist.", m_errors.Errors);
+            Assert.DoesNotContain(m_errors.Errors, e => e.StartsWith("-200"));
         }
     }
 }
