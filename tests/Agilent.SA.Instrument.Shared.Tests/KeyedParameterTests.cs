@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Agilent.SA.InstInterfaces;
 using Keysight.Ccl.Api;
 using Keysight.SA.AppCommon;
@@ -99,14 +100,17 @@ namespace Agilent.SA.Instrument.Shared.Tests
             m_alarm.AddKeyedParameter("ALARM1");
             InstrumentServiceProvider.AddService<IMessageService>(null);
 
-            List<string> answers = Run(":LXIINT \"LAN1\",7;:LXIINT? \"LAN1\";:LXIINT? \"LAN0\";:LXIALARM \"ALARM1\",\"2020/1/1\",\"12:00:00\";" +
-                ":LXIALARM \"ALARM1\",\"" + (DateTime.Now.Year + 1) + "/1/1\",\"25:00:00\"");
+            // midnight today is past; a past date is refused and the time then falls on the date held, today
+            string today = DateTime.Now.ToString("yyyy/M/d", CultureInfo.InvariantCulture);
+            List<string> answers = Run(":LXIINT \"LAN1\",7;:LXIINT? \"LAN1\";:LXIINT? \"LAN0\";:LXIALARM \"ALARM1\",\"" + today + "\",\"00:00:00\";" +
+                ":LXIALARM \"ALARM1\",\"2020/1/1\",\"00:00:00\";:LXIALARM \"ALARM1\",\"" + (DateTime.Now.Year + 1) + "/1/1\",\"25:00:00\"");
 
             Assert.Equal(new[]
             {
                 "-224,Key 'LAN0' already exists.",
                 "-224,Key 'LAN1' does not exist.",
                 "-224,Key 'LAN1' does not exist.",
+                "-224,Alarm time occurs in the past.",
                 "-224,Alarm time occurs in the past.",
                 "-224,Alarm time occurs in the past.",
                 "-224,Invalid argument '25:00:00'.",
