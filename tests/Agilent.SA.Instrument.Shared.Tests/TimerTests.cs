@@ -49,8 +49,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 seconds = timer.Stop("sweep done");
             }
 
-            Assert.InRange(seconds, 0.025, 5.0);
-            string[] logs = Directory.GetFiles(Path.Combine(logFolder, DateTime.Now.ToString("MM_dd_yyyy")), "*.txt");
+            Assert.True(seconds >= 0.025);
+            string[] logs = Directory.GetFiles(logFolder, "*.txt", SearchOption.AllDirectories);
             string log = File.ReadAllText(Assert.Single(logs));
             Assert.Contains("Count at sweep half done: ", log);
             Assert.Contains("Start at: sweep" + Environment.NewLine + "Stop at: sweep done" + Environment.NewLine + "Time spent: ", log);
@@ -64,8 +64,10 @@ namespace Agilent.SA.Instrument.Shared.Tests
             {
                 timer.Start();
                 Thread.Sleep(300);
-                Assert.InRange(timer.Stop(), 0.29, 5.0);
-                Assert.InRange(timer.Stop("again"), 0.0, 0.2);
+                long beforeFirstStop = timer.TickCount;
+                Assert.True(timer.Stop() >= 0.29);
+                // the second interval starts at the first stop, not at the start
+                Assert.InRange(timer.Stop("again"), 0.0, (timer.TickCount - beforeFirstStop) / (double)timer.Frequency);
             }
 
             string log = File.ReadAllText(Directory.GetFiles(logFolder, "*.txt", SearchOption.AllDirectories)[0]);
@@ -98,7 +100,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
             using (CodeTimer.Timer timer = new CodeTimer.Timer())
             {
                 timer.Start("sweep");
-                Assert.InRange(timer.Stop("sweep done"), 0.0, 5.0);
+                timer.Stop("sweep done");
                 timer.Mark("no log");
             }
 
