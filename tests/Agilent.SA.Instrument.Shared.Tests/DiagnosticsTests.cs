@@ -15,21 +15,32 @@ namespace Agilent.SA.Instrument.Shared.Tests
         [Fact]
         public void StartStopTimesEachInstanceInTheRegisteredCategory()
         {
+            // Mono keeps the category in this process's shared memory, which goes with the process
             string category = "Agilent SA Duration Tests " + Process.GetCurrentProcess().Id;
             var counters = new CounterCreationDataCollection();
             using (var counter = new DurationCounter(counters, PerformanceCounterType.NumberOfItems64, category, 2, "Sweep", "sweep time"))
             {
                 Assert.Equal("2 : Sweep", counters[0].CounterName);
                 PerformanceCounterCategory.Create(category, "tests", PerformanceCounterCategoryType.MultiInstance, counters);
+                long beforeStart = Stopwatch.GetTimestamp();
                 counter.StartInstanceCounter("meas");
+                long afterStart = Stopwatch.GetTimestamp();
                 System.Threading.Thread.Sleep(30);
+                long beforeStop = Stopwatch.GetTimestamp();
                 counter.StopInstanceCounter("meas");
+                long afterStop = Stopwatch.GetTimestamp();
                 using (var reader = new PerformanceCounter(category, "2 : Sweep", "meas", true))
                 {
-                    Assert.InRange(reader.RawValue, 25000, 5000000);
+                    // the microseconds from start to stop lie between the calls' inner and outer time stamps
+                    Assert.InRange(reader.RawValue, Microseconds(beforeStop - afterStart), Microseconds(afterStop - beforeStart));
                 }
                 Assert.False(DurationCounter.CreationFailed);
             }
+        }
+
+        private static long Microseconds(long ticks)
+        {
+            return (long)(1000000.0 * ticks / Stopwatch.Frequency);
         }
     }
 
