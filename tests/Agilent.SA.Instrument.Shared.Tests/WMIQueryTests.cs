@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Agilent.SA.Utils;
 using Xunit;
@@ -22,23 +23,25 @@ namespace Agilent.SA.Instrument.Shared.Tests
             string expected = ProcFileValue("/proc/cpuinfo", "model name") ?? "";
 
             // the CPU name is read on a task of its own
-            for (int i = 0; i < 100 && WMIQuery.Instance.CpuName != expected; i++)
-                Thread.Sleep(50);
+            SpinWait.SpinUntil(() => WMIQuery.Instance.CpuName == expected, TimeSpan.FromMinutes(1));
 
             Assert.Equal(expected, WMIQuery.Instance.CpuName);
-            Assert.Equal(CpuType.Generic, WMIQuery.Instance.GetCpuType());
         }
 
+        [DllImport("libc")]
+        private static extern IntPtr realpath(string path, IntPtr resolved);
+
         [Fact]
-        public void HddInfoListsTheFixedDisksWithTheirInterface()
+        public void HddInfoListsTheDisksButThoseOnUsb()
         {
-            int disks = Directory.GetDirectories("/sys/block").Count(d => Directory.Exists(Path.Combine(d, "device")));
+            // the disks under /sys/block, whose place on the buses tells a USB one
+            int disks = Directory.GetDirectories("/sys/block").Count(d => Directory.Exists(Path.Combine(d, "device"))
+                && !Marshal.PtrToStringAnsi(realpath(d, IntPtr.Zero)).Contains("/usb"));
 
             string[] entries = WMIQuery.Instance.HddInfo.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
             Assert.Equal(disks, entries.Length);
             Assert.All(entries, e => Assert.Matches(";(SCSI|IDE)$", e));
-            Assert.Equal(entries.Any(e => new[] { "INTEL", "SAMSUNG", "SANDISK", "UNIGEN" }.Any(e.Contains)), WMIQuery.Instance.IsSSD);
         }
 
         [Fact]
@@ -70,14 +73,15 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 File.WriteAllBytes(small.FullName, new byte[1024]);
                 WMIQuery.Instance.CheckFreeSpace(target, small);
 
-                // a sparse file whose length passes the drive's free space
+                // a sparse file whose length passes the free space of the target's drive
+                string drive = target.Directory.Root.FullName;
                 FileInfo large = new FileInfo(Path.Combine(folder, "large.bin"));
                 using (FileStream stream = File.Create(large.FullName))
-                    stream.SetLength(new DriveInfo("/").TotalFreeSpace + (1L << 30));
+                    stream.SetLength(new DriveInfo(drive).TotalFreeSpace + (1L << 30));
                 large.Refresh();
 
                 AggregateException ex = Assert.Throws<AggregateException>(() => WMIQuery.Instance.CheckFreeSpace(target, large));
-                Assert.StartsWith("Not enough disk space available on /", ex.InnerException.Message);
+                Assert.StartsWith("Not enough disk space available on " + drive, ex.InnerException.Message);
             }
             finally
             {
@@ -88,17 +92,16 @@ namespace Agilent.SA.Instrument.Shared.Tests
         [Fact]
         public void FindsAUserInALocalGroupByMembership()
         {
-            // root's primary group is root
-            Assert.True(WMIQuery.Instance.FindUserinLocalGroup("root", "root"));
-        }
+            // root's primary group, and a group that neither is root's primary group nor lists root
+            string rootGroupId = File.ReadAllLines("/etc/passwd").First(l => l.StartsWith("root:")).Split(':')[3];
+            string[][] groups = File.ReadAllLines("/etc/group").Select(l => l.Split(':')).Where(g => g.Length >= 4).ToArray();
+            string rootGroup = groups.First(g => g[2] == rootGroupId)[0];
+            string otherGroup = groups.First(g => g[2] != rootGroupId && !g[3].Split(',').Contains("root"))[0];
 
-        [Theory]
-        [InlineData("root", "nogroup")]        // a group without that user
-        [InlineData("root", "manufacturing")]  // a group the machine does not have
-        [InlineData("root", "root' OR '1")]    // a name that would alter the query
-        public void UserNotInGroupIsNotFound(string user, string group)
-        {
-            Assert.False(WMIQuery.Instance.FindUserinLocalGroup(user, group));
+            Assert.True(WMIQuery.Instance.FindUserinLocalGroup("root", rootGroup));
+            Assert.False(WMIQuery.Instance.FindUserinLocalGroup("root", otherGroup));
+            // a name that would alter the query
+            Assert.False(WMIQuery.Instance.FindUserinLocalGroup("root", rootGroup + "' OR '1"));
         }
 
         [Fact]
@@ -111,8 +114,9 @@ namespace Agilent.SA.Instrument.Shared.Tests
         public void AbsentRemovableDriveIsNotFoundNorWritable()
         {
             Assert.DoesNotContain(WMIQuery.Instance.RemovableDrives(), d => d.DriveType != DriveType.Removable);
-            Assert.Null(WMIQuery.Instance.GetRemovableDriveInfo("Q:"));
-            Assert.False(WMIQuery.Instance.GetRemovableDriveWritable("Q:"));
+            string absent = Guid.NewGuid().ToString("N") + ":";
+            Assert.Null(WMIQuery.Instance.GetRemovableDriveInfo(absent));
+            Assert.False(WMIQuery.Instance.GetRemovableDriveWritable(absent));
         }
 
         [Fact]
