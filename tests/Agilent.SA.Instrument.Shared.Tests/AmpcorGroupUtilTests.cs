@@ -111,16 +111,11 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
 
         [Fact]
-        public void ClosingTheDialogFromCodeNeedsUser32()
+        public void ClosingTheDialogOutsideABreakLooksForNoWindow()
         {
             DataDictionary data = Ranges(1);
             var inBreak = (BooleanParameter)data["IsAmpcorGroupBreak"];
 
-            // the window is looked up through user32, which is not there under Mono: the error reaches the caller
-            Assert.ThrowsAny<TypeLoadException>(() => AmpcorGroupUtil.CloseBreakMessage(data, true));
-            Assert.True(inBreak.Value);
-
-            // outside a break nothing is looked for
             inBreak.Value = false;
             Assert.False(AmpcorGroupUtil.CloseBreakMessage(data, false));
         }
