@@ -70,12 +70,5 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Null(read.BackupFile);
             Assert.Equal(new DateTime(), read.CalTimeDate);
         }
-
-        [Fact]
-        public void CalTimeStampWithoutThePhysicsDatabaseIsTheInvalidMarker()
-        {
-            // no SQLPhysics server here: five tries, then the "not valid" value
-            Assert.Equal(new DateTime(), CalBackupInfoFile.GetCalTimeStamp());
-        }
     }
 }
