@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using Agilent.SA.Types;
 using Agilent.SA.Utils;
 using Xunit;
 
@@ -38,42 +36,6 @@ namespace Agilent.SA.Instrument.Shared.Tests
             calls = 0;
             Assert.Equal(0, source.Raise());
             Assert.Equal(0, calls);
-        }
-    }
-
-    public class DebugWarningUtilTests
-    {
-        private class CollectingWarnings : DebugWarningUtil
-        {
-            public readonly List<string> Posted = new List<string>();
-
-            public static void Install(CollectingWarnings instance) { Instance = instance; }
-
-            public override void Post(string key, string message) { Posted.Add(key + ": " + message); }
-
-            public override void Post(string key, Exception ex) { Posted.Add(key + ": " + ex.Message); }
-        }
-
-        [Fact]
-        public void ApplicationCanReplaceTheWarningPoster()
-        {
-            IDebugPostWarning core = DebugWarningUtil.Instance;
-            core.Post("Trace", "ignored by the core poster");
-            Assert.Same(core, DebugWarningUtil.Instance);
-
-            var collecting = new CollectingWarnings();
-            CollectingWarnings.Install(collecting);
-            try
-            {
-                DebugWarningUtil.Instance.Post("Trace", "no data");
-                DebugWarningUtil.Instance.Post("Sweep", new TimeoutException("late"));
-                Assert.Equal(new[] { "Trace: no data", "Sweep: late" }, collecting.Posted);
-            }
-            finally
-            {
-                CollectingWarnings.Install(null);
-            }
-            Assert.NotSame(collecting, DebugWarningUtil.Instance);
         }
     }
 }

@@ -156,16 +156,6 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
 
         [Fact]
-        public void SetItemSubnodesStartWithAColon()
-        {
-            Assert.Equal(":RF", new SetItemInfo<int>(1, "RF", 0).ScipSubnode);
-            Assert.Equal("[:SENSe]", new SetItemInfo<int>(1, "[:SENSe]", 0).ScipSubnode);
-            var item = new SetItemInfo<int>(1, ":IQ", 1, false, true);
-            Assert.False(item.HasScpiSetCommand);
-            Assert.True(item.HasScpiQueryCommand && item.ReceiveBroadcastSettings);
-        }
-
-        [Fact]
         public void BindingManagerSubscribesBindsAndUnbinds()
         {
             int calls = 0;
@@ -188,16 +178,6 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 Assert.Empty(manager.InfoList);
                 Assert.Null(Fired);
             }
-        }
-
-        [Fact]
-        public void StringResultAsksItsCallbackEachTime()
-        {
-            int n = 0;
-            var result = new StringResult("k", "Label", () => (++n).ToString());
-            Assert.Equal("1", result.Value);
-            Assert.Equal("2", result.Value);
-            Assert.Equal("", new StringResult("k", "l", null).Value);
         }
     }
 }

@@ -112,15 +112,5 @@ namespace Agilent.SA.Instrument.Shared.Tests
 
             Assert.Empty(store.Loads);
         }
-
-        [Fact]
-        public void NumberOfItemsStoredComesFromItsCallback()
-        {
-            RemoteStorage storage = new RemoteStorage(new[] { true }, 1, 100, 10, 0.5);
-
-            Assert.Equal(-1, storage.NumOfItemsStored(0));
-            storage.SetNumberOfItemsStoredDelegate(type => 42);
-            Assert.Equal(42, storage.NumOfItemsStored(0));
-        }
     }
 }

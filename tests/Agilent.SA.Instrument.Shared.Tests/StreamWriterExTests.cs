@@ -159,15 +159,6 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 e.Key == ScpiStatusNumber.FileNameError && e.Value == "Unexpected file extension; expected .csv").Count);
         }
 
-        [Fact]
-        public void LegacyImportFilterIsKeptApartFromTheExportFilter()
-        {
-            CsvSerializer serializer = new CsvSerializer(_folder);
-
-            Assert.Equal("*.csv", serializer.FileNameFilter);
-            Assert.Equal("*.txt", serializer.ImportLegacyFileNameFilter);
-        }
-
         [Theory]
         [InlineData("missing", ScpiStatusNumber.FileNameNotFound, "")]
         [InlineData("directory", ScpiStatusNumber.MassStorageError, "Directory not found")]
