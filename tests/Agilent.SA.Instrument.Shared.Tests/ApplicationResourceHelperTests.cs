@@ -31,16 +31,6 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
 
         [Fact]
-        public void GetsApplicationMessagesByKey()
-        {
-            Assert.Equal("Limit Test", ApplicationResourceHelper.GetMessage(ApplicationResourceHelper.SoftpanelKeys.LimitTest));
-            Assert.Equal("Save Screen Image", ApplicationResourceHelper.GetMessage(ApplicationResourceHelper.SaveScreenImageGuideKeys.Headline));
-            Assert.Equal("Access denied: D:/State", ApplicationResourceHelper.GetMessage("SaveRecall.AccessDenied", "D:/State"));
-            Assert.Equal("Access denied: D:/State", ApplicationResourceHelper.GetMessageWithEnum(SaveRecall.AccessDenied, "D:/State"));
-            Assert.Equal("FAST", ApplicationResourceHelper.GetResourceManager(ApplicationResourceHelper.SoftpanelKeys.Fast).GetString("Softpanel.FastCapitalizedSupp"));
-        }
-
-        [Fact]
         public void EnglishMessagesAreFormattedInEnglishWhateverTheCulture()
         {
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");

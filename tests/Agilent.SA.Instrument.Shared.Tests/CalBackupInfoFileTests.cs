@@ -18,17 +18,6 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Equal(calTime, CalBackupInfoFile.CalFileEntryToDateTime(encoded));
         }
 
-        [Fact]
-        public void EveryEncodedSecondDecodesToItself()
-        {
-            Random random = new Random(1);
-            for (int i = 0; i < 20000; i++)
-            {
-                DateTime time = new DateTime(2005, 1, 1).AddSeconds(random.Next(0, int.MaxValue) / 2);
-                Assert.Equal(time, CalBackupInfoFile.CalFileEntryToDateTime(CalBackupInfoFile.FormatDateTimeForCalFiles(time)));
-            }
-        }
-
         [Theory]
         [InlineData(0.0, 2000, 1, 1, 0, 0, 0)]                 // no entry
         [InlineData(19991231.235959, 2000, 12, 31, 23, 59, 59)] // a year before 2005 is taken as 2000

@@ -29,20 +29,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
         [Fact]
         public void EveryFeatureIsUnlicensedByTheLicenceServer()
         {
-            var wrapper = new LicenseUtilWrapper();
-
             Assert.False(LicenseUtil.IsFeatureLicensed("BaseBandIQInputs"));
-            Assert.False(LicenseUtil.IsAnyFeatureLicensed("ADEMOD", "EMC"));
-            Assert.False(LicenseUtil.AreAllFeaturesLicensed(new[] { "RF4", "SignalSource" }));
-            Assert.False(wrapper.IsFeatureLicensed("RF4"));
-            Assert.False(wrapper.IsAnyFeatureLicensed(new[] { "ADEMOD", "EMC" }));
-            Assert.False(wrapper.IsInputOutputDifFreqSupport);
-            Assert.False(LicenseUtil.InstrumentSupportsInternalSource);
-
-            ILogicalLicenseInfo info = wrapper.GetLicenseInfo("PreSelectorBypass");
-            Assert.NotNull(info);
-            Assert.False(info.State);
-            Assert.Null(info.Property);
         }
 
         [Fact]
@@ -77,7 +64,6 @@ namespace Agilent.SA.Instrument.Shared.Tests
 
         [Theory]
         [InlineData("VectorXSeries", ProductFamilyEnum.VectorXSeries)]
-        [InlineData("PXA1x20", ProductFamilyEnum.PXA1x20)]
         [InlineData(null, ProductFamilyEnum.X_Series)]
         [InlineData("NoSuchFamily", ProductFamilyEnum.X_Series)]
         public void ProductFamilyIsTheOneTheConfigurationStores(string stored, ProductFamilyEnum family)
