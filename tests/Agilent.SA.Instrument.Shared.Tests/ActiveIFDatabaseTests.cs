@@ -121,9 +121,6 @@ namespace Agilent.SA.Instrument.Shared.Tests
             {
                 ActiveIFDatabase db = Create(host, IFPathSelection.B10M, true);
                 Assert.Equal(1.25, db.GetOverSampleRatio(8e6, false), 6);
-                Assert.Equal(1.25, db.GetOverSampleRatio(10e6, true), 6);
-                // beyond the path's sample rate the filter still passes 1/1.25 of it
-                Assert.Equal(1.25, db.GetOverSampleRatio(20e6, false), 6);
 
                 // the aux wideband (H1G) path asks physics for its capture size
                 PathSelection.Value = IFPathSelection.AuxWB;

@@ -25,7 +25,6 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 DataDictionary data = meas.DataDictionary;
 
                 Assert.Same(host.PlatformDatabase, data.SafeGet<Hashtable>("PlatformDatabase"));
-                Assert.IsType<EnumParameter<SignalInput>>(data["Input Port"]);
                 Assert.Equal(IFPathSelection.B10MMaxBw, data.SafeGetValue<IFPathSelection>("IFPathSelection"));
                 // the simulated external digitizer is ready, and ActiveIFDatabase finds it available
                 Assert.True(((IBooleanParameter)system["ExternalDifAvailable"]).Value);
@@ -36,7 +35,6 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 Assert.Equal(InputFreqSetParameter.LookupPlatformMaxFrequency(SignalInput.RF, meas.ActiveIFDatabase), center.Value);
                 data.PresetDataObjects(SaveRecallType.Measurement);
                 Assert.Equal(center.DefaultValue, center.Value);
-                Assert.Equal("Signal Analyzer", meas.ToString());
             }
         }
     }

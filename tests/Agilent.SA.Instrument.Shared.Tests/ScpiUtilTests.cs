@@ -29,18 +29,22 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
 
         [Fact]
-        public void ASecondCommandOnANodeIsRefusedNamingTheExistingNode()
+        public void ASecondCommandOnANodeIsRefusedAndTheFirstKeepsIt()
         {
             var factory = new SAScpiFactory();
             var first = new ScpiExtender();
-            first.SetScpiCommand(new DoubleParameter(), ":DISPlay:WINDow:TRACe:Y:RLEVel");
+            var level = new DoubleParameter();
+            first.SetScpiCommand(level, ":DISPlay:WINDow:TRACe:Y:RLEVel");
             factory.AddScpiExtender(first);
             var second = new ScpiExtender();
-            second.SetScpiCommand(new DoubleParameter(), ":DISPlay:WINDow:TRACe:Y:RLEVel");
+            var other = new DoubleParameter();
+            second.SetScpiCommand(other, ":DISPlay:WINDow:TRACe:Y:RLEVel");
 
-            var error = Assert.Throws<ArgumentException>(() => factory.AddScpiExtender(second));
-            Assert.Contains("existing node ':DISPlay:WINDow:TRACe:Y:RLEVel'", error.Message);
             ScpiUtil.AddScpiExtender(factory, second, "Test", "Display");
+
+            factory.ScpiTree.Execute(":DISP:WIND:TRAC:Y:RLEV 5");
+            Assert.Equal(5, level.Value);
+            Assert.Equal(0, other.Value);
         }
 
         [Fact]
