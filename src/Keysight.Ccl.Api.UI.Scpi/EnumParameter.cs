@@ -7,7 +7,7 @@ namespace Keysight.Ccl.Api.UI.Scpi
     /// <summary>
     /// A SCPI enumerated argument: one of the SCPI names of the enum's members in its short or long form;
     /// answered with the short form. The names come from the ScpiNames table (enum value to name) when it
-    /// is given, else from the enum members (their ScpiName attribute, else their own name).
+    /// is given, else from the enum members (<see cref="ScpiNameOf"/>).
     /// </summary>
     public class EnumParameter : ScpiParameter
     {
@@ -57,6 +57,23 @@ namespace Keysight.Ccl.Api.UI.Scpi
             return Convert.ToString(value);
         }
 
+        /// <summary>
+        /// The SCPI name of an enum member: its ScpiName attribute, else its whole name in capitals (a name
+        /// without lower case is its own short form). Of the names that share a value, the first one declared counts.
+        /// </summary>
+        public static string ScpiNameOf(Enum value)
+        {
+            foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                if (Equals(field.GetValue(null), value))
+                {
+                    ScpiNameAttribute name = (ScpiNameAttribute)Attribute.GetCustomAttribute(field, typeof(ScpiNameAttribute));
+                    return name == null ? field.Name.ToUpperInvariant() : name.Name;
+                }
+            }
+            return value.ToString().ToUpperInvariant();
+        }
+
         private IDictionary Choices()
         {
             if (m_scpiNames != null)
@@ -64,13 +81,12 @@ namespace Keysight.Ccl.Api.UI.Scpi
                 return m_scpiNames;
             }
             Hashtable choices = new Hashtable();
-            object value = Setting.Value;
-            if (value is Enum)
+            Enum value = Setting.Value as Enum;
+            if (value != null)
             {
-                foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static))
+                foreach (Enum member in Enum.GetValues(value.GetType()))
                 {
-                    ScpiNameAttribute name = (ScpiNameAttribute)Attribute.GetCustomAttribute(field, typeof(ScpiNameAttribute));
-                    choices[field.GetValue(null)] = name == null ? field.Name : name.Name;
+                    choices[member] = ScpiNameOf(member);
                 }
             }
             return choices;

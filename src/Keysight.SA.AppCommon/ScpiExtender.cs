@@ -163,8 +163,8 @@ namespace Keysight.SA.AppCommon
 
         /// <summary>
         /// The SCPI form of a parameter's value by its type: ON|OFF for a boolean, a quoted string, an enum
-        /// member by its SCPI name (its ScpiName attribute, else its member info's), a whole number, else a number with unit suffixes. Null for a parameter
-        /// with no value type of these.
+        /// member by its member info's SCPI string (where that is only a member's name, by EnumParameter.ScpiNameOf),
+        /// a whole number, else a number with unit suffixes. Null for a parameter with no value type of these.
         /// </summary>
         public static ScpiParameter CreateScpiParameter(IParameter parameter)
         {
@@ -187,10 +187,8 @@ namespace Keysight.SA.AppCommon
                     foreach (DictionaryEntry entry in enumSetting.Members)
                     {
                         EnumMemberInfo info = (EnumMemberInfo)entry.Value;
-                        System.Reflection.FieldInfo field = info.EnumValue.GetType().GetField(info.EnumValue.ToString());
-                        ScpiNameAttribute scpiName = field == null ? null : (ScpiNameAttribute)Attribute.GetCustomAttribute(field, typeof(ScpiNameAttribute));
-                        names[info.EnumValue] = scpiName != null ? scpiName.Name :
-                            string.IsNullOrEmpty(info.SCPIString) ? info.EnumValue.ToString() : info.SCPIString;
+                        names[info.EnumValue] = string.IsNullOrEmpty(info.SCPIString) || Enum.IsDefined(info.EnumValue.GetType(), info.SCPIString) ?
+                            Keysight.Ccl.Api.UI.Scpi.EnumParameter.ScpiNameOf(info.EnumValue) : info.SCPIString;
                     }
                     enumParameter.ScpiNames = names;
                 }

@@ -1,17 +1,61 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Serialize;
 using Agilent.SA.Types;
 using Agilent.SA.xSA;
+using Agilent.Scpi.DynamicCommunication;
 using Keysight.SA.Data;
 using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
 {
     [Collection("InstrumentServices")]
-    public class ApplicationMeasurementTests
+    public class ApplicationMeasurementTests : IDisposable
     {
+        public void Dispose()
+        {
+            InstrumentServiceProvider.AddService<IMessageService>(null);
+        }
+
+        /// <summary>The measurement on the SCPI tree that the application types its standard input at.</summary>
+        private static ScpiTree Typed(PhysicsTestHost host, out Measurement meas)
+        {
+            var system = new SystemDataService(host.PlatformDatabase);
+            InstrumentServiceProvider.AddService<ISystemDataService>(system);
+            InstrumentServiceProvider.AddService<IActiveDatabase>(new ActiveDatabase(host.PlatformDatabase));
+            meas = Measurement.Build("Signal Analyzer", system);
+            var messages = new MessageService();
+            InstrumentServiceProvider.AddService<IMessageService>(messages);
+            return new ScpiInput(messages, meas.DataDictionary).ScpiTree;
+        }
+
+        [Fact]
+        public void EachTriggerSourceAnswersATextThatSelectsItAgain()
+        {
+            using (var host = new PhysicsTestHost())
+            {
+                Measurement meas;
+                ScpiTree tree = Typed(host, out meas);
+                var rf = (IEnumParameter<TriggerSource>)meas.DataDictionary.SafeGet<TriggerSourceSetParameter>("Trigger Source").GetParameter(SignalInput.RF);
+                var answers = new Dictionary<TriggerSource, string>();
+                foreach (EnumMemberInfo member in rf.Members.Values)
+                {
+                    rf.Value = (TriggerSource)member.EnumValue;
+                    answers[rf.Value] = tree.Execute(":TRIG:SOUR?")[0];
+                }
+                Assert.Equal("IMM", answers[TriggerSource.Immediate]);
+                Assert.Equal("RFB", answers[TriggerSource.RFBurst]);
+                foreach (KeyValuePair<TriggerSource, string> answer in answers)
+                {
+                    tree.Execute(":TRIG:SOUR " + answer.Value);
+                    Assert.Equal(answer.Key, rf.Value);
+                }
+                Assert.Equal(new[] { "0,\"No error\"" }, tree.Execute(":SYST:ERR?"));
+            }
+        }
+
         [Fact]
         public void TheApplicationsMeasurementHoldsItsParametersAndIFPathsOverTheSystemData()
         {

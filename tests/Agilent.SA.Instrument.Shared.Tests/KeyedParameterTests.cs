@@ -87,7 +87,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 ":LB? \"LAN0\";:LXIINT? \"LAN0\";:LXISTRING? \"LAN0\";:LxiEnum? \"LAN0\";:LXITIME? \"LAN0\";:LXIDATE? \"LAN0\";:LXIALARM? \"ALARM1\"");
 
             Assert.Empty(m_errors.Errors);
-            Assert.Equal(new[] { "1", "42", "\"host\"", "A", "0.002500", year + "0304", "\"" + year + "/03/04 12:30:15.500000\"" }, answers);
+            Assert.Equal(new[] { "1", "42", "\"host\"", "ARMED", "0.002500", year + "0304", "\"" + year + "/03/04 12:30:15.500000\"" }, answers);
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
             using (ScpiHost scpi = new ScpiHost(trigger))
             {
                 Assert.Equal(new[] { "RFB", "RFB" }, scpi.Run(":TRIG:SOUR?;:TRIG:RF:SOUR?"));
-                Assert.Equal(new[] { "V", "E1" }, scpi.Run(":TRIGger:SEQuence:SOURce VIDEO;:TRIG:RF:SOUR?;:TRIG:RF:SOUR EXTERNAL1;:TRIG:SOUR?"));
+                Assert.Equal(new[] { "VID", "EXT1" }, scpi.Run(":TRIGger:SEQuence:SOURce VIDEO;:TRIG:RF:SOUR?;:TRIG:RF:SOUR EXTERNAL1;:TRIG:SOUR?"));
                 Assert.Equal(TriggerSource.External1, trigger.GetParameter(SignalInput.RF).Value);
 
                 scpi.Run(":TRIG:IQ:SOUR IMM");
