@@ -5,7 +5,7 @@ namespace Agilent.SA.Types
     using Keysight.Ccl.Api.UI;
 
     /// <summary>
-    /// The attributes of one enum member, read once: its SCPI name and GUI name.
+    /// The attributes of one enum member, read once: its SCPI name and GUI name (of the first member declared with its value).
     /// </summary>
     public class EnumValueAttributeEntry
     {
@@ -15,7 +15,7 @@ namespace Agilent.SA.Types
 
         public virtual void Initialize(Enum value)
         {
-            FieldInfo field = value.GetType().GetField(value.ToString());
+            FieldInfo field = Array.Find(value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static), f => Equals(f.GetValue(null), value));
             if (field == null)
             {
                 return;

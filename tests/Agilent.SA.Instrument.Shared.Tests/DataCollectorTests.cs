@@ -50,6 +50,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Hashtable trigger = (Hashtable)api["TriggerSource"];
             Assert.Equal("Trigger", trigger["GroupName"]);
             Assert.Contains("RFBurst", (List<string>)trigger["PossibleChoices"]);
+            Assert.Contains("IMMediate", (List<string>)trigger["PossibleChoices"]);
             Assert.Equal(new[] { "Points" }, data.SafeGet<SortedSet<string>>("PropertyApiPending"));
         }
 
