@@ -5,7 +5,8 @@ namespace Keysight.Ccl.Api.UI.Scpi
 {
     /// <summary>
     /// A SCPI numeric argument with an optional unit suffix (1 GHz, 10MS, -20 dBm, 5e-3 V): the
-    /// suffix's multiplier scales the number to the unit the data element keeps. Answered as a plain number.
+    /// suffix's multiplier scales the number to the unit the data element keeps. A suffix of another unit
+    /// than the data element's (a time's is S) is refused. Answered as a plain number.
     /// </summary>
     public class QuantityParameter : ScpiParameter
     {
@@ -23,7 +24,9 @@ namespace Keysight.Ccl.Api.UI.Scpi
 
         public override object ParseValue(string text)
         {
-            return ParseQuantity(text);
+            TimeDataElement time = Setting as TimeDataElement;
+            DoubleDataElement number = Setting as DoubleDataElement;
+            return ParseQuantity(text, time != null ? "S" : number != null ? number.Unit : null);
         }
 
         public override string Format()
@@ -39,9 +42,9 @@ namespace Keysight.Ccl.Api.UI.Scpi
 
         /// <summary>
         /// Parses a decimal number followed by an optional suffix: an SI prefix (G, MA or M for mega before
-        /// HZ and OHM, K, M for milli, U, N, P) and a unit.
+        /// HZ and OHM, K, M for milli, U, N, P) and a unit: the given one, any when null (another posts -131).
         /// </summary>
-        public static double ParseQuantity(string text)
+        public static double ParseQuantity(string text, string unit = null)
         {
             int end = 0;
             while (end < text.Length && ("+-.0123456789".IndexOf(text[end]) >= 0 ||
@@ -59,20 +62,24 @@ namespace Keysight.Ccl.Api.UI.Scpi
             {
                 return number;
             }
-            return number * Multiplier(suffix, text);
+            return number * Multiplier(suffix, text, unit);
         }
 
-        private static double Multiplier(string suffix, string text)
+        private static double Multiplier(string suffix, string text, string expected)
         {
-            if (suffix == "MHZ" || suffix == "MOHM")
-            {
-                return 1e6;
-            }
             foreach (string unit in Units)
             {
                 if (suffix.EndsWith(unit))
                 {
+                    if (expected != null && expected != (unit == "SEC" ? "S" : unit))
+                    {
+                        break;
+                    }
                     string prefix = suffix.Substring(0, suffix.Length - unit.Length);
+                    if (prefix == "M" && (unit == "HZ" || unit == "OHM"))
+                    {
+                        return 1e6;
+                    }
                     if (unit.StartsWith("DB") || unit == "PCT")
                     {
                         if (prefix.Length == 0)

@@ -15,13 +15,26 @@ namespace Keysight.SA.Data
     {
         private const double DefaultImpedance = 50.0;
 
+        private AntennaAmplitudeUnit m_InternalUnit;
+
         public AmplitudeParameter()
             : base(new SAQuantityDataElement(), "G")
         {
             InternalUnit = AntennaAmplitudeUnit.dBm;
         }
 
-        public AntennaAmplitudeUnit InternalUnit { get; set; }
+        /// <summary>
+        /// The unit the value is held in; SCPI takes that unit's suffix (DBM or V).
+        /// </summary>
+        public AntennaAmplitudeUnit InternalUnit
+        {
+            get { return m_InternalUnit; }
+            set
+            {
+                m_InternalUnit = value;
+                DataElement.Unit = value == AntennaAmplitudeUnit.Volts ? "V" : "DBM";
+            }
+        }
 
         public IAmplitudeUnitParameter AmplitudeUnit { get; set; }
 

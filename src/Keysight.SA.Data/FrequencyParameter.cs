@@ -13,7 +13,7 @@ namespace Keysight.SA.Data
         private int m_Precision;
 
         public FrequencyParameter()
-            : base(new SAQuantityDataElement(), "G")
+            : base(new SAQuantityDataElement { Unit = "HZ" }, "G")
         {
         }
 

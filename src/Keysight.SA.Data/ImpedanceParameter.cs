@@ -9,7 +9,7 @@ namespace Keysight.SA.Data
     public class ImpedanceParameter : DoubleParameter, IImpedanceParameter
     {
         public ImpedanceParameter()
-            : base(new SAQuantityDataElement(), "G")
+            : base(new SAQuantityDataElement { Unit = "OHM" }, "G")
         {
             DefaultValue = 50.0;
             Value = DefaultValue;

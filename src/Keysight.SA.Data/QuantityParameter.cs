@@ -17,6 +17,7 @@ namespace Keysight.SA.Data
         {
             Unit = unit;
             FormattedValueSuffix = " " + UnitText(unit, false);
+            dataElement.Unit = UnitText(unit, true).ToUpperInvariant();
         }
 
         public Enum Unit { get; private set; }

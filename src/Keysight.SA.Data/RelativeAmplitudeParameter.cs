@@ -10,7 +10,7 @@ namespace Keysight.SA.Data
     public class RelativeAmplitudeParameter : DoubleParameter, IRelativeAmplitudeParameter
     {
         public RelativeAmplitudeParameter()
-            : base(new SAQuantityDataElement(), "G")
+            : base(new SAQuantityDataElement { Unit = "DB" }, "G")
         {
             FormattedValueSuffix = " dB";
         }

@@ -13,12 +13,25 @@ namespace Keysight.SA.Data
     [DesignerCategory("")]
     public class TimeFreqParameter : DoubleParameter, ITimeFreqParameter
     {
+        private TimeFreqUnit m_InternalUnit;
+
         public TimeFreqParameter()
-            : base(new SAQuantityDataElement(), "G")
+            : base(new SAQuantityDataElement { Unit = "S" }, "G")
         {
         }
 
-        public TimeFreqUnit InternalUnit { get; set; }
+        /// <summary>
+        /// The unit the value is held in; SCPI takes that unit's suffix (S or HZ).
+        /// </summary>
+        public TimeFreqUnit InternalUnit
+        {
+            get { return m_InternalUnit; }
+            set
+            {
+                m_InternalUnit = value;
+                DataElement.Unit = value == TimeFreqUnit.Frequency ? "HZ" : "S";
+            }
+        }
 
         public Accuracy FrequencyAccuracy { get; set; }
 

@@ -10,7 +10,7 @@ namespace Keysight.SA.Data
     public class TimeParameter : DoubleParameter, ITimeParameter
     {
         public TimeParameter()
-            : base(new SAQuantityDataElement(), "G")
+            : base(new SAQuantityDataElement { Unit = "S" }, "G")
         {
         }
 

@@ -57,6 +57,22 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
 
         [Fact]
+        public void ANumberWithTheUnitOfAnotherQuantityIsRefusedAndLeavesTheValue()
+        {
+            using (var host = new PhysicsTestHost())
+            {
+                Measurement meas;
+                ScpiTree tree = Typed(host, out meas);
+                tree.Execute(":FREQ:CENT 1 GHz;:FREQ:CENT 3 dBm");
+                tree.Execute(":ProbeCurrent 2 mA;:ProbeCurrent 3 V");
+                List<string> answers = tree.Execute(":FREQ:CENT?;:ProbeCurrent?;:SYST:ERR?;:SYST:ERR?");
+                Assert.Equal(new[] { "1000000000", "0.002" }, answers.GetRange(0, 2));
+                Assert.StartsWith("-131,", answers[2]);
+                Assert.StartsWith("-131,", answers[3]);
+            }
+        }
+
+        [Fact]
         public void TheApplicationsMeasurementHoldsItsParametersAndIFPathsOverTheSystemData()
         {
             using (var host = new PhysicsTestHost())
