@@ -135,39 +135,31 @@ namespace Keysight.SA.Data
         }
 
         /// <summary>
-        /// The values of all elements, as the SCPI form of the whole array reads and writes them.
+        /// The value of the element that the node's numeric suffix selects, as the array's SCPI form reads
+        /// and writes it: a list of one value.
         /// </summary>
         private class ElementValues : IScpiSetting
         {
             private readonly ParameterArray m_array;
+            private readonly SANumericSuffixDataElement m_suffix;
 
-            public ElementValues(ParameterArray array)
+            public ElementValues(ParameterArray array, SANumericSuffixDataElement suffix)
             {
                 m_array = array;
+                m_suffix = suffix;
             }
 
             public object Value
             {
-                get
-                {
-                    ArrayList values = new ArrayList();
-                    foreach (IParameter parameter in m_array.m_Data)
-                    {
-                        values.Add(parameter.Value);
-                    }
-                    return values.ToArray();
-                }
+                get { return new object[] { m_array[m_suffix.Index].Value }; }
                 set
                 {
                     object[] values = (object[])value;
-                    if (values.Length != m_array.m_Data.Count)
+                    if (values.Length != 1)
                     {
-                        throw new ScpiException(ScpiException.DataOutOfRange, "Data out of range;" + m_array.m_Data.Count + " values expected");
+                        throw new ScpiException(ScpiException.ParameterNotAllowed, "Parameter not allowed");
                     }
-                    for (int i = 0; i < values.Length; i++)
-                    {
-                        ((IParameter)m_array.m_Data[i]).Value = values[i];
-                    }
+                    m_array[m_suffix.Index].Value = values[0];
                 }
             }
         }
@@ -179,7 +171,7 @@ namespace Keysight.SA.Data
             if (m_ScpiParameterArray == null)
             {
                 OnCreatingScpiNode(numericSuffix);
-                m_ScpiParameterArray = new ScpiParameterArray(Keysight.SA.AppCommon.ScpiExtender.CreateScpiParameter(CreateParameter()), new ElementValues(this));
+                m_ScpiParameterArray = new ScpiParameterArray(Keysight.SA.AppCommon.ScpiExtender.CreateScpiParameter(CreateParameter()), new ElementValues(this, numericSuffix));
             }
             return m_ScpiParameterArray;
         }

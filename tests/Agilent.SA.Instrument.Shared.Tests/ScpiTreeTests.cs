@@ -164,7 +164,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
     
         [Fact]
-        public void AParameterArrayAnswersEveryElementAndTakesOneValueEach()
+        public void AParameterArraysSuffixSelectsTheElementThatItsNodeSetsAndAnswers()
         {
             var errors = new ErrorQueue();
             IntParameterArray counts = new IntParameterArray();
@@ -174,13 +174,14 @@ namespace Agilent.SA.Instrument.Shared.Tests
             extender.SetScpiQuery(counts, ":AVERage:COUNt");
             new SAScpiFactory(m_tree).AddScpiExtender(extender);
 
-            List<string> answers = Run(":AVER:COUN 5,6,7;COUN?", errors);
+            List<string> answers = Run(":AVER:COUN3 7;COUN3?;:AVER:COUN 5;COUN1?", errors);
             Assert.Empty(errors.Errors);
-            Assert.Equal(new[] { "5,6,7" }, answers);
-            Assert.Equal(7, counts[2].Value);
-            Assert.Empty(Run(":AVER:COUN 1,2;COUN?", errors));
-            Assert.Equal(new[] { "-222,Data out of range;3 values expected" }, errors.Errors);
-            Assert.Equal(5, counts[0].Value);
+            Assert.Equal(new[] { "7", "5" }, answers);
+            Assert.Equal(new[] { 5, 0, 7 }, new[] { counts[0].Value, counts[1].Value, counts[2].Value });
+            Run(":AVER:COUN2 1,2", errors);
+            Run(":AVER:COUN4?", errors);
+            Assert.Equal(new[] { "-108,Parameter not allowed", "-114,Header suffix out of range;COUN4" }, errors.Errors);
+            Assert.Equal(0, counts[1].Value);
         }
     }
 }
