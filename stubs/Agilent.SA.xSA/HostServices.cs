@@ -8,6 +8,7 @@ using Agilent.SA.LicenseHandlerInterfaces;
 using Agilent.SA.LicenseServer;
 using Agilent.SA.PlatformDatabase;
 using Agilent.SA.SystemInternal;
+using Agilent.SA.Utils;
 using Keysight.SA.InstConfInterfaces;
 using Xsa.InstConfiguration;
 
@@ -67,6 +68,8 @@ namespace Agilent.SA.xSA
 			InstrumentServiceProvider.AddService<IActiveDatabase>(new ActiveDatabase(PlatformDatabase.Table));
 			InstrumentServiceProvider.AddService<IFpgaData>(new FpgaData());
 			InstrumentServiceProvider.AddService<ISystemDataService>(SystemData);
+			// IoUtils's start-up copy of the platform database, which the I/O manager sets
+			IoUtils.SystemPlatformDatabase = Physics.Instrument.PlatformDatabase;
 
 			// the library's message catalogs, under the name the library asks for
 			SAResourceManagerFactory resources = new SAResourceManagerFactory();

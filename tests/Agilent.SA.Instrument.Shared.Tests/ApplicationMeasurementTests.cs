@@ -1,10 +1,14 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Serialize;
 using Agilent.SA.Types;
+using Agilent.SA.Utils;
 using Agilent.SA.xSA;
 using Keysight.SA.Data;
+using Xsa.InstConfiguration;
 using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
@@ -37,6 +41,30 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 data.PresetDataObjects(SaveRecallType.Measurement);
                 Assert.Equal(center.DefaultValue, center.Value);
                 Assert.Equal("Signal Analyzer", meas.ToString());
+            }
+        }
+
+        [Fact]
+        public void TheApplicationsServicesAnswerThePlatformCapabilityQueries()
+        {
+            // the services as the application registers them, taken away again afterwards
+            var services = (Dictionary<Type, object>)typeof(InstrumentServiceProvider).GetField("m_services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var before = new Dictionary<Type, object>(services);
+            StaticResetHandler.ResetAll();
+            try
+            {
+                new HostServices(new XsaConfiguration(), null).Register();
+
+                Assert.True(IoUtils.ZeroSpanAvailable());
+                Assert.True(IoUtils.PreselectorAvailable());
+                Assert.True(IoUtils.IsImageProtectionAvailable);
+            }
+            finally
+            {
+                services.Clear();
+                foreach (KeyValuePair<Type, object> service in before)
+                    services.Add(service.Key, service.Value);
+                StaticResetHandler.ResetAll();
             }
         }
     }
