@@ -25,7 +25,7 @@ namespace Agilent.SA.xSA
 		/// <summary>The measurement's parameters by name, and through its parent the system's.</summary>
 		public DataDictionary DataDictionary { get; private set; }
 
-		/// <summary>The IF paths of the measurement; it keeps "IFPathSelection" in the data dictionary.</summary>
+		/// <summary>The IF paths of the measurement, in the data dictionary as "ActiveIFDB"; it keeps "IFPathSelection" there.</summary>
 		public ActiveIFDatabase ActiveIFDatabase { get; private set; }
 
 		/// <summary>
@@ -36,6 +36,7 @@ namespace Agilent.SA.xSA
 		{
 			Measurement meas = new Measurement(name, system);
 			meas.ActiveIFDatabase = new ActiveIFDatabase(meas.DataDictionary);
+			meas.DataDictionary.Add("ActiveIFDB", meas.ActiveIFDatabase);	// the key the library looks it up by
 			meas.AddParameters();
 			return meas;
 		}

@@ -45,6 +45,21 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
 
         [Fact]
+        public void TheSecondIFOfTheSelectedPathIsReadFromTheMeasurementsIFPaths()
+        {
+            using (var host = new PhysicsTestHost())
+            {
+                var system = new SystemDataService(host.PlatformDatabase);
+                InstrumentServiceProvider.AddService<ISystemDataService>(system);
+                InstrumentServiceProvider.AddService<IActiveDatabase>(new ActiveDatabase(host.PlatformDatabase));
+                DataDictionary data = Measurement.Build("Signal Analyzer", system).DataDictionary;
+
+                data.SafeGet<IEnumParameter<IFPathSelection>>("IFPathSelection").Value = IFPathSelection.B40M;
+                Assert.Equal("250 MHz", IoUtils.AuxIFOutSecondIFFreqText(data));    // the B40M path's IF, not the 322.5 MHz default
+            }
+        }
+
+        [Fact]
         public void TheApplicationsServicesAnswerThePlatformCapabilityQueries()
         {
             // the services as the application registers them, taken away again afterwards
