@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Agilent.SA.InstInterfaces;
@@ -14,7 +15,7 @@ using Xsa.InstConfiguration;
 
 namespace Agilent.SA.xSA
 {
-	public class MainForm : Form, IContainerForm, IApplicationContainer, IPresentation
+	public class MainForm : Form, IContainerForm, IApplicationContainer, IPresentation, IFrontPanelInputXA
 	{
 		private readonly TextBox _info = new TextBox();
 		private object _currentApplication;
@@ -74,6 +75,29 @@ namespace Agilent.SA.xSA
 		public UiType CurrentPresentation
 		{
 			get { return UiType.Winforms; }
+		}
+
+		/// <summary>
+		/// Front-panel key input: the key code (Keys with modifiers) is pressed on the window that has the focus,
+		/// its form seeing it first when the form previews keys.
+		/// </summary>
+		public void KeyInput(int keyCode)
+		{
+			MethodInfo onKeyDown = typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic);
+			foreach (Form form in System.Windows.Forms.Application.OpenForms)
+			{
+				if (!form.ContainsFocus)
+					continue;
+				Control focus = form;
+				while (focus is ContainerControl && ((ContainerControl)focus).ActiveControl != null)
+					focus = ((ContainerControl)focus).ActiveControl;
+				KeyEventArgs e = new KeyEventArgs((Keys)keyCode);
+				if (form.KeyPreview && focus != form)
+					onKeyDown.Invoke(form, new object[] { e });
+				if (!e.Handled && !focus.IsDisposed)
+					onKeyDown.Invoke(focus, new object[] { e });
+				return;
+			}
 		}
 	}
 }

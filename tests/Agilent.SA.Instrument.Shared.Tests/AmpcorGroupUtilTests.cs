@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Agilent.SA.InstInterfaces;
 using Agilent.SA.Utils;
 using Keysight.SA.Data;
 using Xunit;
@@ -100,6 +101,31 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.DoesNotContain("File 3", details);
             Assert.True(detailsShown);
             Assert.True(detailsHiddenAgain);
+        }
+
+        [Fact]
+        public void InTheApplicationShowDetailsGoesAsKeyInputThroughItsContainerForm()
+        {
+            // the application's main window is the container form: the details key reaches the dialog, which has the focus
+            var main = UiThread.Instance.Invoke(() => new Agilent.SA.xSA.MainForm(null));
+            InstrumentServiceProvider.AddService<IContainerForm>(main);
+            try
+            {
+                bool detailsShown = false;
+                Assert.True(Prompt(Ranges(1), form =>
+                {
+                    Button toggle = (Button)Find(form, "_btnDetails");
+                    toggle.PerformClick();
+                    detailsShown = Find(form, "_txtBoxDetails").Visible && toggle.Text == "Hide Details <<";
+                    return "_btnResume";
+                }));
+                Assert.True(detailsShown);
+            }
+            finally
+            {
+                InstrumentServiceProvider.AddService<IContainerForm>(null);
+                UiThread.Instance.Invoke(() => { main.Dispose(); return true; });
+            }
         }
 
         [Fact]
