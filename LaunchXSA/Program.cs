@@ -18,6 +18,11 @@ namespace Agilent.SA.LaunchXSA
 		[STAThread]
 		public static int Main(string[] args)
 		{
+			// Mono keeps event log entries only in a local event log; unless one is set, the one in the user's instrument folder
+			if (Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE") == null)
+				Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(
+					Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Keysight", SaveRecallHelper.InstrumentFolderName, "EventLog"));
+
 			// the process configurations are read while the command line is parsed
 			InstrumentServiceProvider.AddService<IxSAConfiguration>(new XsaConfiguration());
 

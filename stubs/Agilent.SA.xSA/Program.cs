@@ -3,10 +3,12 @@
 // measurement, runs the SCPI program messages of its standard input and shows its main window until
 // that input ends or the window is closed.
 using System;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Instrument.Shared.Logging;
+using Agilent.SA.Utils;
 using Xsa.InstConfiguration;
 
 namespace Agilent.SA.xSA
@@ -25,6 +27,11 @@ namespace Agilent.SA.xSA
 		[STAThread]
 		public static int Main(string[] args)
 		{
+			// Mono keeps event log entries only in a local event log; unless one is set, the one in the user's instrument folder
+			if (Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE") == null)
+				Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(
+					Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Keysight", SaveRecallHelper.InstrumentFolderName, "EventLog"));
+
 			// a crash is reported through ErrorReporter.exe, which ends the application
 			InstrumentServiceProvider.AddService<IScpiServer>(ScpiServer);
 			AppDomain.CurrentDomain.UnhandledException += (sender, e) => OnCrash(e.ExceptionObject as Exception);

@@ -76,6 +76,46 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
 
         [Fact]
+        public void TheApplicationStartedAsItIsKeepsItsEntriesInTheUsersInstrumentFolder()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "sa-home-" + Guid.NewGuid().ToString("N"));
+            string notAFolder = Path.Combine(home, "not-a-folder");
+            Directory.CreateDirectory(home);
+            File.WriteAllText(notAFolder, "");
+            string oldLog = Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE");
+            try
+            {
+                DirectoryInfo tests = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                string programs = Path.GetFullPath(Path.Combine(tests.FullName, "../../../../../bin", tests.Parent.Name));
+                var start = new ProcessStartInfo("mono", "\"" + Path.Combine(programs, "Agilent.SA.xSA.exe") + "\" /Process:SA")
+                {
+                    WorkingDirectory = home, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+                };
+                start.EnvironmentVariables["HOME"] = home;
+                start.EnvironmentVariables.Remove("MONO_EVENTLOG_TYPE");
+                using (Process app = Process.Start(start))
+                {
+                    app.ErrorDataReceived += (s, e) => { };
+                    app.BeginErrorReadLine();
+                    // a state file under a file: SerializeService posts the error and logs the exception
+                    app.StandardInput.Write(":MMEM:STOR:STAT \"" + Path.Combine(notAFolder, "a.state") + "\"\n");
+                    app.StandardInput.Close();
+                    app.StandardOutput.ReadToEnd();
+                    Assert.True(app.WaitForExit(60000));
+                }
+
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(home, "Keysight", "Instrument", "EventLog"));
+                using (var log = new EventLog("Application"))
+                    Assert.Contains(log.Entries.Cast<EventLogEntry>(), e => e.Source == "SA" && e.Message.Contains("SerializeService.Save(): System.IO.IOException"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", oldLog);
+                Directory.Delete(home, true);
+            }
+        }
+
+        [Fact]
         public void ExceptionTextListsInnerAndEmbeddedExceptions()
         {
             Exception thrown;
