@@ -4,9 +4,11 @@
 using System;
 using System.Collections;
 using System.IO;
+using Agilent.SA.InstInterfaces;
 using Agilent.SA.Serialize;
 using Agilent.SA.Utils;
 using Agilent.Scpi.DynamicCommunication;
+using Keysight.Ccl.Api;
 using Keysight.Ccl.Api.UI;
 using Keysight.Ccl.Api.UI.Scpi;
 using Keysight.Ccl.Api.UI.UIAdapters;
@@ -53,13 +55,17 @@ namespace Agilent.SA.xSA
 		private void StoreState(string file)
 		{
 			string path = StatePath(file);
+			if (path == null)
+				return;
 			FileType type = Path.GetExtension(path).ToLower() == ".xml" ? FileType.Soap : FileType.Binary;
 			SerializeService.Save(_measurement.GetDataCollection((int)SaveRecallType.Measurement), path, type);
 		}
 
 		private void LoadState(string file)
 		{
-			Recall(SerializeService.Recall(StatePath(file)));
+			string path = StatePath(file);
+			if (path != null)
+				Recall(SerializeService.Recall(path));
 		}
 
 		private void Recall(Hashtable state)
@@ -69,10 +75,14 @@ namespace Agilent.SA.xSA
 				_measurement.SetDataCollection(state);
 		}
 
-		/// <summary>A file name without a folder is in the application's state folder.</summary>
+		/// <summary>A file name without a folder is in the application's state folder; an empty name posts the file name error and gives null.</summary>
 		private static string StatePath(string file)
 		{
-			return Path.Combine(SaveRecallHelper.GetStateDefaultDirectory("SA"), file);
+			string path = Path.Combine(SaveRecallHelper.GetStateDefaultDirectory("SA"), file);
+			if (file.Length > 0)
+				return path;
+			InstrumentServiceProvider.GetService<IMessageService>().PostErrorMsg(ScpiStatusNumber.FileNameError, path);
+			return null;
 		}
 	}
 }

@@ -73,5 +73,15 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 "0,\"No error\"",
             }, output.Trim().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
         }
+
+        [Fact]
+        public void AnEmptyStateFileNamePostsTheFileNameError()
+        {
+            string folder = SaveRecallHelper.GetStateDefaultDirectory("SA");
+            string[] output = Run(":MMEM:STOR:STAT \"\"\n:MMEM:LOAD:STAT \"\"\n:SYST:ERR?\n:SYST:ERR?\n:SYST:ERR?\n").Trim().Split('\n');
+
+            Assert.Equal(new[] { "-257,\"" + folder + "\"", "-257,\"" + folder + "\"", "0,\"No error\"" }, output);
+            Assert.False(File.Exists(folder));     // no file stands where the state folder belongs
+        }
     }
 }
