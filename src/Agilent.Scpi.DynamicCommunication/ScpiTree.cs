@@ -16,14 +16,14 @@ namespace Agilent.Scpi.DynamicCommunication
         private readonly ScpiNode m_root = new ScpiNode();
 
         /// <summary>
-        /// Posts a SCPI error (number and text) to the instrument's error queue.
+        /// Posts a SCPI error (number and text, its lines joined onto one) to the instrument's error queue.
         /// </summary>
         private static void PostError(int number, string text)
         {
             IMessageService messageService = InstrumentServiceProvider.GetService<IMessageService>();
             if (messageService != null)
             {
-                messageService.PostErrorMsg((ScpiStatusNumber)number, text);
+                messageService.PostErrorMsg((ScpiStatusNumber)number, string.Join(" ", text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)));
             }
         }
 

@@ -1,8 +1,13 @@
+using System;
 using System.Collections.Generic;
+using Agilent.SA.Serialize;
+using Agilent.SA.Utils;
 using Agilent.SA.InstInterfaces;
 using Agilent.Scpi.DynamicCommunication;
 using Keysight.Ccl.Api;
 using Keysight.Ccl.Api.UI;
+using Keysight.Ccl.Api.UI.Scpi;
+using Keysight.Ccl.Api.UI.UIAdapters;
 using Keysight.SA.AppCommon;
 using Keysight.SA.Data;
 using Xunit;
@@ -181,6 +186,22 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Empty(Run(":AVER:COUN 1,2;COUN?", errors));
             Assert.Equal(new[] { "-222,Data out of range;3 values expected" }, errors.Errors);
             Assert.Equal(5, counts[0].Value);
+        }
+
+        [Fact]
+        public void AnErrorTextOfSeveralLinesIsPostedOnOneLine()
+        {
+            // *SAV as the application joins it: the register index check's message has three lines
+            var errors = new ErrorQueue();
+            var register = new ScpiNumericParameter<int>(new IntDataElement(0));
+            Action<int> save = r => SerializeService.ConvertRegisterIndexToFileName(r, ".state");
+            ScpiUtil.CreateOrUpdateNode(m_tree, "*SAV", new ScpiCommand(new ScpiParameter[] { register }, new CommandUIAction(save, null, register.Setting)), null);
+
+            Run("*SAV 200", errors);
+            string error = Assert.Single(errors.Errors);
+            Assert.StartsWith("-222,Data out of range;The register index must be between 0 and 127. ", error);
+            Assert.EndsWith(" Actual value was 200.", error);
+            Assert.DoesNotContain("\n", error);
         }
     }
 }
