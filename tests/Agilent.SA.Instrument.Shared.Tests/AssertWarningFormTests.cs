@@ -36,19 +36,19 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 main.Shown += delegate
                 {
                     for (int i = 0; i < 2; i++)
-                        AssertUtil.DebugAssertWarning(false, new AssertWarningEntry("Markers", "peak not found"));
-                    AssertUtil.DebugAssertWarning(false, new AssertWarningEntry("Trace", new InvalidOperationException("no data")));
-                    AssertUtil.DebugAssertWarning(true, new AssertWarningEntry("Trace", "holds"));
+                        AssertUtil.DebugAssertWarning("Markers", false, "peak not found");
+                    AssertUtil.DebugAssertWarning("Trace", false, new InvalidOperationException("no data"));
+                    AssertUtil.DebugAssertWarning("Trace", true, "holds");
                     poll.Start();
                 };
                 poll.Tick += delegate
                 {
                     Form form = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "AssertWarningForm");
-                    if ((AssertWarningForm.WarningCount < 2 || form == null) && ++ticks < 100)
+                    if ((AssertUtil.DebugAssertWarningCount < 2 || form == null) && ++ticks < 100)
                         return;
                     poll.Stop();
-                    count = AssertWarningForm.WarningCount;
-                    written = AssertWarningForm.WriteWarnings();
+                    count = AssertUtil.DebugAssertWarningCount;
+                    written = AssertUtil.GetDebugAssertWarnings();
                     if (form != null)
                     {
                         shown = form.Visible;
@@ -58,7 +58,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
                         form.Close();
                     }
                     container = main.DesktopBounds;
-                    AssertWarningForm.Clear();
+                    AssertUtil.ClearDebugAssertWarningHistory();
                     main.Close();
                     main.Dispose();
                     InstrumentServiceProvider.AddService<IContainerForm>(null);
@@ -80,6 +80,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Contains("===================", written);
             Assert.Contains("no data", written);
             Assert.DoesNotContain("holds", written);
+            Assert.Contains("WarningsOpenTheWindowBesideTheContainerAndMergeRepeats", written);   // the trace starts at the caller
         }
     }
 }

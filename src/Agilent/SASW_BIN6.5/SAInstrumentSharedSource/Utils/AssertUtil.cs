@@ -26,33 +26,40 @@ namespace Agilent.SA.Utils
         [Conditional("DEBUG")]
         public static void DebugAssertWarning(string key, bool condition, string message)
         {
+            DebugAssertWarning(condition, new AssertWarningEntry(key, message));
         }
 
         [Conditional("DEBUG")]
         public static void DebugAssertWarning(string key, bool condition, string message, int skipFrames)
         {
+            DebugAssertWarning(condition, new AssertWarningEntry(key, message, skipFrames));
         }
 
         [Conditional("DEBUG")]
         public static void DebugAssertWarning(string key, bool condition, string message, int skipFrames, bool logToEventLog)
         {
+            DebugAssertWarning(condition, new AssertWarningEntry(key, message, null, skipFrames, logToEventLog));
         }
 
         [Conditional("DEBUG")]
         public static void DebugAssertWarning(string key, bool condition, string message, StackTrace stackTrace, bool displayPartialTrace)
         {
+            DebugAssertWarning(condition, new AssertWarningEntry(key, message, stackTrace, displayPartialTrace));
         }
         [Conditional("DEBUG")]
         public static void DebugAssertWarning(string key, bool condition, Exception ex)
         {
+            DebugAssertWarning(condition, new AssertWarningEntry(key, ex));
         }
         [Conditional("DEBUG")]
         public static void DebugAssertWarning(string key, bool condition, string message, Exception ex)
         {
+            DebugAssertWarning(condition, new AssertWarningEntry(key, message, ex));
         }
         [Conditional("DEBUG")]
         public static void DebugAssertWarning(string key, bool condition, string message, Exception ex, int skipFrames, bool logToEventLog)
         {
+            DebugAssertWarning(condition, new AssertWarningEntry(key, message, ex, skipFrames, logToEventLog));
         }
         [Conditional("DEBUG")]
         internal static void DebugAssertWarning(bool condition, AssertWarningEntry warning)
@@ -76,25 +83,27 @@ namespace Agilent.SA.Utils
 
         public static void DebugAssertWarningFormToFront()
         {
+            AssertWarningForm.FormToFront();
         }
 
         public static int DebugAssertWarningCount
         {
             get
             {
-                int result = 0;
+                int result = AssertWarningForm.WarningCount;
                 return result;
             }
         }
 
         public static string GetDebugAssertWarnings()
         {
-            string result = string.Empty;
+            string result = AssertWarningForm.WriteWarnings();
             return result;
         }
 
         public static void ClearDebugAssertWarningHistory()
         {
+            AssertWarningForm.Clear();
         }
     }
 }
