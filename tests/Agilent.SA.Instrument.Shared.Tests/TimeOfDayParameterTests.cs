@@ -16,6 +16,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
             public List<string> Errors = new List<string>();
             public void PostErrorMsg(ScpiStatusNumber status, string message) { Errors.Add((int)status + "," + message); }
             public void PostErrorMsg(ScpiStatusNumber status, System.Resources.ResourceManager resourceManager, string key, params object[] args) { }
+            public void PostErrorMsg(ScpiStatusNumber status, System.Enum id) { }
+            public void PostErrorMsg(ScpiStatusNumber status, System.Resources.ResourceManager resourceManager, System.Enum id, params object[] args) { }
             public void PostAdvisoryMsg(string message) { }
         }
 
@@ -32,14 +34,14 @@ namespace Agilent.SA.Instrument.Shared.Tests
             InstrumentServiceProvider.AddService<IMessageService>(errors);
             try
             {
-                Assert.Equal(new[] { "\"11:30:15.250000\"" }, tree.Execute(":SYST:TIME \"11:30:15.25\";TIME?"));
-                Assert.Equal(113015.25, time.Value, 6);
-                Assert.Equal(11, time.Hour);
+                Assert.Equal(new[] { "\"13:30:15.250000\"" }, tree.Execute(":SYST:TIME \"13:30:15.25\";TIME?"));
+                Assert.Equal(133015.25, time.Value, 6);
+                Assert.Equal(13, time.Hour);
 
                 tree.Execute(":SYST:TIME \"11:75:00\"");
                 tree.Execute(":SYST:TIME \"noon\"");
                 Assert.Equal(new[] { "-224,Invalid argument '11:75:00'.", "-224,Invalid argument 'noon'." }, errors.Errors);
-                Assert.Equal("11:30:15.250000", time.FormattedString);
+                Assert.Equal("13:30:15.250000", time.FormattedString);
             }
             finally
             {

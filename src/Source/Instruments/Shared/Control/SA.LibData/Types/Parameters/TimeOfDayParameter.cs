@@ -357,8 +357,7 @@ namespace Keysight.SA.Data
             if (!int.TryParse(parts[0], out hour) || 
                 !int.TryParse(parts[1], out minute) ||
                 !double.TryParse(parts[2], NumberStyles.Any, CultureInfo.InvariantCulture, out second) ||
-                hour > 12 ||
-                hour < -12 ||
+                !IsValidTime(hour, minute, second) ||
                 minute > 59 ||
                 minute < 0 ||
                 second > 59.999999 ||
