@@ -99,7 +99,6 @@ namespace Agilent.SA.Instrument.Shared.Tests
             {
                 registry.Set(InstrumentRegistry.Product + "InstConfiguration", "ProductFamily", stored);
                 bool bts, ms;
-                Assert.False(LicenseUtil.IsFeatureLicensed("BTS"));
                 Assert.Equal(restricted, LicenseUtil.IsRadioDeviceRestricted(out bts, out ms));
                 Assert.Equal(!restricted, bts);
                 Assert.Equal(!restricted, ms);

@@ -451,7 +451,7 @@ namespace Agilent.SA.Utils
             if (InstrumentProductFamily == ProductFamilyEnum.PXA1x20 && config.PhysicsImplementation == PhysicsImplementationEnum.VSASigGen
                 || InstrumentProductFamily == ProductFamilyEnum.VectorXSeries )
             {
-                var hwos = m_licenseHandler.GetHardwareOptionList(false);
+                var hwos = ValidLicenseHandler ? m_licenseHandler.GetHardwareOptionList(false) : string.Empty;
                 if (hwos.Contains("BTS")) isBtsAllowed = true;
                 if (hwos.Contains("MSS")) isMsAllowed = true;
             }
