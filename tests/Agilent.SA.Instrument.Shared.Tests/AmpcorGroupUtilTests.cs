@@ -35,7 +35,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
             return form.Controls.Find(name, true).Single();
         }
 
-        // Shows the break dialog on a UI thread; once it is up, 'act' works it and names the button that closes it.
+        // Shows the break dialog on a UI thread; once it is up, 'act' works it and names the button that closes it (when still open).
         private static bool Prompt(DataDictionary data, Func<Form, string> act)
         {
             bool result = false;
@@ -59,7 +59,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
                     {
                         failure = ex;
                     }
-                    ((Button)Find(form, close)).PerformClick();
+                    if (!form.IsDisposed)
+                        ((Button)Find(form, close)).PerformClick();
                 };
                 poll.Start();
                 result = AmpcorGroupUtil.PromptBreakMessage(data, "Resume Scan", "Stop Scan");
@@ -108,6 +109,14 @@ namespace Agilent.SA.Instrument.Shared.Tests
             string details = null;
             Assert.False(Prompt(Ranges(0), form => { details = Find(form, "_txtBoxDetails").Text; return "_btnStop"; }));
             Assert.DoesNotContain("Just Finished", details);    // the first range has none before it
+        }
+
+        [Fact]
+        public void TheResumeKeyResumes()
+        {
+            // Ctrl+Shift+F3 reaches the dialog's key handler as a key press does
+            var keyDown = typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            Assert.True(Prompt(Ranges(1), form => { keyDown.Invoke(form, new object[] { new KeyEventArgs(Keys.Control | Keys.Shift | Keys.F3) }); return "_btnStop"; }));
         }
 
         [Fact]

@@ -120,13 +120,11 @@ namespace Agilent.SA.Instrument.Shared.Utils
 
             if ((e.KeyCode == Keys.F3) && (e.Shift) && (e.Control))
             {
-                _buttonResult = DialogResult.OK;
-                _msgBox.Dispose();
+                _btnResume.PerformClick();
             }
             if ((e.KeyCode == Keys.F4) && (e.Shift) && (e.Control))
             {
-                _buttonResult = DialogResult.Cancel;
-                _msgBox.Dispose();
+                _btnStop.PerformClick();
             }
         }
 
