@@ -1,3 +1,4 @@
+using System;
 using System.Resources;
 using Keysight.Ccl.Api;
 
@@ -13,6 +14,12 @@ namespace Agilent.SA.InstInterfaces
 
 		/// <summary>Posts an error whose text is the resource under key, formatted with args.</summary>
 		void PostErrorMsg(ScpiStatusNumber status, ResourceManager resourceManager, string key, params object[] args);
+
+		/// <summary>Posts an error whose text is the resource named by id in the common catalog.</summary>
+		void PostErrorMsg(ScpiStatusNumber status, Enum id);
+
+		/// <summary>Posts an error whose text is the resource named by id, formatted with args.</summary>
+		void PostErrorMsg(ScpiStatusNumber status, ResourceManager resourceManager, Enum id, params object[] args);
 
 		/// <summary>Posts an advisory message (no error queue entry).</summary>
 		void PostAdvisoryMsg(string message);

@@ -33,6 +33,17 @@ namespace Agilent.SA.xSA
 			PostErrorMsg(status, text != null && args != null && args.Length > 0 ? string.Format(CultureInfo.CurrentCulture, text, args) : text ?? key);
 		}
 
+		/// <summary>The text is the id's resource in the common catalog.</summary>
+		public void PostErrorMsg(ScpiStatusNumber status, Enum id)
+		{
+			PostErrorMsg(status, null, id);
+		}
+
+		public void PostErrorMsg(ScpiStatusNumber status, ResourceManager resourceManager, Enum id, params object[] args)
+		{
+			PostErrorMsg(status, resourceManager ?? Agilent.SA.Application.ApplicationResourceHelper.GetResourceManager(id), id.ToString(), args);
+		}
+
 		public void PostAdvisoryMsg(string message)
 		{
 			Console.Error.WriteLine(message);

@@ -27,6 +27,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
             public List<string> Errors = new List<string>();
             public void PostErrorMsg(ScpiStatusNumber status, string message) { Errors.Add((int)status + "," + message); }
             public void PostErrorMsg(ScpiStatusNumber status, System.Resources.ResourceManager resourceManager, string key, params object[] args) { }
+            public void PostErrorMsg(ScpiStatusNumber status, System.Enum id) { }
+            public void PostErrorMsg(ScpiStatusNumber status, System.Resources.ResourceManager resourceManager, System.Enum id, params object[] args) { }
             public void PostAdvisoryMsg(string message) { }
         }
 

@@ -38,6 +38,9 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Errors.Add(new KeyValuePair<ScpiStatusNumber, string>(status, string.Format(resourceManager.GetString(key), args)));
         }
 
+        public void PostErrorMsg(ScpiStatusNumber status, System.Enum id) { PostErrorMsg(status, Agilent.SA.Application.ApplicationResourceHelper.GetResourceManager(id), id); }
+        public void PostErrorMsg(ScpiStatusNumber status, ResourceManager resourceManager, System.Enum id, params object[] args) { PostErrorMsg(status, resourceManager, id.ToString(), args); }
+
         public void PostAdvisoryMsg(string message)
         {
         }

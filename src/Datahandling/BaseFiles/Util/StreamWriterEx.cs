@@ -516,7 +516,7 @@ namespace Agilent.SA.Serialize
                         InstInterfaces.InstrumentServiceProvider.GetService<InstInterfaces.IMessageService>();
                     msgService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.FileNameError, 
                         Application.ApplicationResourceHelper.GetResourceManager(Application.ResourceCatalog.files.Common.CommonResources.UnexpectedFileExtension),
-                        Application.ResourceCatalog.files.Common.CommonResources.UnexpectedFileExtension.ToString(), 
+                        Application.ResourceCatalog.files.Common.CommonResources.UnexpectedFileExtension, 
                         GetValidFileExtensions(index, false));
                     return false;
                 }
@@ -589,7 +589,7 @@ namespace Agilent.SA.Serialize
                         InstInterfaces.InstrumentServiceProvider.GetService<InstInterfaces.IMessageService>();
                     msgService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.FileNameError,
                         Application.ApplicationResourceHelper.GetResourceManager(Application.ResourceCatalog.files.Common.CommonResources.UnexpectedFileExtension),
-                        Application.ResourceCatalog.files.Common.CommonResources.UnexpectedFileExtension.ToString(), 
+                        Application.ResourceCatalog.files.Common.CommonResources.UnexpectedFileExtension, 
                         GetValidFileExtensions(index, true));
                     return false;
                 }
@@ -791,7 +791,7 @@ namespace Agilent.SA.Serialize
                         InstInterfaces.InstrumentServiceProvider.GetService<InstInterfaces.IMessageService>();
                 msgService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.MassStorageError, 
                     Application.ApplicationResourceHelper.GetResourceManager(Application.ResourceCatalog.files.Common.CommonResources.DirectoryNotFoundCommon),
-                    Application.ResourceCatalog.files.Common.CommonResources.DirectoryNotFoundCommon.ToString(), 
+                    Application.ResourceCatalog.files.Common.CommonResources.DirectoryNotFoundCommon, 
                     dir);
                 return false;
             }

@@ -610,7 +610,7 @@ namespace Agilent.SA.Utils
             if (bError)
             {
                 IMessageService messageSvc = InstrumentServiceProvider.GetService<IMessageService>();
-                messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, ApplicationResourceHelper.GetMessage(Common.CommonResources.MixerBiasOptionNotAvailable));
+                messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, Common.CommonResources.MixerBiasOptionNotAvailable);
             }
         }
 
@@ -619,7 +619,7 @@ namespace Agilent.SA.Utils
             if (bError)
             {
                 IMessageService messageSvc = InstrumentServiceProvider.GetService<IMessageService>();
-                messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, ApplicationResourceHelper.GetMessage(Common.CommonResources.MixerPresetsNotAvailable));
+                messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, Common.CommonResources.MixerPresetsNotAvailable);
             }
         }
 
@@ -628,7 +628,7 @@ namespace Agilent.SA.Utils
             if (bError)
             {
                 IMessageService messageSvc = InstrumentServiceProvider.GetService<IMessageService>();
-                messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, ApplicationResourceHelper.GetMessage(Common.CommonResources.HarmonicTableEditorNotAvailable));
+                messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, Common.CommonResources.HarmonicTableEditorNotAvailable);
             }
         }
 
@@ -637,20 +637,20 @@ namespace Agilent.SA.Utils
             if (bError)
             {
                 IMessageService messageSvc = InstrumentServiceProvider.GetService<IMessageService>();
-                messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, ApplicationResourceHelper.GetMessage(Common.CommonResources.LODoublerNotAvailable));
+                messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, Common.CommonResources.LODoublerNotAvailable);
             }
         }
 
         public static void PostErrorMsg_HarmonicSwitchingLimit(Boolean bError, String minMax, String limit)
         {
             IMessageService messageSvc = InstrumentServiceProvider.GetService<IMessageService>();
-            messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, ApplicationResourceHelper.GetResourceManager(Common.CommonResources.ValueLimitedForHarmonicSwitching), Common.CommonResources.ValueLimitedForHarmonicSwitching.ToString(), minMax, limit);
+            messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, ApplicationResourceHelper.GetResourceManager(Common.CommonResources.ValueLimitedForHarmonicSwitching), Common.CommonResources.ValueLimitedForHarmonicSwitching, minMax, limit);
         }
 
         public static void PostErrorMsg_FreqBandsMustBeContiguous()
         {
             IMessageService messageSvc = InstrumentServiceProvider.GetService<IMessageService>();
-            messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, ApplicationResourceHelper.GetMessage(Common.CommonResources.FreqBandsMustBeContiguous));
+            messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, Common.CommonResources.FreqBandsMustBeContiguous);
         }
 
         public static void PostErrorMsg_MixerPathNotAvailable(Boolean bError)
@@ -658,7 +658,7 @@ namespace Agilent.SA.Utils
             if (bError)
             {
                 IMessageService messageSvc = InstrumentServiceProvider.GetService<IMessageService>();
-                messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, ApplicationResourceHelper.GetMessage(Common.CommonResources.MixerPathCoaxOpticonNotAvailable));
+                messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, Common.CommonResources.MixerPathCoaxOpticonNotAvailable);
             }
         }
 
