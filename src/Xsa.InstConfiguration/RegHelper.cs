@@ -80,12 +80,6 @@ namespace Xsa.InstConfiguration
 			return true;
 		}
 
-		/// <summary>Writes a value, creating the key when it is missing.</summary>
-		public static void SetKeyValue<T>(RegistryKeys key, string valueName, T value)
-		{
-			SetKeyValue(key, valueName, null, value);
-		}
-
 		/// <summary>Writes a value under a sub key of the key, creating them when missing.</summary>
 		public static void SetKeyValue<T>(RegistryKeys key, string valueName, string subKey, T value)
 		{

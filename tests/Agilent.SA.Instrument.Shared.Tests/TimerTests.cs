@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading;
-using Xsa.InstConfiguration;
 using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
@@ -11,17 +10,16 @@ namespace Agilent.SA.Instrument.Shared.Tests
     public class TimerTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "TimerTests-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_previousConfigFile;
+        private readonly InstrumentRegistry m_registry = new InstrumentRegistry();
 
         public TimerTests()
         {
             Directory.CreateDirectory(m_folder);
-            RegHelper.TryGetKeyValue(RegistryKeys.AppCommon, "TimerConfigFile", out m_previousConfigFile);
         }
 
         public void Dispose()
         {
-            RegHelper.SetKeyValue(RegistryKeys.AppCommon, "TimerConfigFile", m_previousConfigFile ?? "");
+            m_registry.Dispose();
             Directory.Delete(m_folder, true);
         }
 
@@ -32,7 +30,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
             File.WriteAllText(configFile, string.Format(
                 "<configuration><timerLogFolder loggingEnabled=\"{0}\" databaseEnabled=\"{1}\">{2}</timerLogFolder></configuration>",
                 loggingEnabled, databaseEnabled, logFolder));
-            RegHelper.SetKeyValue(RegistryKeys.AppCommon, "TimerConfigFile", configFile);
+            m_registry.Set(InstrumentRegistry.Product + "AppCommon", "TimerConfigFile", configFile);
             return logFolder;
         }
 
@@ -76,7 +74,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
         [Fact]
         public void WithoutAConfigurationItTimesAndMarksOnlyIntoItsTable()
         {
-            RegHelper.SetKeyValue(RegistryKeys.AppCommon, "TimerConfigFile", "");
+            m_registry.Set(InstrumentRegistry.Product + "AppCommon", "TimerConfigFile", "");
             using (CodeTimer.Timer timer = new CodeTimer.Timer())
             {
                 timer.Mark("not kept");
