@@ -2,7 +2,6 @@
 // which cannot be had here. It refuses every licence and every licence property and lists no options,
 // always: nothing in it can be set to grant one.
 using System;
-using System.Collections.Generic;
 using Agilent.SA.LicenseHandlerInterfaces;
 using Agilent.SA.LogicalLicenseInterfaces;
 
@@ -10,9 +9,6 @@ namespace Agilent.SA.LicenseServer
 {
 	public sealed class RefusingLicenseHandler : ILicenseHandler
 	{
-		private readonly object m_lock = new object();
-		private readonly Dictionary<string, List<EventHandler>> m_subscribers = new Dictionary<string, List<EventHandler>>();
-
 		/// <summary>Every feature is known and refused: not licensed, no property.</summary>
 		public ILogicalLicenseInfo GetLicenseInfo(string featureKey)
 		{
@@ -40,19 +36,9 @@ namespace Agilent.SA.LicenseServer
 			return string.Empty;
 		}
 
-		/// <summary>Keeps the subscription; no licence ever changes state, so it is never called.</summary>
+		/// <summary>No licence ever changes state, so a subscriber is never called.</summary>
 		public void Subscribe(string featureKey, EventHandler handler)
 		{
-			lock (m_lock)
-			{
-				List<EventHandler> handlers;
-				if (!m_subscribers.TryGetValue(featureKey, out handlers))
-				{
-					handlers = new List<EventHandler>();
-					m_subscribers.Add(featureKey, handlers);
-				}
-				handlers.Add(handler);
-			}
 		}
 
 		private sealed class RefusedLicense : ILogicalLicenseInfo
