@@ -22,13 +22,20 @@ namespace Agilent.SA.Instrument.Shared.Tests
             InstrumentServiceProvider.AddService<IMessageService>(null);
         }
 
+        /// <summary>The measurement as the application builds it over its registered system data service.</summary>
+        private static Measurement Built(PhysicsTestHost host, out SystemDataService system)
+        {
+            system = new SystemDataService(host.PlatformDatabase);
+            InstrumentServiceProvider.AddService<ISystemDataService>(system);
+            InstrumentServiceProvider.AddService<IActiveDatabase>(new ActiveDatabase(host.PlatformDatabase));
+            return Measurement.Build("Signal Analyzer", system);
+        }
+
         /// <summary>The measurement on the SCPI tree that the application types its standard input at.</summary>
         private static ScpiTree Typed(PhysicsTestHost host, out Measurement meas)
         {
-            var system = new SystemDataService(host.PlatformDatabase);
-            InstrumentServiceProvider.AddService<ISystemDataService>(system);
-            InstrumentServiceProvider.AddService<IActiveDatabase>(new ActiveDatabase(host.PlatformDatabase));
-            meas = Measurement.Build("Signal Analyzer", system);
+            SystemDataService system;
+            meas = Built(host, out system);
             var messages = new MessageService();
             InstrumentServiceProvider.AddService<IMessageService>(messages);
             return new ScpiInput(messages, meas.DataDictionary).ScpiTree;
@@ -81,10 +88,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
             using (var host = new PhysicsTestHost())
             {
                 // as the application registers its system data service and builds its measurement
-                var system = new SystemDataService(host.PlatformDatabase);
-                InstrumentServiceProvider.AddService<ISystemDataService>(system);
-                InstrumentServiceProvider.AddService<IActiveDatabase>(new ActiveDatabase(host.PlatformDatabase));
-                Measurement meas = Measurement.Build("Signal Analyzer", system);
+                SystemDataService system;
+                Measurement meas = Built(host, out system);
                 DataDictionary data = meas.DataDictionary;
 
                 Assert.Same(host.PlatformDatabase, data.SafeGet<Hashtable>("PlatformDatabase"));
@@ -106,10 +111,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
         {
             using (var host = new PhysicsTestHost())
             {
-                var system = new SystemDataService(host.PlatformDatabase);
-                InstrumentServiceProvider.AddService<ISystemDataService>(system);
-                InstrumentServiceProvider.AddService<IActiveDatabase>(new ActiveDatabase(host.PlatformDatabase));
-                DataDictionary data = Measurement.Build("Signal Analyzer", system).DataDictionary;
+                SystemDataService system;
+                DataDictionary data = Built(host, out system).DataDictionary;
 
                 data.SafeGet<IEnumParameter<IFPathSelection>>("IFPathSelection").Value = IFPathSelection.B40M;
                 Assert.Equal("250 MHz", IoUtils.AuxIFOutSecondIFFreqText(data));    // the B40M path's IF, not the 322.5 MHz default
