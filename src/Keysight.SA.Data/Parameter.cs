@@ -316,19 +316,19 @@ namespace Keysight.SA.Data
         }
 
         /// <summary>
-        /// The query that answers the parameter's value.
+        /// The query that answers the parameter's value; none where the value has no SCPI form.
         /// </summary>
         protected virtual ScpiQuery OnCreateScpiQuery(ScpiParameter scpiParameter)
         {
-            return new ScpiQuery(null, null, scpiParameter);
+            return scpiParameter == null ? null : new ScpiQuery(null, null, scpiParameter);
         }
 
         /// <summary>
-        /// The command that sets the parameter's value.
+        /// The command that sets the parameter's value; none where the value has no SCPI form.
         /// </summary>
         protected virtual SAScpiCommand OnCreateScpiCommand(ScpiParameter scpiParameter)
         {
-            return new SAScpiCommand(null, new ScpiParameter[] { scpiParameter }, null);
+            return scpiParameter == null ? null : new SAScpiCommand(null, new ScpiParameter[] { scpiParameter }, null);
         }
 
         private ScpiParameter m_ScpiParameter;

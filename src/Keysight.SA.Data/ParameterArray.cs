@@ -124,14 +124,17 @@ namespace Keysight.SA.Data
             numericSuffix.MaxValue = Math.Max(1, Size);
         }
 
+        /// <summary>
+        /// The query and the command of the selected element; none where the elements have no SCPI form.
+        /// </summary>
         protected virtual ScpiQuery OnCreateScpiQuery(ScpiParameterArray parameterArray, SANumericSuffixDataElement numericSuffixDataElement)
         {
-            return new ScpiQuery(null, null, parameterArray);
+            return parameterArray == null ? null : new ScpiQuery(null, null, parameterArray);
         }
 
         protected virtual SAScpiCommand OnCreateScpiCommand(ScpiParameterArray parameterArray, SANumericSuffixDataElement numericSuffixDataElement)
         {
-            return new SAScpiCommand(null, new ScpiParameter[] { parameterArray }, null);
+            return parameterArray == null ? null : new SAScpiCommand(null, new ScpiParameter[] { parameterArray }, null);
         }
 
         /// <summary>
@@ -171,7 +174,8 @@ namespace Keysight.SA.Data
             if (m_ScpiParameterArray == null)
             {
                 OnCreatingScpiNode(numericSuffix);
-                m_ScpiParameterArray = new ScpiParameterArray(Keysight.SA.AppCommon.ScpiExtender.CreateScpiParameter(CreateParameter()), new ElementValues(this, numericSuffix));
+                ScpiParameter element = Keysight.SA.AppCommon.ScpiExtender.CreateScpiParameter(CreateParameter());
+                m_ScpiParameterArray = element == null ? null : new ScpiParameterArray(element, new ElementValues(this, numericSuffix));
             }
             return m_ScpiParameterArray;
         }

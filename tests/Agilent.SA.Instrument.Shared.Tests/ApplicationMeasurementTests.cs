@@ -79,6 +79,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 Assert.Equal(new[] { "1000000000", "0.002" }, answers.GetRange(0, 2));
                 Assert.StartsWith("-131,", answers[2]);
                 Assert.StartsWith("-131,", answers[3]);
+                tree.Execute(":TraceData?");    // a list value has no SCPI form
+                Assert.StartsWith("-113,", tree.Execute(":SYST:ERR?")[0]);
             }
         }
 
