@@ -79,8 +79,11 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 Assert.Equal(new[] { "1000000000", "0.002" }, answers.GetRange(0, 2));
                 Assert.StartsWith("-131,", answers[2]);
                 Assert.StartsWith("-131,", answers[3]);
-                tree.Execute(":TraceData?");    // a list value has no SCPI form
-                Assert.StartsWith("-113,", tree.Execute(":SYST:ERR?")[0]);
+                tree.Execute(":TraceData?");    // a list value has no SCPI form, alone or in an array
+                tree.Execute(":CorrectionAmplitudes2 1,2");
+                answers = tree.Execute(":SYST:ERR?;:SYST:ERR?");
+                Assert.StartsWith("-113,", answers[0]);
+                Assert.StartsWith("-113,", answers[1]);
             }
         }
 
