@@ -24,8 +24,10 @@ namespace Agilent.SA.Instrument.Shared.Tests
         public void Dispose()
         {
             Directory.Delete(_folder, true);
-            foreach (string file in Directory.GetFiles(SaveRecallHelper.GetStateDefaultDirectory("SA"), _name + ".*"))
-                File.Delete(file);
+            string states = SaveRecallHelper.GetStateDefaultDirectory("SA");
+            if (Directory.Exists(states))
+                foreach (string file in Directory.GetFiles(states, _name + ".*"))
+                    File.Delete(file);
         }
 
         private string Run(string commands)
