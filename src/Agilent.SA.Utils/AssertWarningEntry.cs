@@ -157,8 +157,8 @@ namespace Agilent.SA.Utils
                         validFramesEmitted++;
                     }
 
-                    // if we passed the maximum requested partial frames
-                    if (validFramesEmitted > MAX_PARTIAL_TRACE_FRAMES)
+                    // if we reached the maximum requested partial frames
+                    if (validFramesEmitted >= MAX_PARTIAL_TRACE_FRAMES)
                     {
                         break;
                     }

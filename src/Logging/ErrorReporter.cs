@@ -32,7 +32,7 @@ namespace Agilent.SA.Instrument.Shared.Logging
 
 					string appName = module.ModuleName;
 
-					string errorReportFileName = string.Format("{0}-{1}.txt", appName, DateTime.UtcNow.ToString("yyyyMMdd-hhmmss"));
+					string errorReportFileName = string.Format("{0}-{1}.txt", appName, DateTime.UtcNow.ToString("yyyyMMdd-HHmmss"));
 
 					string errorReportAbsolutePath = Path.Combine(Path.GetTempPath(), errorReportFileName);
 

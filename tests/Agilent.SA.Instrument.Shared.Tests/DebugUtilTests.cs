@@ -4,6 +4,8 @@ using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
 {
+    // an event source left with listeners is reported through the event log
+    [Collection("Event log")]
     public class EventUtilTests
     {
         private class Source
@@ -29,7 +31,10 @@ namespace Agilent.SA.Instrument.Shared.Tests
             source.Changed += (s, e) => calls++;
             source.Closed += (s, e) => calls++;
 
-            EventUtil.VerifyEventSourceHasNoListners(source, false);
+            using (new LocalEventLog())
+            {
+                EventUtil.VerifyEventSourceHasNoListners(source, false);
+            }
             Assert.Equal(2, source.Raise());
 
             EventUtil.VerifyEventSourceHasNoListners(source, true);

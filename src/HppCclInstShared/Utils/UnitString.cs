@@ -10,7 +10,7 @@ namespace Agilent.SA.Instrument.Shared.Utils
         public static double Convert(string unit)
         {
             double theMultiplierToApply = 1;
-            if (!Char.IsLetter(unit, 0))
+            if (unit.Length > 0 && !Char.IsLetter(unit, 0))
             {
                 System.Text.RegularExpressions.Match m = unitMatch.Match(unit);
                 if (m.Groups[0].Length > 0)

@@ -27,7 +27,7 @@ namespace CodeTimer
         StreamWriter mStreamWriter;
         string mStartString = "";
         string mRunLabel = "";
-        private static int _RunID;
+        private int _RunID;
         private static ulong _CounterFrequency;
         private ulong mStart;
         private ulong mStop;
@@ -176,7 +176,10 @@ namespace CodeTimer
                     }
                     else
                     {
-                        mStreamWriter.WriteLine("Count at " + scopeInfo + ": " + seconds);
+                        lock (mStreamWriter)
+                        {
+                            mStreamWriter.WriteLine("Count at " + scopeInfo + ": " + seconds);
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -283,6 +286,9 @@ namespace CodeTimer
         ulong _previous = 0;
         public void DurationStamp()
         {
+            if (mStreamWriter == null)
+                return;
+
             if (_previous == 0)
             {
                 _timeStampTimer.Start();
@@ -359,10 +365,13 @@ namespace CodeTimer
                 }
                 else
                 {
-                    mStreamWriter.WriteLine(mStartString);
-                    mStreamWriter.WriteLine("Stop at: " + scopeInfo);
-                    mStreamWriter.WriteLine("Time spent: " + result + " seconds");
-                    mStreamWriter.Flush();
+                    lock (mStreamWriter)
+                    {
+                        mStreamWriter.WriteLine(mStartString);
+                        mStreamWriter.WriteLine("Stop at: " + scopeInfo);
+                        mStreamWriter.WriteLine("Time spent: " + result + " seconds");
+                        mStreamWriter.Flush();
+                    }
                 }
             }
             catch (Exception ex)
@@ -378,8 +387,14 @@ namespace CodeTimer
         {
             if (mStreamWriter != null)
             {
-                mStreamWriter.Flush();
-                mStreamWriter.Close();
+                // stop the time stamps and write those still buffered before the writer closes
+                _timeStampTimer.Stop();
+                OnTimeStampTimerElapsed(this, null);
+                lock (mStreamWriter)
+                {
+                    mStreamWriter.Flush();
+                    mStreamWriter.Close();
+                }
             }
 
             if (mDataBase != null)
@@ -402,8 +417,11 @@ namespace CodeTimer
             {
                 try
                 {
-                    mStreamWriter.Write(_timeStamps.ToString());
-                    mStreamWriter.Flush();
+                    lock (mStreamWriter)
+                    {
+                        mStreamWriter.Write(_timeStamps.ToString());
+                        mStreamWriter.Flush();
+                    }
                     _timeStamps.Remove(0, _timeStamps.ToString().Length);
                 }
                 catch

@@ -32,6 +32,7 @@ namespace Agilent.SA.Utils
                 // Fix: if run in Process sharing mode, we get the main window Handle of the SA-X process.
                 var process = System.Diagnostics.Process.GetCurrentProcess();
                 IntPtr pointer = process.MainWindowHandle;
+                process.Dispose();
 
                 while (!t.Wait(100))
                 {

@@ -32,6 +32,11 @@ namespace Agilent.SA.Utils
                         }
                         disconnectedList.Add(eventInfo.Name);
                     }
+                    else
+                    {
+                        GetListnersDetails(callbacks, builder);
+                        AssertUtil.DebugAssert("VerifyEventSourceHasNoListners", false, builder.ToString());
+                    }
                 }
             }
             if (disconnectedList.Count > 0)

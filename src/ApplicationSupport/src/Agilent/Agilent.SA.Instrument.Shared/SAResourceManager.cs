@@ -369,11 +369,16 @@ namespace Agilent.SA.SystemInternal
                     CultureInfo tmpCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
                     System.Threading.Thread.CurrentThread.CurrentCulture = ci;
 			        
-                    //  Apply format.
-			        errMsg = String.Format(message, list);
-
-                    // Restore current threads culture info.
-                    System.Threading.Thread.CurrentThread.CurrentCulture = tmpCulture;
+                    try
+                    {
+                        //  Apply format.
+                        errMsg = String.Format(message, list);
+                    }
+                    finally
+                    {
+                        // Restore current threads culture info.
+                        System.Threading.Thread.CurrentThread.CurrentCulture = tmpCulture;
+                    }
 
 		        }
 		        catch(Exception)
@@ -409,11 +414,16 @@ namespace Agilent.SA.SystemInternal
                     CultureInfo tmpCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
                     System.Threading.Thread.CurrentThread.CurrentCulture = ci;
 			        
-                    //  Apply format.
-			        errMsg = String.Format(message, list);
-
-                    // Restore current threads culture info.
-                    System.Threading.Thread.CurrentThread.CurrentCulture = tmpCulture;
+                    try
+                    {
+                        //  Apply format.
+                        errMsg = String.Format(message, list);
+                    }
+                    finally
+                    {
+                        // Restore current threads culture info.
+                        System.Threading.Thread.CurrentThread.CurrentCulture = tmpCulture;
+                    }
 
 		        }
 		        catch(Exception)

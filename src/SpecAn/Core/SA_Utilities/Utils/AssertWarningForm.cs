@@ -392,19 +392,22 @@ namespace Agilent.SA.Utils
         private void OnSaveAs_Click(object sender, EventArgs e)
         {
             Stream myStream;
-            SaveFileDialog saveFileDialog1 = new SaveFileDialog();
-
-            saveFileDialog1.Filter = "txt files (*.txt)|*.txt|All files (*.*)|*.*";
-            saveFileDialog1.FilterIndex = 1;
-            saveFileDialog1.RestoreDirectory = true;
-
-            if (saveFileDialog1.ShowDialog() == DialogResult.OK)
+            using (SaveFileDialog saveFileDialog1 = new SaveFileDialog())
             {
-                if ((myStream = saveFileDialog1.OpenFile()) != null)
+                saveFileDialog1.Filter = "txt files (*.txt)|*.txt|All files (*.*)|*.*";
+                saveFileDialog1.FilterIndex = 1;
+                saveFileDialog1.RestoreDirectory = true;
+
+                if (saveFileDialog1.ShowDialog() == DialogResult.OK)
                 {
-                    StreamWriter writer = new StreamWriter(myStream);
-                    writer.WriteLine(WriteWarnings());
-                    writer.Close();
+                    if ((myStream = saveFileDialog1.OpenFile()) != null)
+                    {
+                        using (StreamWriter writer = new StreamWriter(myStream))
+                        {
+                            writer.WriteLine(WriteWarnings());
+                            writer.Close();
+                        }
+                    }
                 }
             }
         }

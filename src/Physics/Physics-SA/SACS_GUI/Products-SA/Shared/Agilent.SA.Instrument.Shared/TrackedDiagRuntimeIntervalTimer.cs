@@ -208,7 +208,7 @@ namespace Agilent.SA.SystemInternal
 		/// </returns>
 		/// <remarks>
 		/// Compares the start times, then code segment name, the parameter info, and then
-		/// computes a 32 bit hash code for this instance and the other to see which is less than,
+		/// the order in which this instance and the other were created to see which is less than,
 		/// equal to, or greater than the other instance.
 		/// </remarks>
 		public int CompareTo(TrackedDiagRuntimeIntervalTimer other)
@@ -245,7 +245,7 @@ namespace Agilent.SA.SystemInternal
 				return trial;
 			}
 			
-			return GetHashCode().CompareTo(other.GetHashCode());
+			return m_creationOrder.CompareTo(other.m_creationOrder);
 		}
 		
 		/// <summary>
@@ -253,5 +253,11 @@ namespace Agilent.SA.SystemInternal
 		/// </summary>
 		private static SortedDictionary<TrackedDiagRuntimeIntervalTimer, TrackedDiagRuntimeIntervalTimer> m_pendingIntervals = 
 		                                  new SortedDictionary<TrackedDiagRuntimeIntervalTimer, TrackedDiagRuntimeIntervalTimer>();
+
+		/// <summary>
+		/// Number of instances created, and the place of this one among them.
+		/// </summary>
+		private static long m_instancesCreated;
+		private readonly long m_creationOrder = System.Threading.Interlocked.Increment(ref m_instancesCreated);
 	}
 }
