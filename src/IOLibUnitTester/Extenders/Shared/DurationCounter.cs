@@ -71,12 +71,14 @@ namespace Agilent.SA.Utils
 
         static bool IsAdministrator()
         {
-            System.Security.Principal.WindowsIdentity identity =
-                    System.Security.Principal.WindowsIdentity.GetCurrent();
-            System.Security.Principal.WindowsPrincipal principal =
-                    new System.Security.Principal.WindowsPrincipal(identity);
-            return principal.IsInRole(
-                System.Security.Principal.WindowsBuiltInRole.Administrator);
+            using (System.Security.Principal.WindowsIdentity identity =
+                    System.Security.Principal.WindowsIdentity.GetCurrent())
+            {
+                System.Security.Principal.WindowsPrincipal principal =
+                        new System.Security.Principal.WindowsPrincipal(identity);
+                return principal.IsInRole(
+                    System.Security.Principal.WindowsBuiltInRole.Administrator);
+            }
         }
 
         /// <summary>
@@ -257,26 +259,29 @@ namespace Agilent.SA.Utils
             {
                 return;
             }
-            if (m_counter != null)
+            lock (m_startTimes)
             {
-                m_counter.InstanceName = instanceName;
-                try
+                if (m_counter != null)
                 {
-                    m_counter.RemoveInstance();
+                    m_counter.InstanceName = instanceName;
+                    try
+                    {
+                        m_counter.RemoveInstance();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
+                    catch (Win32Exception)
+                    {
+                    }
+                    catch (PlatformNotSupportedException)
+                    {
+                    }
+                    catch (System.Security.SecurityException)
+                    {
+                    }
+                    m_startTimes.Remove(instanceName);
                 }
-                catch (InvalidOperationException)
-                {
-                }
-                catch (Win32Exception)
-                {
-                }
-                catch (PlatformNotSupportedException)
-                {
-                }
-                catch (System.Security.SecurityException)
-                {
-                }
-                m_startTimes.Remove(instanceName);
             }
         }
 
