@@ -123,19 +123,23 @@ namespace Agilent.SA.Instrument.Shared.Tests
     public class ControlsHelperTimeoutTests
     {
         [Fact]
-        public void SafeInvokeLogsATimeoutWithTheUIThreadsStackAndStillWaits()
+        public void SafeInvokeLogsATimeoutWithTheUIThreadsStackAndReturns()
         {
             UiThread ui = UiThread.Instance;
             InstrumentServiceProvider.AddService<SynchronizationContext>(ui.Context);
             try
             {
                 using (LocalEventLog log = new LocalEventLog())
+                using (ManualResetEventSlim release = new ManualResetEventSlim())
                 {
-                    ui.Context.Post(_ => Thread.Sleep(1500), null);   // the UI thread is busy
+                    ui.Context.Post(_ => release.Wait(10000), null);   // the UI thread is blocked
                     bool ran = false;
 
-                    ControlsHelper.SafeInvoke(ui.Control, () => ran = true, 50);
+                    Assert.Null(ControlsHelper.SafeInvoke(ui.Control, () => ran = true, 50));
 
+                    Assert.False(ran);
+                    release.Set();
+                    ui.Invoke(() => 0);   // the delegate still runs once the UI thread is free
                     Assert.True(ran);
                     EventLogEntry entry = log.Entries.Single(e => e.Message.Contains("Timeout occurred in ControlsHelper.SafeInvoke."));
                     Assert.Equal(EventLogEntryType.Error, entry.EntryType);

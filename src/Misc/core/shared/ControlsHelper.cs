@@ -125,7 +125,8 @@ namespace Agilent.SA.Utils
                         sbTimeout.Append(StackUtil.GetUIThreadStackTrace());
                         MessageLogger.Instance.PublishData(sbTimeout.ToString(), EventLogEntryType.Error);
                     }
-                    ret = ctl.EndInvoke(asyncResult);
+                    else
+                        ret = ctl.EndInvoke(asyncResult);
                 }
                 else
                 {
@@ -162,12 +163,12 @@ namespace Agilent.SA.Utils
             {
                 if (ctxUi != null)
                 {
-                    if (ctxCurrent.GetType() != typeof(DispatcherSynchronizationContext))
+                    if (ctxCurrent?.GetType() != typeof(DispatcherSynchronizationContext))
                     {
                         AssertUtil.DebugAssert("DebugVerifyIsUiThread", false,
                         string.Format("The current thread (Name={0}) is not a GUI thread, but attempts a GUI operation. Did you forget ControlsHelper.Safe(Begin)Invoke?" +
                                       "Or do you use WPF's dispatcher? Current thread's SynchronizationContext={1}, UI thread's SynchronizationContext={2}",
-                                      Thread.CurrentThread.Name, ctxCurrent.GetType().ToString(), ctxUi.GetType().ToString()));
+                                      Thread.CurrentThread.Name, ctxCurrent?.GetType().ToString(), ctxUi.GetType().ToString()));
                     }
                 }
             }
