@@ -321,7 +321,7 @@ namespace Agilent.SA.SystemInternal
 				if (!string.IsNullOrEmpty(resname))
 				{
 					resMgr = new ResourceManager(resname, m_Assembly);
-					data = resMgr.GetString(key);	// data now points to the msg
+					data = resMgr.GetString(key) ?? key;	// data now points to the msg, or the key the resources lack
 				}
 				else
 				{
@@ -572,8 +572,8 @@ namespace Agilent.SA.SystemInternal
 						thread.TotalProcessorTime,						//	TimeSpan, CPU time that was accounted for (for this thread)
 						thread.UserProcessorTime,						//	TimeSpan, CPU time that the thread has spent running user code
 						thread.PrivilegedProcessorTime);				//	TimeSpan, CPU time that the thread has spent running function code in privileged mode
-					swThreads.WriteLine("  Start address: 0x{0:X8}",
-						thread.StartAddress);							// Pointer to the thread function within that process that has been called by the operating system, thread.
+					swThreads.WriteLine("  Start address: 0x{0}",
+						thread.StartAddress.ToString("X8"));							// Pointer to the thread function within that process that has been called by the operating system, thread.
 				}
 				catch (Exception ex)
 				{
@@ -901,6 +901,7 @@ namespace Agilent.SA.SystemInternal
 					sb.AppendLine("Event Entry End");
 				}
 			}
+			log.Dispose();
 		}
 		/// <summary>
 		/// Helper method that will get a log by it's log display name. Notice, this is not the file name of the log.
@@ -918,12 +919,16 @@ namespace Agilent.SA.SystemInternal
 					// Checks if log Display Name is the requested log by logName
 					if (log.LogDisplayName == logName)
 					{
+						foreach (EventLog other in logs)
+							if (other != log) other.Dispose();
 						return log;
 					}
 				}
 				catch (System.Security.SecurityException)
 				{ }
 			}
+			foreach (EventLog log in logs)
+				log.Dispose();
 			return null;
 		}
 

@@ -76,6 +76,19 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
 
         [Fact]
+        public void PublishTakesTheMessageFromTheCallersStringResourcesOrElseTheKey()
+        {
+            using (var log = new LocalEventLog())
+            {
+                MessageLogger.Instance.Publish("SweepFailed", EventLogEntryType.Error, "B");
+                Assert.StartsWith("Sweep B failed", log.Entries.Last().Message);
+
+                MessageLogger.Instance.Publish("Calibration due", EventLogEntryType.Warning);
+                Assert.StartsWith("Calibration due", log.Entries.Last().Message);
+            }
+        }
+
+        [Fact]
         public void TheApplicationStartedAsItIsKeepsItsEntriesInTheUsersInstrumentFolder()
         {
             string home = Path.Combine(Path.GetTempPath(), "sa-home-" + Guid.NewGuid().ToString("N"));
