@@ -23,7 +23,7 @@ namespace Agilent.SA.Utils
 
             TextElementEnumerator charvalues = StringInfo.GetTextElementEnumerator(orgStr);
 
-            if (m.Count == 1)
+            if (m.Count == 1 && new StringInfo(orgStr).LengthInTextElements <= m[0].Value.Length + 1)
             {
                 if (m[0].Value.Length == orgStr.Length)
                 {
@@ -81,7 +81,8 @@ namespace Agilent.SA.Utils
             if (BitConverter.IsLittleEndian)
                 Array.Reverse(b);
 
-            uniStr = "\\u" + BitConverter.ToString(b).Replace("-", "");
+            for (int i = b.Length - 2; i >= 0; i -= 2)
+                uniStr += "\\u" + BitConverter.ToString(b, i, 2).Replace("-", "");
 
             return uniStr;
         }

@@ -26,6 +26,13 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Equal("Volt" + "\\u00B5", CharUtil.ConvertCharToUnicodeNumber("Volt\u00b5"));
             Assert.Equal("a\\u00B5b\\u00B0c", CharUtil.ConvertCharToUnicodeNumber("a\u00b5b\u00b0c"));
         }
+
+        [Fact]
+        public void UnicodeNumberConversionEncodesEveryCharacterBesideOnePlainRun()
+        {
+            Assert.Equal("\\u00B5\\u00B5Volt", CharUtil.ConvertCharToUnicodeNumber("\u00b5\u00b5Volt"));
+            Assert.Equal("\\u00B5Volt\\u00B0", CharUtil.ConvertCharToUnicodeNumber("\u00b5Volt\u00b0"));
+        }
     }
 
     public class UnitStringTests
