@@ -23,7 +23,7 @@ namespace Agilent.SA.Utils
 
             TextElementEnumerator charvalues = StringInfo.GetTextElementEnumerator(orgStr);
 
-            if (m.Count == 1 && new StringInfo(orgStr).LengthInTextElements <= m[0].Value.Length + 1)
+            if (m.Count == 1 && (m[0].Value.Length == orgStr.Length || new StringInfo(orgStr).LengthInTextElements == m[0].Value.Length + 1))
             {
                 if (m[0].Value.Length == orgStr.Length)
                 {

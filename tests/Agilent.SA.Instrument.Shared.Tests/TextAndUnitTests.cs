@@ -32,6 +32,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
         {
             Assert.Equal("\\u00B5\\u00B5Volt", CharUtil.ConvertCharToUnicodeNumber("\u00b5\u00b5Volt"));
             Assert.Equal("\\u00B5Volt\\u00B0", CharUtil.ConvertCharToUnicodeNumber("\u00b5Volt\u00b0"));
+            Assert.Equal("Cafe\u0301", CharUtil.ConvertCharToUnicodeNumber("Cafe\u0301"));   // the run's last letter takes the accent
         }
     }
 
