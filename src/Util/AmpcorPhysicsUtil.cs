@@ -9,6 +9,7 @@ using Diag = System.Diagnostics;
 using System.Collections;
 
 using Agilent.SA.InstInterfaces;
+using Agilent.SA.SystemInternal;
 using Keysight.SA.Data;
 using System.Collections.Generic;
 
@@ -46,8 +47,6 @@ namespace Agilent.SA.Utils
         private static Hashtable m_ampcorInfos;
         private static Hashtable m_physicsAmpcorInfos;
 
-
-        private static AutoResetEvent m_ampcorRequestDone;
 
         //Number of corrections managed at once
         private static int m_defaultNumOfCorrections = 8;
@@ -106,8 +105,6 @@ namespace Agilent.SA.Utils
                 m_ampcorSetupReq = (SAPhysicsAmpCor.ExternalAmpCorSetupRequest)physics.ConstructRequest("ExternalAmpCorSetup");
                 m_completeHandler = SAPhysicsAmpCor.EventShim.Create(new SAPhysicsAmpCor.CompleteEventHandler(OnAmpcorRequestComplete));
                 m_ampcorSetupReq.Complete += m_completeHandler;
-
-                m_ampcorRequestDone = new AutoResetEvent(false);
 
                 m_ampcorInfos = new Hashtable(m_defaultNumOfCorrections + 16 + 1);
                 m_physicsAmpcorInfos = new Hashtable(m_defaultNumOfCorrections + 16 + 1);
@@ -250,14 +247,15 @@ namespace Agilent.SA.Utils
                         senderContext += " " + reqTracker.Context;
                         msgTxt = "request #" + reqTracker.ID.ToString() + " " + msgTxt;
                     }
+                    MessageLogger.ReportPhysicsErrorInfo(ampCorArgs.ResultInformation, senderContext + ", " + msgTxt);
                 }
 
                 m_physicsAmpcorInfos = ampCorArgs.AmpCorInfos;
                 reqTracker.AmpCorInfos = m_physicsAmpcorInfos;
                 reqTracker.Complete = true;
-            }
 
-            m_ampcorRequestDone.Set();  // Let threads wishing to synchronize know the request is done.
+                Monitor.PulseAll(m_stateLock);  // Let threads wishing to synchronize know the request is done.
+            }
         }
 
         /// <summary>
@@ -275,7 +273,6 @@ namespace Agilent.SA.Utils
             lock (m_stateLock)
             {
                 m_ampcorSetupReq.RequestMode = ExtAmpCorRequestMode.GetAmpCorIDStateDesc;
-                m_ampcorRequestDone.Reset();  // clear any pending signal
                 reqTracker = SendRequestToPhysics("GetAmpcorFromPhysics", ExtAmpCorRequestMode.GetAmpCorIDStateDesc);
             }
 
@@ -291,12 +288,11 @@ namespace Agilent.SA.Utils
         {
             if (reqTracker == null)
                 return;
-            if (reqTracker.Complete)
-                return;
-            do
+            lock (m_stateLock)
             {
-                m_ampcorRequestDone.WaitOne();
-            } while (reqTracker.Complete == false);
+                while (reqTracker.Complete == false)
+                    Monitor.Wait(m_stateLock);
+            }
         }
 
         /// <summary>
@@ -711,6 +707,8 @@ namespace Agilent.SA.Utils
 
                 lock (m_stateLock)
                 {
+                    if (!m_ampcorInfos.ContainsKey(ampCorID))
+                        return;     // never loaded into physics
                     m_ampcorSetupReq.ID = ampCorID;
                     m_ampcorSetupReq.Description = null;
                     m_ampcorSetupReq.GUID = ((AmpcorInfo)m_ampcorInfos[ampCorID]).Guid;
@@ -735,6 +733,8 @@ namespace Agilent.SA.Utils
 
                     lock (m_stateLock)
                     {
+                        if (!m_ampcorInfos.ContainsKey(ampCorID))
+                            continue;   // the group load stopped before this range
                         m_ampcorSetupReq.ID = ampCorID;
                         m_ampcorSetupReq.Description = null;
                         m_ampcorSetupReq.GUID = ((AmpcorInfo)m_ampcorInfos[ampCorID]).Guid;

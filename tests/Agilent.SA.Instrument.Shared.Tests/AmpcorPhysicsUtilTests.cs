@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Utils;
 using Keysight.SA.Data;
@@ -88,6 +89,31 @@ namespace Agilent.SA.Instrument.Shared.Tests
 
                 AmpcorPhysicsUtil.RemoveAmpcorGroupSetup();
                 Assert.Empty(AmpcorPhysicsUtil.GetONAmpcorFromPhysics());
+
+                // a range without points stops the load after five ranges; removing takes away those five
+                ((SAListParameterArray<double>)data["AmpcorGroupRangeCompositeX"])[5].Value = new SAListValue<double>(new double[0]);
+                Assert.False(AmpcorPhysicsUtil.LoadNewAmpcorGroupSetup(data));
+                Assert.Equal(5, AmpcorPhysicsUtil.GetONAmpcorFromPhysics().Length);
+                AmpcorPhysicsUtil.RemoveAmpcorGroupSetup();
+                Assert.Empty(AmpcorPhysicsUtil.GetONAmpcorFromPhysics());
+            }
+        }
+
+        [Fact]
+        public void ThreadsAskingForTheCorrectionsAtOnceAllGetTheirAnswer()
+        {
+            using (var host = new PhysicsTestHost())
+            {
+                DataDictionary data = Corrections();
+                AmpcorPhysicsUtil.CreateAmpcorSetupRequest(host.Factory);
+                Assert.True(AmpcorPhysicsUtil.LoadNewAmpcorSetup(data, 0));
+
+                Task[] askers = Enumerable.Range(0, 4).Select(t => Task.Factory.StartNew(() =>
+                {
+                    for (int i = 0; i < 200; i++)
+                        Assert.Equal(new[] { "SAAmpcor0" }, AmpcorPhysicsUtil.GetONAmpcorFromPhysics());
+                }, TaskCreationOptions.LongRunning)).ToArray();
+                Assert.True(Task.WaitAll(askers, 30000));
             }
         }
 
@@ -107,6 +133,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 Assert.False(AmpcorPhysicsUtil.LoadNewAmpcorSetup(data, 1));    // X and Y of different lengths
                 Assert.Empty(AmpcorPhysicsUtil.GetONAmpcorFromPhysics());
                 Assert.False(AmpcorPhysicsUtil.AmpcorAppliedByPhysics(null, 0));
+                AmpcorPhysicsUtil.RemoveAmpcorSetup(2);                          // never loaded: nothing to remove
+                Assert.Empty(AmpcorPhysicsUtil.GetONAmpcorFromPhysics());
             }
         }
     }
