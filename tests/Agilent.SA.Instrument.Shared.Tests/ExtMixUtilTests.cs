@@ -86,6 +86,12 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 Assert.True(ExtMixUtil.NeedNewMixerSetup(data));
                 Assert.Equal(90e9, ExtMixUtil.GetCurrentMixerMaxFreq(host.PlatformDatabase, data));
                 Assert.Equal(50e9, ExtMixUtil.GetCurrentMixerMinFreq(host.PlatformDatabase, data));
+
+                // a packaged mixer's setup counts no bands: its band is the first
+                ((EnumParameter<ExtMixSelection>)data["ExtMixBand"]).Value = ExtMixSelection.Agilent_E_60_90_GHz;
+                setup = ExtMixUtil.GetNewUIMixerSetup(data, true);
+                Assert.Equal(0, setup.NumBands);
+                Assert.Equal(setup.MaxFreq[0], ExtMixUtil.GetCurrentMixerStopFreq());
             }
         }
 
@@ -95,7 +101,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Equal(MixerSelection.MixerCustom, ExtMixUtil.ToPhysics(ExtMixSelection.Custom));
             Assert.Equal(MixerSelection.Mixer_E_60_to_90, ExtMixUtil.ToPhysics(ExtMixSelection.Agilent_E_60_90_GHz));
             Assert.Equal(MixerSelection.USB_E_60_to_90_DualGHz, ExtMixUtil.ToPhysics(ExtMixSelection.MMS_E_60_90_Dual_GHz));
-            Assert.Equal(MixerSelection.MixerUnknown, ExtMixUtil.ToPhysics(ExtMixSelection.MMS_C_3p4_to_4p2GHz));
+            Assert.Equal(MixerSelection.USB_C_3p4_to_4p2GHz, ExtMixUtil.ToPhysics(ExtMixSelection.MMS_C_3p4_to_4p2GHz));
             Assert.Equal(ExternalMixerIFPath.MIXER_SINGLE_IF, ExtMixUtil.ToPhysics(MixerIFPath.Single_IF));
             Assert.Equal(ExternalMixerIFPath.MIXER_DUAL_IF_IF2, ExtMixUtil.ToPhysics(MixerIFPath.Dual_IF));
         }

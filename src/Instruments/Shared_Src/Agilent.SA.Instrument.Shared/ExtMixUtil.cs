@@ -70,6 +70,7 @@ namespace Agilent.SA.Utils
                 case ExtMixSelection.MMS_E_60_90_Dual_GHz: return MixerSelection.USB_E_60_to_90_DualGHz;
                 case ExtMixSelection.MMS_V_2p9_4_75_Dual_GHz: return MixerSelection.USB_V_2p9_to_4p7_DualGHz;
                 case ExtMixSelection.MMS_W_10_17p1_Dual_GHz: return MixerSelection.USB_W_10_to_17_1_DualGHz;
+                case ExtMixSelection.MMS_C_3p4_to_4p2GHz: return MixerSelection.USB_C_3p4_to_4p2GHz;
 
                 case ExtMixSelection.Mixer42: return MixerSelection.Mixer42;
                 case ExtMixSelection.Mixer43: return MixerSelection.Mixer43;
@@ -437,7 +438,7 @@ namespace Agilent.SA.Utils
         }
         public static double GetCurrentMixerStopFreq()  
         {
-            return (m_mixerSetup.MaxFreq[m_mixerSetup.NumBands-1]);
+            return (m_mixerSetup.MaxFreq[Math.Max(m_mixerSetup.NumBands-1, 0)]);
         }
 
         public static double GetCurrentMixerMinFreq(Hashtable pdb, IDataDictionary data)
@@ -643,8 +644,11 @@ namespace Agilent.SA.Utils
 
         public static void PostErrorMsg_HarmonicSwitchingLimit(Boolean bError, String minMax, String limit)
         {
-            IMessageService messageSvc = InstrumentServiceProvider.GetService<IMessageService>();
-            messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, ApplicationResourceHelper.GetResourceManager(Common.CommonResources.ValueLimitedForHarmonicSwitching), Common.CommonResources.ValueLimitedForHarmonicSwitching, minMax, limit);
+            if (bError)
+            {
+                IMessageService messageSvc = InstrumentServiceProvider.GetService<IMessageService>();
+                messageSvc.PostErrorMsg(ScpiStatusNumber.SettingsConflict, ApplicationResourceHelper.GetResourceManager(Common.CommonResources.ValueLimitedForHarmonicSwitching), Common.CommonResources.ValueLimitedForHarmonicSwitching, minMax, limit);
+            }
         }
 
         public static void PostErrorMsg_FreqBandsMustBeContiguous()
