@@ -48,6 +48,25 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
 
         [Fact]
+        public void AfterARequestThatFailsToStartTheNextOneIsMade()
+        {
+            using (var host = new PhysicsTestHost())
+            {
+                StaticResetHandler.ResetAll();
+                host.Factory.Instrument.Fpgas.Add(new string[0]);       // an assembly the physics layer cannot read
+                for (int i = 0; i < 2; i++)     // the first may wait on a list an earlier test left; the second asks physics
+                {
+                    Assert.Null(HardwareVersionInfoUtil.GetHardwareFPGAInformation());
+                    Assert.True(HardwareVersionInfoUtil.FPGARequestTimeout);
+                }
+
+                host.Factory.Instrument.Fpgas.RemoveAt(3);
+                Assert.Equal(3, HardwareVersionInfoUtil.GetHardwareFPGAInformation().Count);
+                Assert.False(HardwareVersionInfoUtil.FPGARequestTimeout);
+            }
+        }
+
+        [Fact]
         public void TheErrorReportListsTheHardware()
         {
             using (new LocalEventLog())

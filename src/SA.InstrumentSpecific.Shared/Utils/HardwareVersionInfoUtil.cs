@@ -84,10 +84,11 @@ namespace Agilent.SA.Instrument.Shared.Utils
                                         "HardwareVersionInfoUtil.OnCompletedVersionInfo()");
                     ConfigData = completeEventArgs.HardwareAssemblies;
                 }
-                catch
+                catch (Exception ex)
                 {
                     // Something weird (happened once)
                     // ConfigData == null
+                    MessageLogger.Instance.PublishException("HardwareVersionInfoUtil.OnCompletedVersionInfo() Failed", ex);
                 }
             }
         }

@@ -71,6 +71,7 @@ namespace Agilent.SA.Instrument.Shared.Utils
             if (disposing)
             {
                 UnsubscribeFromRequestCompleteEvent(); 
+                DataAvailableEvent.Close();
             }
         }
          
@@ -219,6 +220,8 @@ namespace Agilent.SA.Instrument.Shared.Utils
             {
                 String msg = String.Format("{0}: Failed to invoke {1}.Procss()", this.GetType().Name, RequestName);
                 MessageLogger.Instance.PublishException(msg, e, EventLogEntryType.Error);
+                lock (StateLock)
+                    _isProcessing = false;  // no request is on its way; the next refresh issues one
             }
         }
         #endregion
