@@ -95,6 +95,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 IoUtilsCalcs.GetVoltsSqToDbmForInput(SignalInput.Digitizer, RfInputPort.Port2, (BbiqSignalInput)1, 50), 6);
             Assert.Equal(PowerCalcUtil.VOLTS_SQ_TO_0DBM_FOR_50OHM_F + IoUtils.IQRealOnlyAdjustment_F,
                 IoUtilsCalcs.GetVoltsSqToDbmForInputAsFloat(SignalInput.IQ, RfInputPort.Port2, (BbiqSignalInput)1, 50.0));
+            Assert.Equal((float)IoUtilsCalcs.GetVoltsSqToDbmForInput(SignalInput.Rf2, RfInputPort.Port2, BbiqSignalInput.IQ, 50),
+                IoUtilsCalcs.GetVoltsSqToDbmForInputAsFloat(SignalInput.Rf2, RfInputPort.Port2, BbiqSignalInput.IQ, 50));
 
             Assert.False(IoUtilsCalcs.GetInputRequiresImpedanceCorrection(SignalInput.Ext2));
             Assert.True(IoUtilsCalcs.GetInputRequiresImpedanceCorrection(SignalInput.PreselectorBypass));

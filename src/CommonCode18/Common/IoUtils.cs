@@ -947,6 +947,8 @@ namespace Agilent.SA.Utils
 			{
 				return IoUtils.State.EpnIsAvailable;
 			}
+			if (pdb == null)
+				return false;
 			IoUtils.State.EpnLastLicenseCheck = DateTime.Now;
 
 			IoUtils.State.EpnIsAvailable = false;
@@ -992,7 +994,7 @@ namespace Agilent.SA.Utils
 			get
 			{
 				Hashtable pdb = IoUtils.GetSystemPlatformDB();
-				return (bool)pdb["FreqRefSourcesAvail"];
+				return (pdb != null) && (bool)pdb["FreqRefSourcesAvail"];
 			}
 		}
 		#endregion
@@ -1232,11 +1234,11 @@ namespace Agilent.SA.Utils
 
 			Hashtable pdb = IoUtils.GetSystemPlatformDB();
 
-			if ((bool)pdb["RFIOFDAvailable"] == false)
+			if ((pdb == null) || ((bool)pdb["RFIOFDAvailable"] == false))
 				if (ampCorrPort == RfCorrectionPort.RF_OUTPUT4)
 					ampCorrIsAvailable = false;
 
-			if ((bool)pdb["RFIOHDAvailable"] == false)
+			if ((pdb == null) || ((bool)pdb["RFIOHDAvailable"] == false))
 				if (ampCorrPort == RfCorrectionPort.RF_OUTPUT3)
 					ampCorrIsAvailable = false;
 

@@ -84,6 +84,8 @@ namespace Agilent.SA.Utils
                 case SignalInput.Port1:
                 case SignalInput.PreselectorBypass:
                 case SignalInput.Ext1:
+                case SignalInput.Ext2:
+                case SignalInput.Rf2:
                     if ((port == RfInputPort.Port2) && !IoUtils.RFPreselectorHwAvailable)
                     {
                         // CR 1B50: Use 75 ohm reference values when using Port 2
