@@ -44,6 +44,10 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 Assert.Equal(info.BackupFile, read.BackupFile);
                 Assert.Equal(info.SerialNumber, read.SerialNumber);
                 Assert.Equal(info.CalTimeDate, read.CalTimeDate);
+
+                info.SerialNumber = "MY87654321";                       // the file read can be written again
+                CalBackupInfoFile.CreateCalInfoXml(info, file);
+                Assert.Equal(info.SerialNumber, CalBackupInfoFile.ReadCalInfoXml(file).SerialNumber);
             }
             finally
             {

@@ -52,6 +52,8 @@ namespace Agilent.SA.Utils
                 {
                     extraLoopCount++;
                     Thread.Sleep(600);
+                    if (calSqlConnection != null)
+                        calSqlConnection.Dispose();
                     calSqlConnection = null; 
                 }
             } // end of while
@@ -77,6 +79,9 @@ namespace Agilent.SA.Utils
                     calValue = 0.0;
                 }
             }
+
+            sampleCommand.Dispose();
+            calSqlConnection.Dispose();
 
             return CalFileEntryToDateTime(calValue);
 
@@ -170,7 +175,8 @@ namespace Agilent.SA.Utils
                 return calbackupinfo;  // Return the empty structure
             }
             var serializer = new XmlSerializer(typeof(CalBackupInfo));
-            calbackupinfo = (CalBackupInfo)serializer.Deserialize(new StreamReader(xmlBackupInfoFile));
+            using (var reader = new StreamReader(xmlBackupInfoFile))
+                calbackupinfo = (CalBackupInfo)serializer.Deserialize(reader);
             return calbackupinfo;
        }
 
