@@ -40,13 +40,27 @@ namespace Agilent.SA.Instrument.Shared.Tests
 
                 tree.Execute(":SYST:TIME \"11:75:00\"");
                 tree.Execute(":SYST:TIME \"noon\"");
-                Assert.Equal(new[] { "-224,Invalid argument '11:75:00'.", "-224,Invalid argument 'noon'." }, errors.Errors);
+                tree.Execute(":SYST:TIME \"-00:30:00\"");
+                Assert.Equal(new[] { "-224,Invalid argument '11:75:00'.", "-224,Invalid argument 'noon'.", "-224,Invalid argument '-00:30:00'." }, errors.Errors);
                 Assert.Equal("13:30:15.250000", time.FormattedString);
             }
             finally
             {
                 InstrumentServiceProvider.AddService<IMessageService>(null);
             }
+        }
+
+        [Fact]
+        public void ANegativeTimeUnderAnHourKeepsItsSign()
+        {
+            var offset = new TimeOfDayParameter(true, true);
+            var extender = new ScpiExtender();
+            var tree = new ScpiTree();
+            tree.Root.AddChild(new ScpiNode("OFFSet", extender.GetCommand(offset), extender.GetQuery(offset)));
+
+            Assert.Equal(new[] { "\"-00:30:15.500000\"" }, tree.Execute(":OFFS \"-00:30:15.5\";:OFFS?"));
+            Assert.Equal(-3015.5, offset.Value, 6);
+            Assert.Equal(-30, offset.Minute);
         }
 
         [Fact]

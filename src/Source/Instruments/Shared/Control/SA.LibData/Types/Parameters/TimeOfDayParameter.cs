@@ -48,7 +48,7 @@ namespace Keysight.SA.Data
         {
             get
             {
-                if (m_hour < 0)
+                if (this.Value < 0)
                 {
                     return -1 * m_minute;
                 }
@@ -66,7 +66,7 @@ namespace Keysight.SA.Data
         {
             get
             {
-                if (m_hour < 0)
+                if (this.Value < 0)
                 {
                     return -1 * m_second;
                 }
@@ -90,7 +90,7 @@ namespace Keysight.SA.Data
                     int sec = (int)Math.Floor(m_second);
                     int ms = (int)(Math.Round((m_second - sec) * 1e3));
                     span = new TimeSpan(0, Math.Abs(m_hour), m_minute, sec, ms);
-                    if (m_hour < 0)
+                    if (this.Value < 0)
                     {
                         span = span.Negate();
                     }
@@ -248,7 +248,7 @@ namespace Keysight.SA.Data
             int minutes = ((int)this.Value - (hours * 10000)) / 100;
             double seconds = this.Value - (hours * 10000) - (minutes * 100);
 
-            if (hours < 0)
+            if (m_negativeTimesAllowed && this.Value < 0)
             {
                 minutes *= -1;
                 seconds *= -1;
@@ -286,11 +286,11 @@ namespace Keysight.SA.Data
             string sec = seconds1.ToString();
             string millisec = millisecs.ToString();
 
-            if (m_hour < 10 && m_hour >= 0)
+            if (m_hour < 10 && this.Value >= 0)
             {
                 hour = "0" + hour;
             }
-            else if (m_hour > -10 && m_hour < 0)
+            else if (m_hour > -10 && this.Value < 0)
             {
                 int minusHour = m_hour * -1;
                 hour = "-0" + minusHour.ToString();
@@ -353,11 +353,13 @@ namespace Keysight.SA.Data
             int hour;
             int minute;
             double second;
+            bool negative = parts[0].Trim().StartsWith("-");
 
             if (!int.TryParse(parts[0], out hour) || 
                 !int.TryParse(parts[1], out minute) ||
                 !double.TryParse(parts[2], NumberStyles.Any, CultureInfo.InvariantCulture, out second) ||
                 !IsValidTime(hour, minute, second) ||
+                (negative && !m_negativeTimesAllowed) ||
                 minute > 59 ||
                 minute < 0 ||
                 second > 59.999999 ||
@@ -367,7 +369,7 @@ namespace Keysight.SA.Data
                 return;
             }
 
-            if (hour < 0)
+            if (negative)
             {
                 this.Value = (hour * 10000) - (minute * 100) - second;
             }
