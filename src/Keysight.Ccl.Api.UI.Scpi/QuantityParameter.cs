@@ -10,7 +10,7 @@ namespace Keysight.Ccl.Api.UI.Scpi
     /// </summary>
     public class QuantityParameter : ScpiParameter
     {
-        private static readonly string[] Units = { "HZ", "SEC", "S", "V", "A", "W", "OHM", "DBMV", "DBUV", "DBUA", "DBM", "DBV", "DBA", "DB", "PCT", "DEG", "RAD" };
+        private static readonly string[] Units = { "HZ", "SEC", "S", "DBMV", "DBUV", "DBUA", "DBM", "DBV", "DBA", "DB", "V", "A", "W", "OHM", "PCT", "DEG", "RAD" };
 
         public QuantityParameter(DataElement dataElement)
             : base(dataElement)

@@ -82,6 +82,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Equal("4.5:1", ratio.ToString());
             ratio.Parse("20 dB");
             Assert.Equal(100.0, ratio.Value, 6);
+            ratio.Parse("-100 dB");
+            Assert.Equal(-100.0, 10 * Math.Log10(ratio.Value), 6);
         }
     }
 

@@ -116,6 +116,8 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Equal(150e3, m_center.Value);
             Run("FREQ:CENT 3MAHZ", errors);
             Assert.Equal(3e6, m_center.Value);
+            Assert.Equal(-3, Keysight.Ccl.Api.UI.Scpi.QuantityParameter.ParseQuantity("-3 dBuV", "DBUV"));
+            Assert.Equal(5, Keysight.Ccl.Api.UI.Scpi.QuantityParameter.ParseQuantity("5 DBMV"));
             Run("FREQ:AUTO 1;:TRIG:SEQ:SOUR video", errors);
             Assert.True(m_auto.Value);
             Assert.Equal(ScpiTestSource.Video, m_source.Value);

@@ -35,7 +35,7 @@ namespace Keysight.SA.Data
 				double parsedMv;
 				if (!Double.TryParse(parsedMvString, NumberStyles.Any, CultureInfo.InvariantCulture, out parsedMv))
 					parsedMv = 10.0 * Math.Log10(Value);
-				mvString = Math.Pow(10, parsedMv / 10).ToString("F9");
+				mvString = Math.Pow(10, parsedMv / 10).ToString("R", CultureInfo.InvariantCulture);
 			}
 			base.Parse(mvString);
 		}
