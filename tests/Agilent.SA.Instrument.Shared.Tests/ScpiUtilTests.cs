@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Agilent.SA.Instrument.Shared.Tests
 {
+    [Collection("Event log")]
     public class ScpiUtilTests
     {
         [Fact]
@@ -40,7 +41,11 @@ namespace Agilent.SA.Instrument.Shared.Tests
             var other = new DoubleParameter();
             second.SetScpiCommand(other, ":DISPlay:WINDow:TRACe:Y:RLEVel");
 
-            ScpiUtil.AddScpiExtender(factory, second, "Test", "Display");
+            using (var log = new LocalEventLog())
+            {
+                ScpiUtil.AddScpiExtender(factory, second, "Test", "Display");
+                Assert.Contains(log.Entries, e => e.Message.Contains("ArgumentException in AddScpiExtender() while Test adds Display"));
+            }
 
             factory.ScpiTree.Execute(":DISP:WIND:TRAC:Y:RLEV 5");
             Assert.Equal(5, level.Value);

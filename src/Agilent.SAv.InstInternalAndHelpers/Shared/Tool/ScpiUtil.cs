@@ -55,6 +55,7 @@ namespace Agilent.SA.Utils
 						sb.Append(ScpiTreeToString(saFactory.ScpiTree, target, 15, 2));
 					}
 				}
+				AssertUtil.DebugAssert(AssertKey, false, sb.ToString(), e.ToString());
 			}
 		}
 
@@ -408,7 +409,7 @@ namespace Agilent.SA.Utils
 		/// <param name="childPath">SCPI path to create or replace from the parent.</param>
 		/// <param name="command">Command to use when creating or updating the parent node.</param>
 		/// <param name="query">Query to use when creating or updating the parent node.</param>
-		/// <returns>The created or updated node.</returns>
+		/// <returns>The created or updated node, or null if its parent nodes cannot be created.</returns>
 		public static ScpiNode CreateOrUpdateNode(ScpiNode parentNode, string childPath, ScpiCommand command, ScpiQuery query)
 		{
 			AssertUtil.DebugAssert(AssertKey, !string.IsNullOrEmpty(childPath), "CreateOrUpdateNode() childPath must not be null or empty", string.Empty);
@@ -429,6 +430,10 @@ namespace Agilent.SA.Utils
 			{
 				// make command and query under new node
 				oldChildParent = FindOrCreateChildNode(parentNode, path);
+				if (oldChildParent == null)
+				{
+					return null;
+				}
 			}
 
 			string[] names = name.Split(AliasSeparators, StringSplitOptions.RemoveEmptyEntries);
