@@ -251,7 +251,7 @@ namespace Keysight.SA.Data
 
 		private static TimeSpan GetTimeSinceLxi1970( DateTime now )
 		{
-			var ts = DateTime.Now - Date1970;
+			var ts = now - Date1970 - TimeZone.CurrentTimeZone.GetUtcOffset( now );
 			return ts;
 		}
 

@@ -46,7 +46,7 @@ namespace Keysight.SA.Data
         IParameter IKeyedParameter.this[int index]
         {
             get { return (IParameter)this.m_Data[index]; }
-            set { m_Data[index] = value; }
+            set { if (value is IParameter<TEnum>) m_Data[index] = value; }
         }
 
         public new IParameter<TEnum> this[int index]
@@ -77,6 +77,11 @@ namespace Keysight.SA.Data
 
         public void AddExactKeyedParameter(string key, IParameter<TEnum> p)
         {
+            if (ExactKeyedParameterExists(key))
+            {
+                Agilent.SA.SystemInternal.LxiErrors.ExactKeyExistsError(key);
+                return;
+            }
             p.Key = key;
             m_Data.Add(p);
             ++Size;
@@ -118,7 +123,7 @@ namespace Keysight.SA.Data
         public void Remove(string key)
         {
             //unforunately List couldn't take lamda expression (to do search) so we need to get the variable after find.
-            foreach (IEnumParameter<TEnum> eParam in m_Data)
+            foreach (IParameter<TEnum> eParam in m_Data)
             {
                 if (eParam.Key == key + LxiNames.lxiKey)
                 {//found it!
@@ -147,7 +152,7 @@ namespace Keysight.SA.Data
 
         public void SetKeyedValue(string key, Enum value)
         {
-            foreach (IEnumParameter<TEnum> eParam in m_Data) //need the reference, so foreach used this way
+            foreach (IParameter<TEnum> eParam in m_Data) //need the reference, so foreach used this way
             {
                 if (eParam.Key == key + LxiNames.lxiKey)
                 {//found it!
@@ -165,7 +170,7 @@ namespace Keysight.SA.Data
         }
         public IParameter<TEnum> GetExactKeyedParameter(string key)
         {
-            foreach (IEnumParameter<TEnum> eParam in m_Data)
+            foreach (IParameter<TEnum> eParam in m_Data)
             {
                 if (eParam.Key == key)
                 {
@@ -186,11 +191,11 @@ namespace Keysight.SA.Data
         }
         public Enum GetKeyedValue(string key)
         {
-            foreach (IEnumParameter<TEnum> eParam in m_Data)
+            foreach (IParameter<TEnum> eParam in m_Data)
             {
                 if (eParam.Key == key + LxiNames.lxiKey)
                 {//found it!
-                    return eParam.DataElement.Value;
+                    return (Enum)eParam.DataElement.Value;
                 }
             }
             InvalidKeyError(key);

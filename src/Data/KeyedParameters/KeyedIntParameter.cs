@@ -57,6 +57,11 @@ namespace Keysight.SA.Data
 
         public void AddExactKeyedParameter(string key, IParameter<int> p)
         {
+            if (ExactKeyedParameterExists(key))
+            {
+                Agilent.SA.SystemInternal.LxiErrors.ExactKeyExistsError(key);
+                return;
+            }
             p.Key = key;
             m_Data.Add(p);
             ++Size;
@@ -117,7 +122,7 @@ namespace Keysight.SA.Data
         {
             //unforunately List couldn't take lamda expression (to do search) so we need to get the variable after find.
 
-            foreach (IntParameter p in m_Data)
+            foreach (IParameter<int> p in m_Data)
             {
                 if (p.Key == key + LxiNames.lxiKey)
                 {//found it!
@@ -138,7 +143,7 @@ namespace Keysight.SA.Data
 
         public void SetExactKeyedValue(string key, int value)
         {
-            foreach (IntParameter p in m_Data)
+            foreach (IParameter<int> p in m_Data)
             {
                 if (p.Key == key)
                 {//found it!
@@ -155,7 +160,7 @@ namespace Keysight.SA.Data
         }
         public IParameter<int> GetExactKeyedParameter(string key)
         {
-            foreach (IntParameter p in m_Data)
+            foreach (IParameter<int> p in m_Data)
             {
                 if (p.Key == key)
                 {
@@ -181,11 +186,11 @@ namespace Keysight.SA.Data
         }
         public int GetExactKeyedValue(string key)
         {
-            foreach (IntParameter p in m_Data)
+            foreach (IParameter<int> p in m_Data)
             {
                 if (p.Key == key)
                 {
-                    return p.DataElement.Value;
+                    return p.Value;
                 }
             }
             Agilent.SA.SystemInternal.LxiErrors.InvalidExactKeyError(key);

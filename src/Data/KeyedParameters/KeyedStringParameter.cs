@@ -73,6 +73,11 @@ namespace Keysight.SA.Data
 
         public void AddExactKeyedParameter(string key, IParameter<string> p)
         {
+            if (ExactKeyedParameterExists(key))
+            {
+                Agilent.SA.SystemInternal.LxiErrors.ExactKeyExistsError(key);
+                return;
+            }
             p.Key = key;
             m_Data.Add(p);
             ++Size;
@@ -117,7 +122,7 @@ namespace Keysight.SA.Data
         {
             //unforunately List couldn't take lamda expression (to do search) so we need to get the variable after find.
 
-            foreach (StringParameter p in m_Data)
+            foreach (IParameter<string> p in m_Data)
             {
                 if (p.Key == key + LxiNames.lxiKey)
                 {//found it!
@@ -139,7 +144,7 @@ namespace Keysight.SA.Data
 
         public void SetExactKeyedValue(string key, string value)
         {
-            foreach (StringParameter p in m_Data)
+            foreach (IParameter<string> p in m_Data)
             {
                 if (p.Key == key)
                 {//found it!
@@ -156,7 +161,7 @@ namespace Keysight.SA.Data
         }
         public IParameter<string> GetExactKeyedParameter(string key)
         {
-            foreach (StringParameter p in m_Data)
+            foreach (IParameter<string> p in m_Data)
             {
                 if (p.Key == key)
                 {
@@ -178,11 +183,11 @@ namespace Keysight.SA.Data
 
         public string GetKeyedValue(string key)
         {
-            foreach (StringParameter p in m_Data)
+            foreach (IParameter<string> p in m_Data)
             {
                 if (p.Key == key + LxiNames.lxiKey)
                 {//found it!
-                    return p.DataElement.Value;
+                    return p.Value;
                 }
             }
             Agilent.SA.SystemInternal.LxiErrors.InvalidKeyError(key);

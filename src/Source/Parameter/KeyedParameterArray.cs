@@ -290,7 +290,7 @@ namespace Keysight.SA.Data
             SANumericSuffixDataElement numericSuffixDataElement)
         {
              Keysight.Ccl.Api.UI.Scpi.StringParameter strParm = new Keysight.Ccl.Api.UI.Scpi.StringParameter(new StringDataElement(""));
-            Ccl.Api.UI.Scpi.QuantityParameter doubleParm = new Ccl.Api.UI.Scpi.QuantityParameter(new TimeDataElement(0.0, AccuracyFactory.Fixed(6)));
+            Ccl.Api.UI.Scpi.QuantityParameter doubleParm = new Ccl.Api.UI.Scpi.QuantityParameter(new TimeDataElement(0.0, AccuracyFactory.Fixed(m_accuracy)));
 
             SetKeyedValueDelegate setKeyedValueDelegate = new SetKeyedValueDelegate(SetKeyedValue);
             CommandUIAction setUI = new CommandUIAction(setKeyedValueDelegate, null,
