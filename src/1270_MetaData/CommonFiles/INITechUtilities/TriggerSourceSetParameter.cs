@@ -777,9 +777,10 @@ namespace Keysight.SA.Data
 				for(int i=0; i<savedData.Length; ++i)
 				{
 					if (i != 0) tmpMsg.Append("; ");
-					tmpMsg.AppendFormat("{0}={1}", savedData[i].GetType().Name, savedData[i].ToString());
+					tmpMsg.AppendFormat("{0}={1}", savedData[i]?.GetType().Name, savedData[i]);
 				}
 				tmpMsg.Append("'");
+				MessageLogger.Instance.PublishData(tmpMsg.ToString(), EventLogEntryType.Warning);
 			}
 		}
 

@@ -743,9 +743,10 @@ namespace Keysight.SA.Data
                     {
                         sb.Append("; ");
                     }
-                    sb.AppendFormat("{0}={1}", savedData[i].GetType().Name, savedData[i].ToString());
+                    sb.AppendFormat("{0}={1}", savedData[i]?.GetType().Name, savedData[i]);
                 }
                 sb.Append("'");
+                MessageLogger.Instance.PublishData(sb.ToString(), EventLogEntryType.Warning);
             }
         }
 
