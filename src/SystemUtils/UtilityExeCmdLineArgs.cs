@@ -345,7 +345,7 @@ namespace Agilent.SA.Utils
 		{
 			if (line.Length <= maxLineLength)
 				return line;
-			int index = 0;
+			int index = line.Length - line.TrimStart(' ').Length; // split after the leading indent
 			int curr = int.MaxValue;
 			int prev = -1;
 			do
@@ -435,7 +435,9 @@ namespace Agilent.SA.Utils
 						valueStringList.Add(splitArg[j]);
 					}
 
-					arguments.Add(key, new ArgumentData(i, key, _rawArgs, valueStringList));
+					// a repeated argument keeps its first value
+					if (!arguments.ContainsKey(key))
+						arguments.Add(key, new ArgumentData(i, key, _rawArgs, valueStringList));
 					_rawArgsUsed[i] = true;
 				}
 			}

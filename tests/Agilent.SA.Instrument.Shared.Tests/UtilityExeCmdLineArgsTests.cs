@@ -48,6 +48,16 @@ namespace Agilent.SA.Instrument.Shared.Tests
 		}
 
 		[Fact]
+		public void RepeatedOptionKeepsItsFirstValueInAnyCase()
+		{
+			LauncherUtils.CmdLineArgs cmdLine = Parse("/q", "/Q", "/Stagger:500", "/STAGGER:900");
+
+			Assert.True(cmdLine.ParsedOK);
+			Assert.True(cmdLine.Quiet);
+			Assert.Equal(500, cmdLine.LaunchStaggerSeconds);
+		}
+
+		[Fact]
 		public void ProcessListSelectsEachNamedConfiguration()
 		{
 			LauncherUtils.CmdLineArgs cmdLine = Parse("/Process:SA|VXT");
@@ -105,6 +115,14 @@ namespace Agilent.SA.Instrument.Shared.Tests
 			Assert.Contains("Valid process configurations: SA|VXT", lines);
 			Assert.DoesNotContain("/Stagger", usage);   // not customer-visible
 			Assert.All(lines, line => Assert.True(line.Length <= 40, line));
+		}
+
+		[Fact]
+		public void UsageKeepsAWordLongerThanAnIndentedLineWhole()
+		{
+			string usage = Parse().CreateShowUsageText("LaunchXSA.exe", "Starts the application.", "Start every enabled process configuration.", 20);
+
+			Assert.Contains("Usage:" + Environment.NewLine + "         LaunchXSA.exe [/h]", usage);
 		}
 	}
 }
