@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Utils;
 using Keysight.SA.InstConfInterfaces;
@@ -47,6 +48,17 @@ namespace Agilent.SA.Instrument.Shared.Tests
 			Assert.Contains(_debug, m => m.EndsWith("RunSA(Agilent.SA.xSA.exe /cdf:x /Process:SA) simulation mode, skipping actual launch of xSA process"));
 			Assert.Contains(_debug, m => m.EndsWith("RunSA(Agilent.SA.xSA.exe /cdf:x /LaunchDelay:500 /Process:VXT) simulation mode, skipping actual launch of xSA process"));
 			Assert.Empty(_boxes);
+		}
+
+		[Fact]
+		public void OverlapReturnsWhenTheLaunchedApplicationNeverShowsUp()
+		{
+			LauncherUtils launcher = NewLauncher();
+			LauncherUtils.CmdLineArgs cmdLine = new LauncherUtils.CmdLineArgs(new[] { "/o:0" });
+
+			// launched, but no Agilent.SA.xSA.exe runs: it exited at once
+			Assert.True(Task.Run(() => launcher.OverlapWithXSA(true, cmdLine)).Wait(TimeSpan.FromMinutes(1)));
+			Assert.Contains(_debug, m => m.Contains("Waited for xSA to show up"));
 		}
 
 		[Fact]

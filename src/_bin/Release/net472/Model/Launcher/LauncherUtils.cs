@@ -459,6 +459,7 @@ namespace Agilent.SA.Utils
                     "ExitCode=" + _copyMyDocumentsProcess.ExitCode.ToString();
                 ReportDebugStatus(msg, TraceLevel.Warning, VerbosityLevel.Low);
             }
+            _copyMyDocumentsProcess.Dispose();
             _copyMyDocumentsProcess = null;
 
             TimeSpan elapsed = DateTime.Now - tStart;
@@ -770,6 +771,7 @@ namespace Agilent.SA.Utils
                 Process newProc = new Process();
                 newProc.StartInfo = psInfo;
                 newProc.Start();
+                newProc.Dispose();
 
                 launched = true;
                 return launched;
@@ -819,7 +821,8 @@ namespace Agilent.SA.Utils
 
             if (launched && !args.Simulate)
             {
-                while (!IsProcessRunning(XSAProcessName))
+                // an xSA that exits at once never shows up: wait no longer than the overlap gives it
+                while (!IsProcessRunning(XSAProcessName) && DateTime.Now < tStart.AddMilliseconds(args.OverlapWithXsaMS))
                 {
                     System.Threading.Thread.Sleep(100); // poll ten times a second
                 }
@@ -901,6 +904,7 @@ namespace Agilent.SA.Utils
         #region IDisposable Members
         public void Dispose()
         {
+            if (_copyMyDocumentsProcess != null) _copyMyDocumentsProcess.Dispose();
             _copyMyDocumentsProcess = null;
         }
         #endregion
