@@ -91,6 +91,8 @@ namespace Agilent.SA.Utils
 						CpuName = mgmtObject.Properties["Name"].Value.ToString() ?? "";
 						mgmtObject.Dispose();
 					}
+					mgmtObjectCollection.Dispose();
+					mgmtClass.Dispose();
 				}
 				catch (Exception)
 				{
@@ -98,6 +100,7 @@ namespace Agilent.SA.Utils
 				}
 			});
 			task.Start();
+			task.Wait();
 		}
 
 		public bool FindUserinLocalGroup(string userName, string groupName)
@@ -281,6 +284,7 @@ namespace Agilent.SA.Utils
 				driveInfo.Get();
 
 				long freeSpace = Int64.Parse(driveInfo["FreeSpace"].ToString());
+				driveInfo.Dispose();
 				if (fileInfo2.Length > freeSpace)
 				{
 					string errMsg = "Not enough disk space available on " + driveLetter + Environment.NewLine +

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Threading;
 using Agilent.SA.Utils;
 using Xunit;
 
@@ -22,9 +21,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
         {
             string expected = ProcFileValue("/proc/cpuinfo", "model name") ?? "";
 
-            // the CPU name is read on a task of its own
-            SpinWait.SpinUntil(() => WMIQuery.Instance.CpuName == expected, TimeSpan.FromMinutes(1));
-
+            // the CPU name is read when the instance is made
             Assert.Equal(expected, WMIQuery.Instance.CpuName);
         }
 
