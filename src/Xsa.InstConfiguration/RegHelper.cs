@@ -68,8 +68,15 @@ namespace Xsa.InstConfiguration
 
 			if (raw == null)
 			{
-				if (writeDefault)
-					SetKeyValue(key, valueName, subKey, defaultValue);
+				try
+				{
+					if (writeDefault)
+						SetKeyValue(key, valueName, subKey, defaultValue);
+				}
+				catch (Exception)
+				{
+					// the value stays missing (no right to write it, or no default); defaultValue is returned
+				}
 				return false;
 			}
 

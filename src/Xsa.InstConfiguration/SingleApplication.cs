@@ -26,14 +26,16 @@ namespace Xsa.InstConfiguration
 		public static bool IsAlreadyRunning(string exeName, string procConfigName, bool includeCurrentProcess, bool matchProcessConfig)
 		{
 			int currentId = Process.GetCurrentProcess().Id;
+			bool running = false;
 			foreach (Process proc in GetProcessesByName(Path.GetFileNameWithoutExtension(exeName)))
 			{
 				try
 				{
-					if ((proc.Id == currentId && !includeCurrentProcess) || proc.HasExited)
+					// after a match the loop goes on only to dispose the other processes
+					if (running || (proc.Id == currentId && !includeCurrentProcess) || proc.HasExited)
 						continue;
 					if (!matchProcessConfig || string.IsNullOrEmpty(procConfigName) || RunsProcConfig(proc, procConfigName))
-						return true;
+						running = true;
 				}
 				catch (InvalidOperationException)
 				{
@@ -44,7 +46,7 @@ namespace Xsa.InstConfiguration
 					proc.Dispose();
 				}
 			}
-			return false;
+			return running;
 		}
 
 		/// <summary>
