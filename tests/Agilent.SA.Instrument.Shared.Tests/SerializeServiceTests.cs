@@ -102,6 +102,20 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Equal("A.33.03", SerializeService.RecalledInfo.Version);
         }
 
+        [Theory]
+        [InlineData("b.state")]
+        [InlineData("b.xml")]
+        public void AFileHoldingATypeNoStateHoldsIsRefusedWithAReadError(string name)
+        {
+            string file = Path.Combine(_folder, name);
+            Hashtable state = State();
+            state["Link"] = new Uri("http://localhost/");
+            SerializeService.Save(state, file, name.EndsWith(".xml") ? FileType.Soap : FileType.Binary);
+
+            Assert.Null(SerializeService.Recall(file));
+            Assert.Contains(new KeyValuePair<ScpiStatusNumber, string>(ScpiStatusNumber.MassStorageReadError, file), _app.Errors);
+        }
+
         [Fact]
         public void StateSavedToARegisterRecallsFromIt()
         {

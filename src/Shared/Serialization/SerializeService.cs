@@ -277,6 +277,7 @@ namespace Agilent.SA.Serialize
                                 case ".xml":
                                 {
                                     SoapFormatter formatter = new SoapFormatter();
+                                    formatter.Binder = new BwDeserializationBinder();
                                     table = formatter.Deserialize(stream) as Hashtable;
                                     GetRecalledInfo(table);
                                     break;
@@ -401,6 +402,12 @@ namespace Agilent.SA.Serialize
 
     internal sealed class BwDeserializationBinder : System.Runtime.Serialization.SerializationBinder
     {
+        // the framework's types that state and trace files hold, besides primitives, enums and arrays;
+        // the project's own types are those of its Agilent and Keysight namespaces
+        private static readonly Type[] _frameworkTypes =
+            { typeof(object), typeof(string), typeof(decimal), typeof(DateTime), typeof(TimeSpan),
+              typeof(Hashtable), typeof(ArrayList), typeof(System.Collections.Generic.List<>) };
+
         private Type _typeToDeserialize = null;
 
         // bin files are very old and the graph classes have been renamed
@@ -435,7 +442,23 @@ namespace Agilent.SA.Serialize
                     aName, tName,
                     _typeToDeserialize.Assembly.ToString(), _typeToDeserialize.FullName);
             
+            // any other type is refused; one that is admitted and not remapped binds as it is
+            if (!IsStateType(_typeToDeserialize ?? Type.GetType(String.Format("{0}, {1}", tName, aName))))
+                throw new SerializationException(String.Format("{0}, {1} is not a type of a state or trace file", tName, aName));
             return (_typeToDeserialize);
+        }
+
+        private static bool IsStateType(Type type)
+        {
+            if (type == null)
+                return false;
+            if (type.HasElementType)
+                return IsStateType(type.GetElementType());
+            if (type.IsGenericType && !type.GetGenericArguments().All(IsStateType))
+                return false;
+            return type.IsPrimitive || type.IsEnum
+                || _frameworkTypes.Contains(type.IsGenericType ? type.GetGenericTypeDefinition() : type)
+                || type.FullName.StartsWith("Agilent.") || type.FullName.StartsWith("Keysight.");
         }
     }
 }
