@@ -460,7 +460,7 @@ namespace Agilent.SA.Utils
             }
 
             IEnumerable<EnumMemberInfo> enumMembers = members.OfType<object>().Select<object, EnumMemberInfo>(member => 
-                new EnumMemberInfo((object)member, EnumUtils.GetGuiName((Enum)member), EnumUtils.GetEnumNullableDisplayName, EnumUtils.GetScpiName((Enum)member), (int)member, true, true));
+                new EnumMemberInfo((object)member, EnumUtils.GetGuiInvariantName((Enum)member), EnumUtils.GetEnumNullableDisplayName, EnumUtils.GetScpiName((Enum)member), Convert.ToInt32(member), true, true));
 
             foreach (EnumMemberInfo memberInfo in enumMembers)
             {

@@ -64,7 +64,7 @@ namespace Agilent.SA.Types
         {
             foreach (UIUsage each in new[] { UIUsage.PV_Hint, UIUsage.PV_Note, UIUsage.PV_Short, UIUsage.PV_Long })
             {
-                if ((usage & each) != 0 && FindString(each, out foundUsage) == text)
+                if ((usage & each) != 0 && FindString(each, out foundUsage) == text && (foundUsage & each) != 0)
                 {
                     return true;
                 }

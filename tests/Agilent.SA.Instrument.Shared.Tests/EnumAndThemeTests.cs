@@ -38,6 +38,14 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
 
         [Fact]
+        public void AStringIdentifiesAValueOnlyByATextOfTheUsageAskedFor()
+        {
+            Assert.True(EnumUtils.DoesStringIdValue("Faster at narrow RBW", SweepType.Fft, UIUsage.PV_Hint));
+            Assert.True(EnumUtils.DoesStringIdValue("Fast Fourier Transform", SweepType.Fft));
+            Assert.False(EnumUtils.DoesStringIdValue("Fast Fourier Transform", SweepType.Fft, UIUsage.PV_Note)); // it has no note
+        }
+
+        [Fact]
         public void MemberListsCarryScpiNamesAndEnableStates()
         {
             var sweep = new EnumParameter<SweepType>(false);
@@ -50,6 +58,16 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Equal("SWE", info.SCPIString);
             Assert.False(info.Enabled);
             Assert.True(info.DefaultEnableState);
+        }
+
+        [Fact]
+        public void MembersSetFromAListHaveTheInvariantNamesOfMembersMadeOneByOne()
+        {
+            var sweep = new EnumParameter<SweepType>(false);
+            EnumUtils.SetEnumMembers(new[] { SweepType.Swept, SweepType.Auto }, sweep);
+
+            Assert.Equal("Swept", sweep.GetEnumMemberInfo(SweepType.Swept).GuiName);
+            Assert.Equal("Auto", sweep.GetEnumMemberInfo(SweepType.Auto).DisplayName); // no attributes: the member's name
         }
     }
 
