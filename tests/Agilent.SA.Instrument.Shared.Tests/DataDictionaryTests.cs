@@ -196,6 +196,26 @@ namespace Agilent.SA.Instrument.Shared.Tests
         }
 
         [Fact]
+        public void CopyToGivesTheTargetsMatchingParametersTheValues()
+        {
+            var source = new DataDictionary("Meas");
+            var det = Det("Det");
+            det.Value = Detector.Peak;
+            source.Add("Span", Double("Span", 5));
+            source.Add("Det", det);
+            var target = new DataDictionary("Copy");
+            var span = Double("Span", 2);
+            var copied = Det("Det");
+            target.Add("Span", span);
+            target.Add("Det", copied);
+
+            source.CopyTo(target);
+
+            Assert.Equal(5.0, span.Value);
+            Assert.Equal(Detector.Peak, copied.Value);
+        }
+
+        [Fact]
         public void NonClippingKeysTakeValuesBeyondTheLimits()
         {
             var meas = new DataDictionary("Meas");

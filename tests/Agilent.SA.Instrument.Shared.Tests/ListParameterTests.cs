@@ -116,6 +116,9 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Equal(new[] { 1.0, 2.0, 3.0 }, list);
             Assert.Equal(3, spanned.Length);
             Assert.Equal(2f, spanned[1]);
+
+            ListValueUtil.Copy(new SAListValue<double>(new[] { 4.0 }), list); // a shorter list replaces the longer one
+            Assert.Equal(new[] { 4.0 }, list);
         }
 
         [Fact]

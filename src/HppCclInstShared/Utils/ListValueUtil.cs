@@ -151,8 +151,8 @@ namespace Agilent.SA.Instrument.Shared.Utils
         {
             lock (src.SyncRoot)
             {
-                dst.Capacity = src.Length;
                 dst.Clear();
+                dst.Capacity = src.Length;
                 for (int i = 0; i < src.Length; i++)
                 {
                     dst.Add(src[i]);

@@ -66,7 +66,7 @@ namespace Keysight.SA.Data
         public void CopyTo(DataDictionary target)
         {
             ArrayList list = new ArrayList(target.InnerHashtable.Keys);
-            Hashtable table = this.InnerHashtable;
+            Hashtable table = GetDataCollectionWithNoConversion(this);
             foreach (object obj2 in list)
             {
                 object obj3 = target.InnerHashtable[obj2];
@@ -1054,7 +1054,7 @@ namespace Keysight.SA.Data
             }
             catch (Exception exception)
             {
-                Trace.WriteLine(exception.ToString() + "\r\nSetDataValue: Failed to set data, key = " + ((ISetting) obj).Key + ", value = " + val.ToString());
+                Trace.WriteLine(exception.ToString() + "\r\nSetDataValue: Failed to set data, key = " + ((ISetting) obj)?.Key + ", value = " + val);
             }
         }
 
