@@ -20,6 +20,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
         {
             public double[] Values = { -10.5, -20.25 };
             public bool XmlHeader;
+            public string StyleSheet; // a header style sheet of the serializer's own
             public Exception Failure;
 
             public CsvSerializer(string folder)
@@ -39,7 +40,10 @@ namespace Agilent.SA.Instrument.Shared.Tests
                 LoadData();
                 using (StreamWriter writer = new StreamWriter(path))
                 {
-                    WriteHeader(writer, XmlHeader);
+                    if (StyleSheet != null)
+                        CsvTransform(Header, writer, StyleSheet);
+                    else
+                        WriteHeader(writer, XmlHeader);
                     foreach (double value in Values)
                         writer.WriteLine(value.ToString(CultureInfo.InvariantCulture));
                 }
@@ -102,6 +106,31 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Equal(new[] { -10.5, -20.25 }, import.Values);
             Assert.Equal("N9020B", import.Header.ModelNumber);
             Assert.Equal("Channel power", import.Header.Description);
+        }
+
+        [Fact]
+        public void TheHeaderStyleSheetIsFoundFromAnyWorkingFolder()
+        {
+            string working = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = FolderPath;
+            try
+            {
+                Assert.True(new CsvSerializer(_folder) { XmlHeader = true }.Export("a.csv", 0));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = working;
+            }
+            Assert.Equal("Meas Result", File.ReadAllLines(Path.Combine(FolderPath, "a.csv"))[0]);
+        }
+
+        [Fact]
+        public void AMissingHeaderStyleSheetFailsTheExportWithAnError()
+        {
+            CsvSerializer serializer = new CsvSerializer(_folder) { StyleSheet = Path.Combine(FolderPath, "Missing.xslt") };
+
+            Assert.False(serializer.Export("a.csv", 0));
+            Assert.Equal(ScpiStatusNumber.FileNameNotFound, Assert.Single(_app.Errors).Key);
         }
 
         [Fact]

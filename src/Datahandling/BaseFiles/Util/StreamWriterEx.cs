@@ -116,6 +116,11 @@ namespace Agilent.SA.Serialize
                     // before close it.
                     if (_tempFileAbsPath != _requestedFileAbsPath)
                     {
+                        // staged beside the original first: a copy that fails leaves the original as it was
+                        string stagedFileAbsPath = _requestedFileAbsPath + ".new";
+                        File.Copy(_tempFileAbsPath, stagedFileAbsPath, true);
+                        File.Delete(_tempFileAbsPath);
+                        _tempFileAbsPath = stagedFileAbsPath;
                         if (File.Exists(_requestedFileAbsPath))
                         {
                             File.Delete(_requestedFileAbsPath);
@@ -548,7 +553,7 @@ namespace Agilent.SA.Serialize
         protected void WriteHeader(StreamWriter tw)
         {
             DataFileHeader fileHeader = Header.Clone() as DataFileHeader;
-            CsvTransform(fileHeader, tw, @".\DataHeaderStyle.xslt");
+            CsvTransform(fileHeader, tw, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DataHeaderStyle.xslt"));
            
         }
 
@@ -680,6 +685,7 @@ namespace Agilent.SA.Serialize
             catch (System.Exception e)
             {
                 string msg = e.Message;
+                throw;
             }
         }
         
