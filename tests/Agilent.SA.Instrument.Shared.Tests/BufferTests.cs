@@ -139,6 +139,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
             storage.InitializeStorage(3, 4);
             Assert.True(storage.StorageInitialized);
             Assert.Equal(3, storage.RingSize);
+            Assert.Equal(0, storage.NumOfItemsStored);
 
             for (int sweep = 0; sweep < 4; sweep++)
             {

@@ -115,5 +115,14 @@ namespace Agilent.SA.Instrument.Shared.Tests
             Assert.Equal(7, args.MinorVersion);
             Assert.Equal(RecalledEventArgs.CompareVersionType.Same, args.CompareVersion("A.03.07"));
         }
+
+        [Fact]
+        public void MissingMajorOrMinorNumbersCountAsZero()
+        {
+            var args = new RecalledEventArgs("N9030A", "A.12", "");
+            Assert.Equal(0, args.MinorVersion);
+            Assert.Equal(RecalledEventArgs.CompareVersionType.Same, args.CompareVersion("A.12.00"));
+            Assert.Equal(RecalledEventArgs.CompareVersionType.Newer, args.CompareVersion("A"));
+        }
     }
 }

@@ -154,7 +154,7 @@ namespace Agilent.SA.Serialize
         {
             get
             {
-                return StringToInt(_versions[1]);
+                return StringToInt(_versions.Length > 1 ? _versions[1] : null);
             }
         }
 
@@ -165,7 +165,7 @@ namespace Agilent.SA.Serialize
         {
             get
             {
-                return StringToInt(_versions[2]);
+                return StringToInt(_versions.Length > 2 ? _versions[2] : null);
             }
         }
 
@@ -200,10 +200,10 @@ namespace Agilent.SA.Serialize
 
             if (ret == 0)
             {
-                ret = MajorVersion - StringToInt(versions[1]);
+                ret = MajorVersion - StringToInt(versions.Length > 1 ? versions[1] : null);
                 if (ret == 0)
                 {
-                    ret = MinorVersion - StringToInt(versions[2]);
+                    ret = MinorVersion - StringToInt(versions.Length > 2 ? versions[2] : null);
                 }
             }
             if (ret == 0)

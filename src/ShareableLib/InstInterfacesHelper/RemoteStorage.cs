@@ -336,7 +336,7 @@ namespace Agilent.SA.Utils
 
                     if (LoadData != null)
                     {
-                        if (loadSingleOffset)
+                        if (loadSingleOffset && LoadSingleData != null)
                         {
                             m_loadingBlock.Reset();
                             loadedItems = LoadSingleData(startIndex, storageType);
@@ -720,6 +720,9 @@ namespace Agilent.SA.Utils
         public void Dispose()
         {
             StopDataAccess();
+            m_loadingBlock.Close();
+            m_loadRequestBlock.Close();
+            m_buffersClearedEvent.Close();
         }
 
         #endregion

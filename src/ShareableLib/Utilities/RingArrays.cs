@@ -239,7 +239,9 @@ namespace Agilent.SA.Utils
                 if(m_YAmpArrays != null)
                 {
                     DeallocateStorage();
+                    m_YAmpArrays = null;
                 }
+                m_storageInitialized = false;
             }
         }
 
@@ -251,7 +253,7 @@ namespace Agilent.SA.Utils
                 m_YAmpArrays.RingSize = m_YAmpArrays.MaxRingSize;
                 for(Int32 i=0;i<m_YAmpArrays.MaxRingSize;i++)
                 {
-                   m_YAmpArrays.insert(new DoubleArray(widthOfArrays));
+                   m_YAmpArrays.setValueAtActualIndex(i, new DoubleArray(widthOfArrays));
                 }
                 m_YAmpArrays.RingSize = reffIndex;
             }
