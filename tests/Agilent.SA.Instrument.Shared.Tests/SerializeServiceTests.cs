@@ -88,6 +88,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
 
         [Theory]
         [InlineData("a.state")] // binary
+        [InlineData("a.dat")]   // binary, as any name but .xml
         [InlineData("a.xml")]   // SOAP
         public void StateSavedToAFileRecallsWithTheInstrumentsIdentity(string name)
         {

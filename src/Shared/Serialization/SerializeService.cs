@@ -267,6 +267,7 @@ namespace Agilent.SA.Serialize
                                 case ".mask":
                                 case ".fps":
                                 case ".evms":
+                                default:
                                 {
                                     BinaryFormatter formatter = new BinaryFormatter();
                                     formatter.Binder = new BwDeserializationBinder();
