@@ -111,7 +111,7 @@ namespace Agilent.SA.Utils
         /// <returns>the short date and the short time separated by a space</returns>        
         public static string GetDateAndTimeStandard(DateTime time)
         {
-            var p = Thread.CurrentThread.CurrentCulture;
+            var originalCulture = Thread.CurrentThread.CurrentCulture;
             try
             {
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
@@ -119,14 +119,14 @@ namespace Agilent.SA.Utils
             }
             finally
             {
-                Thread.CurrentThread.CurrentCulture = p;
+                Thread.CurrentThread.CurrentCulture = originalCulture;
             }
         }
 
         /// Parse a string containing any date/time information with the en-US culture
         public static DateTime? ParseDateAndTimeStandard(string datetime)
         {
-            var p = Thread.CurrentThread.CurrentCulture;
+            var originalCulture = Thread.CurrentThread.CurrentCulture;
             try
             {
                 DateTime result = DateTime.MinValue;
@@ -140,7 +140,7 @@ namespace Agilent.SA.Utils
             }
             finally
             {
-                Thread.CurrentThread.CurrentCulture = p;
+                Thread.CurrentThread.CurrentCulture = originalCulture;
             }
         }
     }
