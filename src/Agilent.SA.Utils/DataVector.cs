@@ -99,19 +99,19 @@ namespace Agilent.SA.Utils
             return m_dataScans[iScan];
         }
 
-        public void AddScan(DoubleArray m_array, int iScan)
+        public void AddScan(DoubleArray array, int iScan)
         {
             // Convert library data to virtual instrument data, because we no longer directly publish to data dictionary
             int indexAtIScan = (iScan < 0) ? 0 : (m_firstScan + iScan) % m_allocScans;
-            m_array.CopyTo(m_dataScans[indexAtIScan], 0, 0, m_dataScans[indexAtIScan].Length);
+            array.CopyTo(m_dataScans[indexAtIScan], 0, 0, m_dataScans[indexAtIScan].Length);
         }
 
-        public void AddScan(double[] m_array, int iScan, int sizeOfArray)
+        public void AddScan(double[] array, int iScan, int sizeOfArray)
         {
             // Convert library data to virtual instrument data, because we no longer directly publish to data dictionary
             int indexAtIScan = (iScan < 0) ? 0 : (m_firstScan + iScan) % m_allocScans;
             int lengthToCopy = sizeOfArray > m_dataScans[indexAtIScan].Length ? m_dataScans[indexAtIScan].Length : sizeOfArray;
-            for (int i = 0; i < lengthToCopy; i++) m_dataScans[indexAtIScan][i] = (float)m_array[i];
+            for (int i = 0; i < lengthToCopy; i++) m_dataScans[indexAtIScan][i] = (float)array[i];
         }
 
         public int ScanId
