@@ -96,8 +96,8 @@ namespace Agilent.SA.Utils
             {
                 throw new ArgumentException("start: " + start + " end: " + end, "end");
             }
-            int num = end - start;
-            if (num <= 0)
+            int count = end - start;
+            if (count <= 0)
             {
                 // Indicates that there are no items and the loop was not invoked.
                 chunkSize = 0;
@@ -106,14 +106,14 @@ namespace Agilent.SA.Utils
             }
 
             // Batching defaults to 2 * cpus, and anything less using them all up
-            int maxInvocations = num > s_processorCount ? 2 * s_processorCount : s_processorCount;
-            maxInvocations = Math.Min(num, maxInvocations);
+            int maxInvocations = count > s_processorCount ? 2 * s_processorCount : s_processorCount;
+            maxInvocations = Math.Min(count, maxInvocations);
 
             // Number of iterations to process per thread, with a base value of 1
-            chunkSize = Math.Max(1, num / maxInvocations);
+            chunkSize = Math.Max(1, count / maxInvocations);
 
             // Number of parallel chunks
-            numParChunks = Math.Max(1, num / chunkSize);
+            numParChunks = Math.Max(1, count / chunkSize);
         }
         #region For testing, serializes execution model for unit tests vs modifying ProcessorCount (which is not allowed to mock)
         /// <summary>
@@ -137,13 +137,13 @@ namespace Agilent.SA.Utils
         /// 
         /// Or, from unit tests to force the code to go down certains paths for testing
         /// </summary>
-        /// <param name="num"></param>
-        public static void TESTForceProcessorCount(int num = -1 /* Default Environment.ProcessorCount sentinel value */)
+        /// <param name="processorCount"></param>
+        public static void TESTForceProcessorCount(int processorCount = -1 /* Default Environment.ProcessorCount sentinel value */)
         {
-            if (num < 0) {
-                num = Environment.ProcessorCount;
+            if (processorCount < 0) {
+                processorCount = Environment.ProcessorCount;
             }
-            s_processorCount = num;
+            s_processorCount = processorCount;
         }
         #endregion
     }
