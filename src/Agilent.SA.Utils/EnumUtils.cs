@@ -460,7 +460,7 @@ namespace Agilent.SA.Utils
             }
 
             IEnumerable<EnumMemberInfo> enumMembers = members.OfType<object>().Select<object, EnumMemberInfo>(member => 
-                new EnumMemberInfo((object)member, EnumUtils.GetGuiInvariantName((Enum)member), EnumUtils.GetEnumNullableDisplayName, EnumUtils.GetScpiName((Enum)member), Convert.ToInt32(member), true, true));
+                new EnumMemberInfo(member, EnumUtils.GetGuiInvariantName((Enum)member), EnumUtils.GetEnumNullableDisplayName, EnumUtils.GetScpiName((Enum)member), Convert.ToInt32(member), true, true));
 
             foreach (EnumMemberInfo memberInfo in enumMembers)
             {
@@ -482,8 +482,8 @@ namespace Agilent.SA.Utils
         }
         public static bool IsFlagSet<T>(T value, Enum flagValue ) where T:struct
         {
-            int valueInt = Convert.ToInt32((object)value);
-            int flagInt = Convert.ToInt32((object)flagValue);
+            int valueInt = Convert.ToInt32(value);
+            int flagInt = Convert.ToInt32(flagValue);
 
             return (valueInt & flagInt) == flagInt;
 
