@@ -67,7 +67,7 @@ namespace Agilent.SA.Utils
             for (int i = 0; i < src.Length; i++)
             {
                 var segment = src[i] as Array;
-                dst.CopyFrom(segment as Array, 0, index, segment.Length);
+                dst.CopyFrom(segment, 0, index, segment.Length);
                 index += segment.Length;
             }
         }
@@ -249,10 +249,9 @@ namespace Agilent.SA.Utils
             if(typeof(SRC) == typeof(double))
             {
                 var srcArray = src as IList<double>;
-                DoubleArray dstArray = dst as DoubleArray;
                 for (int i = 0; i < length; i++)
                 {
-                    dstArray[i] = srcArray[i];
+                    dst[i] = srcArray[i];
                 }
             }
             else
