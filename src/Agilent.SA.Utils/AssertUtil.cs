@@ -3,7 +3,6 @@ using Agilent.SA.SystemInternal;
 using System.Windows.Forms;
 using System.Diagnostics;
 using Agilent.SA.WindowsAPI;
-using Agilent.SA.Utils;
 
 namespace Agilent.SA.Utils
 {
@@ -90,15 +89,13 @@ namespace Agilent.SA.Utils
         {
             get
             {
-                int result = AssertWarningForm.WarningCount;
-                return result;
+                return AssertWarningForm.WarningCount;
             }
         }
 
         public static string GetDebugAssertWarnings()
         {
-            string result = AssertWarningForm.WriteWarnings();
-            return result;
+            return AssertWarningForm.WriteWarnings();
         }
 
         public static void ClearDebugAssertWarningHistory()
