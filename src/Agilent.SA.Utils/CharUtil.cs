@@ -97,10 +97,9 @@ namespace Agilent.SA.Utils
         public static string ConvertSpecialCharToUnicodeValue(string value)
         {
             StringBuilder builder = new StringBuilder();
-            string target = value;
-            for (int i = 0; i < target.Length; i++)
+            for (int i = 0; i < value.Length; i++)
             {
-                char c = target[i];
+                char c = value[i];
 
                 if (c > 127)
                 {
