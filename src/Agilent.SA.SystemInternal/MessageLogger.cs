@@ -244,21 +244,21 @@ namespace Agilent.SA.SystemInternal
 		private static void IndentFusionLog(Exception e, string indent, StringBuilder sb)
 		{
 			// Insert file load failure info
-			FileNotFoundException ex1 = e as System.IO.FileNotFoundException;
-			if (ex1 != null && !string.IsNullOrEmpty(ex1.FusionLog))
+			FileNotFoundException fileNotFound = e as System.IO.FileNotFoundException;
+			if (fileNotFound != null && !string.IsNullOrEmpty(fileNotFound.FusionLog))
 			{
 				sb.AppendLine();
 				sb.Append(indent);
 				sb.AppendLine("[FusionLog]");
-                IndentLines(ex1.FusionLog, indent, sb);
+                IndentLines(fileNotFound.FusionLog, indent, sb);
 			}
-			FileLoadException ex2 = e as System.IO.FileLoadException;
-			if (ex2 != null && !string.IsNullOrEmpty(ex2.FusionLog))
+			FileLoadException fileLoad = e as System.IO.FileLoadException;
+			if (fileLoad != null && !string.IsNullOrEmpty(fileLoad.FusionLog))
 			{
 				sb.AppendLine();
 				sb.Append(indent);
 				sb.AppendLine("[FusionLog]");
-                IndentLines(ex2.FusionLog, indent, sb);
+                IndentLines(fileLoad.FusionLog, indent, sb);
 			}
 		}
 
@@ -955,15 +955,15 @@ namespace Agilent.SA.SystemInternal
 				string[] ip4, ip6, iplocal;
 				string[] status;
 				int count = SystemUtils.GetLanInfo(out ip4, out ip6, out iplocal, out status);
-				StringBuilder sb2 = new StringBuilder();
-				sb2.AppendLine("LAN Connections:");
+				StringBuilder lanConnections = new StringBuilder();
+				lanConnections.AppendLine("LAN Connections:");
 				for (int i = 0; i < count; i++)
 				{
-					sb2.AppendLine(string.Format("#{0}", i + 1));
-					sb2.AppendLine(string.Format("  IPv4 Address: {0}", ip4[i]));
-					sb2.AppendLine(string.Format("  IPv6 Address: {0}", ip6[i]));
-					sb2.AppendLine(string.Format("  Link-Local IPv6 Address: {0}", iplocal[i]));
-					sb2.AppendLine(string.Format("  Operation Status: {0}", status[i]));
+					lanConnections.AppendLine(string.Format("#{0}", i + 1));
+					lanConnections.AppendLine(string.Format("  IPv4 Address: {0}", ip4[i]));
+					lanConnections.AppendLine(string.Format("  IPv6 Address: {0}", ip6[i]));
+					lanConnections.AppendLine(string.Format("  Link-Local IPv6 Address: {0}", iplocal[i]));
+					lanConnections.AppendLine(string.Format("  Operation Status: {0}", status[i]));
 				}
 
 				// System Options
@@ -991,7 +991,7 @@ namespace Agilent.SA.SystemInternal
 				sb.AppendLine(revDate);
 				sb.AppendLine(computerName);
 
-				sb.Append(sb2.ToString());
+				sb.Append(lanConnections.ToString());
 				sb.AppendLine(systemOptions);
 				sb.AppendLine(fpgaInfo);
 				sb.AppendLine(hardwareInfo);
