@@ -62,9 +62,9 @@ namespace Agilent.SA.Instrument.Shared.Logging
 						}
 					}
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					string reportingError = ex2.Message + Environment.NewLine + errorReport;
+					string reportingError = ex.Message + Environment.NewLine + errorReport;
 					Trace.WriteLine(reportingError);
 				}
 				finally
