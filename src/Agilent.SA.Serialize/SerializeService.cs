@@ -134,16 +134,16 @@ namespace Agilent.SA.Serialize
             string context = _debugSwitch.TraceInfo
               ? string.Format("SerializeService.Save({0}, {1})", url, ftype)
               : null;
-            DiagRuntimeIntervalTimer idoOut = null, idoIn = null;
+            DiagRuntimeIntervalTimer outsideLockTimer = null, insideLockTimer = null;
             if (_debugSwitch.TraceVerbose)
-                idoOut = new DiagRuntimeIntervalTimer(
+                outsideLockTimer = new DiagRuntimeIntervalTimer(
                   context, DiagRuntimeCategory.RnR, TraceLevel.Info, "outside lock");
             try
             {
                 lock (myLock)
                 {
                     if (_debugSwitch.TraceInfo)
-                        idoIn = new DiagRuntimeIntervalTimer(
+                        insideLockTimer = new DiagRuntimeIntervalTimer(
                           context, DiagRuntimeCategory.RnR, TraceLevel.Info, "inside lock");
                     AddSystemInfo(data);
 
@@ -176,10 +176,10 @@ namespace Agilent.SA.Serialize
                         stream.Flush();
                     }
 
-                    if (idoIn != null)
+                    if (insideLockTimer != null)
                     {
-                        idoIn.Stop();
-                        idoIn = null;
+                        insideLockTimer.Stop();
+                        insideLockTimer = null;
                     }
                     rValue = true;
                 }
@@ -228,10 +228,10 @@ namespace Agilent.SA.Serialize
             }
             finally
             {
-                if (idoIn != null)
-                    idoIn.Stop();
-                if (idoOut != null)
-                    idoOut.Stop();
+                if (insideLockTimer != null)
+                    insideLockTimer.Stop();
+                if (outsideLockTimer != null)
+                    outsideLockTimer.Stop();
                 Thread.CurrentThread.CurrentCulture = oldCulture;
             }
             return (rValue);
