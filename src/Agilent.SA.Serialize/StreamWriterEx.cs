@@ -867,11 +867,11 @@ namespace Agilent.SA.Serialize
             }
             else if (exceptionType == typeof(System.InvalidOperationException))
             {
-                messageService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.SettingsConflict, (ex as InvalidOperationException).Message);
+                messageService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.SettingsConflict, ex.Message);
             }
             else if (exceptionType == typeof(System.IO.InvalidDataException))
             {
-                messageService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.InvalidFormat, (ex as InvalidDataException).Message);
+                messageService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.InvalidFormat, ex.Message);
             }
             else if (exceptionType == typeof(System.UnauthorizedAccessException))
             {
