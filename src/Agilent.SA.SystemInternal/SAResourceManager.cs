@@ -743,7 +743,7 @@ namespace Agilent.SA.SystemInternal
                         // Create a resource manager which is specified mod.
                         try
                         {
-                            resourceManager = new ResourceManager(resMgrFile.ToString(), m_Assembly);
+                            resourceManager = new ResourceManager(resMgrFile, m_Assembly);
                             manager = new SAResourceManagerInfo(resourceManager);
                             m_ResourceManagers.Add(modename, manager);
                         }
@@ -759,7 +759,7 @@ namespace Agilent.SA.SystemInternal
                 // the resource manager already exists - just return it
                 //
                 else {
-                    manager = m_ResourceManagers[modename] as SAResourceManagerInfo;
+                    manager = m_ResourceManagers[modename];
                 }
             }// lock
 
