@@ -192,7 +192,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
 {
     using System.Threading.Tasks;
 
-    public class RemoteVarSettingTests
+    public class LoadDataFromStorageTests
     {
         [Fact]
         public void AWaitingReaderResumesWhenTheTransactionCompletes()
