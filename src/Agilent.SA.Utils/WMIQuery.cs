@@ -273,23 +273,23 @@ namespace Agilent.SA.Utils
 			return propertyString;
 		}
 
-		public void CheckFreeSpace(FileInfo fileInfo1, FileInfo fileInfo2)
+		public void CheckFreeSpace(FileInfo targetFile, FileInfo sourceFile)
 		{
 			Task task = new Task(() =>
 			{
 
-				string driveLetter = fileInfo1.Directory.Root.ToString().Replace("\\", "");
+				string driveLetter = targetFile.Directory.Root.ToString().Replace("\\", "");
 
 				ManagementObject driveInfo = new ManagementObject("win32_logicaldisk.deviceid=\"" + driveLetter + "\"");
 				driveInfo.Get();
 
 				long freeSpace = Int64.Parse(driveInfo["FreeSpace"].ToString());
 				driveInfo.Dispose();
-				if (fileInfo2.Length > freeSpace)
+				if (sourceFile.Length > freeSpace)
 				{
 					string errMsg = "Not enough disk space available on " + driveLetter + Environment.NewLine +
 									"Space available = " + (freeSpace / (1024 * 1024)).ToString(CultureInfo.InvariantCulture) + "MB" + Environment.NewLine +
-									"File Size = " + (fileInfo2.Length / (1024 * 1024)).ToString(CultureInfo.InvariantCulture) + "MB" + Environment.NewLine;
+									"File Size = " + (sourceFile.Length / (1024 * 1024)).ToString(CultureInfo.InvariantCulture) + "MB" + Environment.NewLine;
 					throw new System.Exception(errMsg);
 				}
 			});
