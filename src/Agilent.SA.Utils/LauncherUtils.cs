@@ -39,7 +39,7 @@ namespace Agilent.SA.Utils
         {
             #region private data
             private ProcessArgumentDefinition _processConfigArg = new LauncherUtils.CmdLineArgs.ProcessArgumentDefinition();
-            private IntArgumentDefinition _launchStaggerSeconds = new IntArgumentDefinition("Stagger", "Stagger multiple process startup, time in milliseconds", "[/Stagger:<time>]", 20, null, false, true);
+            private IntArgumentDefinition _launchStaggerMs = new IntArgumentDefinition("Stagger", "Stagger multiple process startup, time in milliseconds", "[/Stagger:<time>]", 20, null, false, true);
             private IntArgumentDefinition _overlapWithXsaMs = new IntArgumentDefinition("o", "Overlap with xSA (give xSA splash screen time to show up)", "[/o:<overlap ms>]", 2000, null, false, false);
             #endregion
             #region ctor
@@ -53,7 +53,7 @@ namespace Agilent.SA.Utils
             {
                 base.CreateParseTable();
                 AddToParseTable(_processConfigArg);
-                AddToParseTable(_launchStaggerSeconds);
+                AddToParseTable(_launchStaggerMs);
                 AddToParseTable(_overlapWithXsaMs);
             }
             #endregion
@@ -66,9 +66,9 @@ namespace Agilent.SA.Utils
             {
                 get { return _processConfigArg.ArgumentPresent; }
             }
-            public int LaunchStaggerSeconds
+            public int LaunchStaggerMs
             {
-                get { return _launchStaggerSeconds.Value; }
+                get { return _launchStaggerMs.Value; }
             }
             public int OverlapWithXsaMS
             {
@@ -668,7 +668,7 @@ namespace Agilent.SA.Utils
                 else
                 {
                     // stagger the startup of each subsequent process
-                    launchDelayMs += args.LaunchStaggerSeconds;
+                    launchDelayMs += args.LaunchStaggerMs;
                 }
 
                 string friendlyProcessDisplayName = SingleApplication.GetProcConfigDisplayName(procName);

@@ -28,7 +28,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
 			Assert.False(cmdLine.HasProcessArgument);
 			Assert.Equal(new[] { "SA", "VXT" }, cmdLine.ProcessConfigurations.Where(kvp => kvp.Value).Select(kvp => kvp.Key));
 			Assert.False(cmdLine.Quiet || cmdLine.ShowUsage || cmdLine.Simulate);
-			Assert.Equal(20, cmdLine.LaunchStaggerSeconds);
+			Assert.Equal(20, cmdLine.LaunchStaggerMs);
 			Assert.Equal(2000, cmdLine.OverlapWithXsaMS);
 		}
 
@@ -39,7 +39,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
 
 			Assert.True(cmdLine.ParsedOK);
 			Assert.True(cmdLine.Quiet && cmdLine.ShowUsage && cmdLine.Simulate);
-			Assert.Equal(5000, cmdLine.LaunchStaggerSeconds);
+			Assert.Equal(5000, cmdLine.LaunchStaggerMs);
 			Assert.Equal(250, cmdLine.OverlapWithXsaMS);
 			Assert.True(cmdLine.HasProcessArgument);
 			Assert.False(cmdLine.ProcessConfigurations["SA"]);
@@ -54,7 +54,7 @@ namespace Agilent.SA.Instrument.Shared.Tests
 
 			Assert.True(cmdLine.ParsedOK);
 			Assert.True(cmdLine.Quiet);
-			Assert.Equal(500, cmdLine.LaunchStaggerSeconds);
+			Assert.Equal(500, cmdLine.LaunchStaggerMs);
 		}
 
 		[Fact]
