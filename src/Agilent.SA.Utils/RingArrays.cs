@@ -249,13 +249,13 @@ namespace Agilent.SA.Utils
         {
             if((m_YAmpArrays != null) && (m_YAmpArrays.RingSize > 0) && (m_YAmpArrays[0] == null))
             { // If the data has already been initialized, must temporarily change the ringsize to add arrays
-                Int32 reffIndex = m_YAmpArrays.RingSize;
+                Int32 savedRingSize = m_YAmpArrays.RingSize;
                 m_YAmpArrays.RingSize = m_YAmpArrays.MaxRingSize;
                 for(Int32 i=0;i<m_YAmpArrays.MaxRingSize;i++)
                 {
                    m_YAmpArrays.setValueAtActualIndex(i, new DoubleArray(widthOfArrays));
                 }
-                m_YAmpArrays.RingSize = reffIndex;
+                m_YAmpArrays.RingSize = savedRingSize;
             }
         }
 
@@ -263,13 +263,13 @@ namespace Agilent.SA.Utils
         {
             if((m_YAmpArrays != null) && (m_YAmpArrays[0] != null) && (m_YAmpArrays[0].Length == 0))
             { // If the data has already been initialized, but memory has not been allocated.
-                Int32 reffIndex = m_YAmpArrays.RingSize;
+                Int32 savedRingSize = m_YAmpArrays.RingSize;
                 m_YAmpArrays.RingSize = m_YAmpArrays.MaxRingSize;
                 for(Int32 i=0;i<m_YAmpArrays.MaxRingSize;i++)
                 {
                     m_YAmpArrays[i].Resize(width);
                 }
-                m_YAmpArrays.RingSize = reffIndex;
+                m_YAmpArrays.RingSize = savedRingSize;
             }
             else
             {// Else we need to initialize all of the memory all over again
@@ -281,14 +281,14 @@ namespace Agilent.SA.Utils
         {
             if((m_YAmpArrays != null) && (m_YAmpArrays[0] != null) && (m_YAmpArrays[0].Length > 0))
             { // If the arrays are already allocated, we should deallocate the storage and set to null
-                Int32 reffIndex = m_YAmpArrays.RingSize;
+                Int32 savedRingSize = m_YAmpArrays.RingSize;
                 m_YAmpArrays.RingSize = m_YAmpArrays.MaxRingSize;
                 for(Int32 i=0;i<m_YAmpArrays.MaxRingSize;i++)
                 {
                     m_YAmpArrays[i].Dispose();
                     m_YAmpArrays[i] = null;
                 }
-                m_YAmpArrays.RingSize = reffIndex;
+                m_YAmpArrays.RingSize = savedRingSize;
             }
         }
         #endregion // Initializer
@@ -360,11 +360,11 @@ namespace Agilent.SA.Utils
             {
                 lock (m_syncRoot)
                 {
-                    int reffIndex = m_YAmpArrays.RingSize;
+                    int savedRingSize = m_YAmpArrays.RingSize;
                     m_YAmpArrays.RingSize = m_YAmpArrays.MaxRingSize;
                     m_YAmpArrays.Clear();
                     ResetDataToRead();
-                    m_YAmpArrays.RingSize = reffIndex;
+                    m_YAmpArrays.RingSize = savedRingSize;
                 }
 
                 if(this.ClearedTraceHistory != null)
@@ -388,7 +388,7 @@ namespace Agilent.SA.Utils
             {
                 if (m_YAmpArrays != null)
                 {
-                    Int32 reffIndex = m_YAmpArrays.RingSize;
+                    Int32 savedRingSize = m_YAmpArrays.RingSize;
                     Int32 theLength = 0;
                     double theDefaultValue = defaultValue;
                     double theDefaultTime = defaultTime;
@@ -429,7 +429,7 @@ namespace Agilent.SA.Utils
                             m_stopTimeForSlot[theIndex] = theDefaultTime;
                         });
 
-                    m_YAmpArrays.RingSize = reffIndex;
+                    m_YAmpArrays.RingSize = savedRingSize;
                 }
             }
             Clear();
