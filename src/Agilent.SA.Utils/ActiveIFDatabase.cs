@@ -809,8 +809,8 @@ namespace Agilent.SA.Utils
     {
       List<object> results = DoPreviewSettings(ifBwOrSampleRateVal, isSampleRate, forceWBDIF);
 
-      double ifBw = (double)results[0];
-      double sampInterval = (double)results[1];
+      double ifBw = (double)results[PHYSICS_RESULT_IFBW];
+      double sampInterval = (double)results[PHYSICS_RESULT_SAMP_INTERVAL];
 
       double overSampleRatio = 1 / (ifBw * sampInterval);
       if (Equals(overSampleRatio, DEFAULT_OVER_SAMPLE_RATIO))
