@@ -324,7 +324,7 @@ namespace Agilent.SA.Utils
       if ((bool)m_pdb["DIFB10MAvailable"])
       {
         //---- B10M Hashtable ----
-        m_B10MMaxBw = (m_B10M as Hashtable).Clone() as Hashtable;
+        m_B10MMaxBw = m_B10M.Clone() as Hashtable;
         CommonDifCapMaxBwInit(m_B10MMaxBw);
 
         m_IFPathSelection.Members.Add(new EnumMemberInfo(IFPathSelection.B10M, "B10M", null, "B10M"));
@@ -341,7 +341,7 @@ namespace Agilent.SA.Utils
       if ((bool)m_pdb["DIFB25MAvailable"])
       {
         //---- B25M Hashtable ----
-        m_B25MMaxBw = (m_B25M as Hashtable).Clone() as Hashtable;
+        m_B25MMaxBw = m_B25M.Clone() as Hashtable;
         m_B25MMaxBw["SupportedFilterShapes"] = m_B10M["SupportedFilterShapes"];
         CommonDifCapMaxBwInit(m_B25MMaxBw);
 
@@ -368,7 +368,7 @@ namespace Agilent.SA.Utils
       if ((bool)m_pdb["DIFB40MAvailable"])
       {
         //---- B40M Hashtable ----
-        m_B40MMaxBw = (m_B40M as Hashtable).Clone() as Hashtable;
+        m_B40MMaxBw = m_B40M.Clone() as Hashtable;
         CommonDifCapMaxBwInit(m_B40MMaxBw);
 
         m_IFPathSelection.Members.Add(new EnumMemberInfo(IFPathSelection.B40M, "B40M", null, "B40M"));
@@ -403,7 +403,7 @@ namespace Agilent.SA.Utils
       if ((bool)m_pdb["WBDIFAvailable"])
       {
         //---- WB Hashtable ----
-        m_WBMaxBw = (m_WB as Hashtable).Clone() as Hashtable;
+        m_WBMaxBw = m_WB.Clone() as Hashtable;
         CommonDifCapMaxBwInit(m_WBMaxBw);
 
         m_IFPathSelection.Members.Add(new EnumMemberInfo(IFPathSelection.WB, "WB", null, "WB"));
@@ -459,7 +459,7 @@ namespace Agilent.SA.Utils
       if (IsAuxWbDifAvailable())
       {
         //---- AuxWB Hashtable ----
-        m_AuxWBMaxBw = (m_AuxWB as Hashtable).Clone() as Hashtable;
+        m_AuxWBMaxBw = m_AuxWB.Clone() as Hashtable;
         CommonDifCapMaxBwInit(m_AuxWBMaxBw);
 
         m_IFPathSelection.Members.Add(new EnumMemberInfo(IFPathSelection.AuxWB, "AuxWB", null, "AuxWB"));
@@ -1316,9 +1316,9 @@ namespace Agilent.SA.Utils
 
     private void  CommonDifCapMaxBwInit(Hashtable difCapMaxBw, bool onlyMax = false)
     { 
-      difCapMaxBw["MaxIFBw"] = (double)m_AbsMaxBw;
+      difCapMaxBw["MaxIFBw"] = m_AbsMaxBw;
       if (!onlyMax)
-        difCapMaxBw["MinIFBw"] = (double)m_AbsMinBw;
+        difCapMaxBw["MinIFBw"] = m_AbsMinBw;
 
       _difCapabilities.Add(difCapMaxBw);
 

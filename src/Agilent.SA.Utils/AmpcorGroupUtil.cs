@@ -20,10 +20,10 @@ namespace Agilent.SA.Utils
         
         public static bool PromptBreakMessage(IDataDictionary data, string resumeKey, string stopKey)
         {
-            IFrequencyParameterArray rangeStart = (IFrequencyParameterArray)data.SafeGet<IFrequencyParameterArray>("AmpcorGroupRangeStart");
-            IFrequencyParameterArray rangeStop = (IFrequencyParameterArray)data.SafeGet<IFrequencyParameterArray>("AmpcorGroupRangeStop");
-            IListParameterArray rangeFile = (IListParameterArray)data.SafeGet<IListParameterArray>("AmpcorGroupRangeCorrFile");
-            IIntParameter rangeNumber = (IIntParameter)data.SafeGet<IIntParameter>("AmpcorGroupRangeNum");
+            IFrequencyParameterArray rangeStart = data.SafeGet<IFrequencyParameterArray>("AmpcorGroupRangeStart");
+            IFrequencyParameterArray rangeStop = data.SafeGet<IFrequencyParameterArray>("AmpcorGroupRangeStop");
+            IListParameterArray rangeFile = data.SafeGet<IListParameterArray>("AmpcorGroupRangeCorrFile");
+            IIntParameter rangeNumber = data.SafeGet<IIntParameter>("AmpcorGroupRangeNum");
             string lastRange = GetRangeDetails(rangeStart, rangeStop, rangeFile, rangeNumber.Value-1);
             string currRange = GetRangeDetails(rangeStart, rangeStop, rangeFile, rangeNumber.Value);
             
@@ -62,10 +62,10 @@ namespace Agilent.SA.Utils
         public static bool CloseBreakMessage(IDataDictionary data, bool resume, bool forceCloseMsg = false)
         {
             bool setEvent = false;
-            IBooleanParameter inBreak = (IBooleanParameter)data.SafeGet<IBooleanParameter>("IsAmpcorGroupBreak");
+            IBooleanParameter inBreak = data.SafeGet<IBooleanParameter>("IsAmpcorGroupBreak");
             if (forceCloseMsg || inBreak.Value)
             {
-                IntPtr windowHandle = (IntPtr)WinUser32.FindWindow(null, MessageResource.MsgCorrGroupBreakHeader);
+                IntPtr windowHandle = WinUser32.FindWindow(null, MessageResource.MsgCorrGroupBreakHeader);
                 if (windowHandle != System.IntPtr.Zero)
                 {
                     if (resume)

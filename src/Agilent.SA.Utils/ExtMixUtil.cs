@@ -457,7 +457,7 @@ namespace Agilent.SA.Utils
             IEnumParameter extMixSelection = data["ExtMixBand"] as IEnumParameter;
             ExtMixSelection extMixBand = (ExtMixSelection)( extMixSelection.Value );
 
-            EnumMemberInfo extMixList = extMixSelection.GetEnumMemberInfo((Enum)extMixBand);
+            EnumMemberInfo extMixList = extMixSelection.GetEnumMemberInfo(extMixBand);
 
             if (extMixList.DisplayName.Contains("Agilent"))
             {
@@ -548,7 +548,7 @@ namespace Agilent.SA.Utils
             IEnumParameter extMixSelection = data["ExtMixBand"] as IEnumParameter;
             ExtMixSelection extMixBand = (ExtMixSelection)(extMixSelection.Value);
 
-            EnumMemberInfo extMixList = extMixSelection.GetEnumMemberInfo((Enum)extMixBand);
+            EnumMemberInfo extMixList = extMixSelection.GetEnumMemberInfo(extMixBand);
 
             if (extMixList.DisplayName.Contains("Agilent") || extMixBand.Equals(ExtMixSelection.Custom))
             {

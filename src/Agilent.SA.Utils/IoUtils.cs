@@ -819,7 +819,7 @@ namespace Agilent.SA.Utils
 		public static string AuxIFOutSecondIFFreqText(IDataDictionary data)
 		{
 			StringBuilder sb = new StringBuilder();
-			double ifFreq = (double)IoUtils.AuxIFOutSecondIFFreq(data);
+			double ifFreq = IoUtils.AuxIFOutSecondIFFreq(data);
 			double ifFreqFraction = ifFreq - Math.Floor(ifFreq);
 			if ((ifFreqFraction < 0.1) || (ifFreqFraction > 0.9))  // assume integer if closer than 100 kHz
 				sb.Append(ifFreq.ToString("0"));

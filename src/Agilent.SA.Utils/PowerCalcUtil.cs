@@ -10,7 +10,7 @@ namespace Agilent.SA.Utils
         // These are both dBm values to initialize our offsets:
         // The conversion constants are always the same.
         public static readonly float VOLTS_SQ_TO_0DBM_FOR_50OHM_F = 10.0f;
-        public static readonly double VOLTS_SQ_TO_0DBM_FOR_50OHM = (double)VOLTS_SQ_TO_0DBM_FOR_50OHM_F;
+        public static readonly double VOLTS_SQ_TO_0DBM_FOR_50OHM = VOLTS_SQ_TO_0DBM_FOR_50OHM_F;
 
         /// <summary>
         /// Returns the "volts squared to dBm" offset for the given impedance.
