@@ -48,8 +48,7 @@ namespace Agilent.SA.Utils
         {
             if (extender != null)
             {
-                var s = extender.GetScpiCommand(p);
-                return s;
+                return extender.GetScpiCommand(p);
             }
             return null;
         }

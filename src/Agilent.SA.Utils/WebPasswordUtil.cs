@@ -8,13 +8,9 @@ namespace Agilent.SA.Utils
     {
         public static string GetCommonMessage(string key)
         {
-            string getMessageResult;
-
             ISAResourceManagerFactory factory = InstrumentServiceProvider.GetService<ISAResourceManagerFactory>();
             ISAResourceManager commonManager = factory.GetResourceManager("common");
-            getMessageResult = commonManager.GetMessage(key);
-
-            return getMessageResult;
+            return commonManager.GetMessage(key);
         }
     }
 }
