@@ -67,14 +67,14 @@ namespace Keysight.SA.Data
         {
             ArrayList list = new ArrayList(target.InnerHashtable.Keys);
             Hashtable table = GetDataCollectionWithNoConversion(this);
-            foreach (object obj2 in list)
+            foreach (object key in list)
             {
-                object obj3 = target.InnerHashtable[obj2];
-                bool nonClipping = (target._nonClippingList != null) && target._nonClippingList.Contains(obj2 as string);
-                IParameter obj4 = obj3 as IParameter;
-                if (obj4 == null)
+                object item = target.InnerHashtable[key];
+                bool nonClipping = (target._nonClippingList != null) && target._nonClippingList.Contains(key as string);
+                IParameter parameter = item as IParameter;
+                if (parameter == null)
                 {
-                    IParameterArray array = obj3 as IParameterArray;
+                    IParameterArray array = item as IParameterArray;
                     if (array != null)
                     {
                         if (!table.ContainsKey(((ISetting) array).Key))
@@ -88,7 +88,7 @@ namespace Keysight.SA.Data
                         }
                         catch (InvalidCastException exception)
                         {
-                            AssertUtil.DebugAssert("DataDictionary.SetDataCollection()", false, string.Format("{0} key={1}, array.Key={2}, table[array.Key].GetType().ToString()={3}", new object[] { exception.Message, obj2, ((ISetting) array).Key, table[((ISetting) array).Key].GetType() }), exception.StackTrace, null);
+                            AssertUtil.DebugAssert("DataDictionary.SetDataCollection()", false, string.Format("{0} key={1}, array.Key={2}, table[array.Key].GetType().ToString()={3}", new object[] { exception.Message, key, ((ISetting) array).Key, table[((ISetting) array).Key].GetType() }), exception.StackTrace, null);
                             continue;
                         }
                         for (int i = 0; i < Math.Min(objArray.Length, array.Size); i++)
@@ -98,10 +98,10 @@ namespace Keysight.SA.Data
                         continue;
                     }
 
-                    DataDictionary target2 = obj3 as DataDictionary;
+                    DataDictionary target2 = item as DataDictionary;
                     if (target2 == null)
                     {
-                        IDataContainer container = obj3 as IDataContainer;
+                        IDataContainer container = item as IDataContainer;
                         if (container != null)
                         {
                             target2 = container.DataDictionary as DataDictionary;
@@ -115,9 +115,9 @@ namespace Keysight.SA.Data
                 }
                 else
                 {
-                    if (table.ContainsKey(((ISetting) obj4).Key))
+                    if (table.ContainsKey(((ISetting) parameter).Key))
                     {
-                        SetDataValue(obj4, table[((ISetting) obj4).Key], nonClipping);
+                        SetDataValue(parameter, table[((ISetting) parameter).Key], nonClipping);
                     }
                     continue;
                 }
@@ -131,19 +131,19 @@ namespace Keysight.SA.Data
             {
                 lock (target.SyncRoot)
                 {
-                    foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+                    foreach (object key in new ArrayList(target.InnerHashtable.Keys))
                     {
-                        object obj3 = target.InnerHashtable[obj2];
-                        IDataObject obj4 = obj3 as IDataObject;
-                        if (obj4 != null)
+                        object item = target.InnerHashtable[key];
+                        IDataObject dataObject = item as IDataObject;
+                        if (dataObject != null)
                         {
-                            if ((((int) GetSaveRecallFlag(obj4)) & ((int) flag)) != 0)
+                            if ((((int) GetSaveRecallFlag(dataObject)) & ((int) flag)) != 0)
                             {
-                                hashtable[((ISetting) obj4).Key] = GetDataValue(obj4);
+                                hashtable[((ISetting) dataObject).Key] = GetDataValue(dataObject);
                             }
                             continue;
                         }
-                        IParameterArray array = obj3 as IParameterArray;
+                        IParameterArray array = item as IParameterArray;
                         if ((array != null) && (array.Size > 0))
                         {
                             if ((((int) GetSaveRecallFlag(array)) & ((int) flag)) != 0)
@@ -153,8 +153,8 @@ namespace Keysight.SA.Data
                                 {
                                     try
                                     {
-                                        object obj5 = array.Value[i];
-                                        objArray[i] = GetDataValue(obj5 as IDataObject);
+                                        object element = array.Value[i];
+                                        objArray[i] = GetDataValue(element as IDataObject);
                                     }
                                     catch (ArgumentOutOfRangeException)
                                     {
@@ -166,10 +166,10 @@ namespace Keysight.SA.Data
                             continue;
                         }
 
-                        DataDictionary target2 = obj3 as DataDictionary;
+                        DataDictionary target2 = item as DataDictionary;
                         if (target2 == null)
                         {
-                            IDataContainer container = obj3 as IDataContainer;
+                            IDataContainer container = item as IDataContainer;
                             if (container != null)
                             {
                                 target2 = container.DataDictionary as DataDictionary;
@@ -219,10 +219,10 @@ namespace Keysight.SA.Data
                             {
                                 continue;
                             }
-                            IDataObject obj2 = target[str] as IDataObject;
-                            if (obj2 != null)
+                            IDataObject dataObject = target[str] as IDataObject;
+                            if (dataObject != null)
                             {
-                                hashtable[str] = GetDataValue(obj2);
+                                hashtable[str] = GetDataValue(dataObject);
                                 continue;
                             }
                             IParameterArray array = target[str] as IParameterArray;
@@ -231,8 +231,8 @@ namespace Keysight.SA.Data
                                 object[] objArray = new object[array.Size];
                                 for (int i = 0; i < objArray.Length; i++)
                                 {
-                                    object obj3 = array.Value[i];
-                                    objArray[i] = GetDataValue(obj3 as IDataObject);
+                                    object element = array.Value[i];
+                                    objArray[i] = GetDataValue(element as IDataObject);
                                 }
                                 hashtable[str] = objArray;
                             }
@@ -259,19 +259,19 @@ namespace Keysight.SA.Data
                     {
                         lock (target.SyncRoot)
                         {
-                            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+                            foreach (object key in new ArrayList(target.InnerHashtable.Keys))
                             {
-                                object obj3 = target.InnerHashtable[obj2];
-                                IDataObject obj4 = obj3 as IDataObject;
-                                if (obj4 != null)
+                                object item = target.InnerHashtable[key];
+                                IDataObject dataObject = item as IDataObject;
+                                if (dataObject != null)
                                 {
-                                    if ((((int) GetSaveRecallFlag(obj4)) & ((int) flag)) != 0)
+                                    if ((((int) GetSaveRecallFlag(dataObject)) & ((int) flag)) != 0)
                                     {
-                                        hashtable[((ISetting) obj4).Key] = GetDataValue(obj4);
+                                        hashtable[((ISetting) dataObject).Key] = GetDataValue(dataObject);
                                     }
                                     continue;
                                 }
-                                IParameterArray array = obj3 as IParameterArray;
+                                IParameterArray array = item as IParameterArray;
                                 if ((array != null) && (array.Size > 0))
                                 {
                                     if ((((int) GetSaveRecallFlag(array)) & ((int) flag)) != 0)
@@ -281,8 +281,8 @@ namespace Keysight.SA.Data
                                         {
                                             try
                                             {
-                                                object obj5 = array.Value[i];
-                                                objArray[i] = GetDataValue(obj5 as IDataObject);
+                                                object element = array.Value[i];
+                                                objArray[i] = GetDataValue(element as IDataObject);
                                             }
                                             catch (ArgumentOutOfRangeException)
                                             {
@@ -294,9 +294,9 @@ namespace Keysight.SA.Data
                                     continue;
                                 }
 
-                                if(obj3 is ISaveRecallable)
+                                if(item is ISaveRecallable)
                                 {
-                                    ISaveRecallable target2 = (ISaveRecallable)obj3;
+                                    ISaveRecallable target2 = (ISaveRecallable)item;
                                     hashtable[((ISaveRecallable)target2).Name] = ((ISaveRecallable)target2).GetDataCollection(flag);
                                 }
                             }
@@ -318,16 +318,16 @@ namespace Keysight.SA.Data
             {
                 lock (target.SyncRoot)
                 {
-                    foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+                    foreach (object key in new ArrayList(target.InnerHashtable.Keys))
                     {
-                        object obj3 = target.InnerHashtable[obj2];
-                        IDataObject obj4 = obj3 as IDataObject;
-                        if (obj4 != null)
+                        object item = target.InnerHashtable[key];
+                        IDataObject dataObject = item as IDataObject;
+                        if (dataObject != null)
                         {
-                            hashtable[((ISetting) obj4).Key] = GetDataValueWithNoConversion(obj4);
+                            hashtable[((ISetting) dataObject).Key] = GetDataValueWithNoConversion(dataObject);
                             continue;
                         }
-                        IParameterArray array = obj3 as IParameterArray;
+                        IParameterArray array = item as IParameterArray;
                         if (array != null)
                         {
                             object[] objArray = new object[array.Size];
@@ -346,10 +346,10 @@ namespace Keysight.SA.Data
                             continue;
                         }
 
-                        DataDictionary target2 = obj3 as DataDictionary;
+                        DataDictionary target2 = item as DataDictionary;
                         if (target2 == null)
                         {
-                            IDataContainer container = obj3 as IDataContainer;
+                            IDataContainer container = item as IDataContainer;
                             if (container != null)
                             {
                                 target2 = container.DataDictionary as DataDictionary;
@@ -388,10 +388,10 @@ namespace Keysight.SA.Data
                             {
                                 continue;
                             }
-                            IDataObject obj2 = target[str] as IDataObject;
-                            if (obj2 != null)
+                            IDataObject dataObject = target[str] as IDataObject;
+                            if (dataObject != null)
                             {
-                                hashtable[str] = GetDataValueWithNoConversion(obj2);
+                                hashtable[str] = GetDataValueWithNoConversion(dataObject);
                                 continue;
                             }
                             IParameterArray array = target[str] as IParameterArray;
@@ -400,8 +400,8 @@ namespace Keysight.SA.Data
                                 object[] objArray = new object[array.Size];
                                 for (int i = 0; i < objArray.Length; i++)
                                 {
-                                    object obj3 = array.Value[i];
-                                    objArray[i] = GetDataValueWithNoConversion(obj3 as IDataObject);
+                                    object element = array.Value[i];
+                                    objArray[i] = GetDataValueWithNoConversion(element as IDataObject);
                                 }
                                 hashtable[str] = objArray;
                             }
@@ -497,21 +497,21 @@ namespace Keysight.SA.Data
             {
                 target.Recalled(target, new SaveRecallValuesTableArgs(table));
             }
-            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
-                object obj3 = target.InnerHashtable[obj2];
-                DataDictionary target2 = obj3 as DataDictionary;
+                object item = target.InnerHashtable[key];
+                DataDictionary target2 = item as DataDictionary;
                 if (target2 == null)
                 {
-                    IDataContainer container = obj3 as IDataContainer;
+                    IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
                         target2 = container.DataDictionary as DataDictionary;
                     }
                 }
-                if ((target2 != null) && table.Contains(obj2))
+                if ((target2 != null) && table.Contains(key))
                 {
-                    InvokeRecalledEvents(target2, table[obj2] as Hashtable);
+                    InvokeRecalledEvents(target2, table[key] as Hashtable);
                 }
             }
         }
@@ -522,21 +522,21 @@ namespace Keysight.SA.Data
             {
                 target.Recalling(target, new SaveRecallValuesTableArgs(table));
             }
-            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
-                object obj3 = target.InnerHashtable[obj2];
-                DataDictionary target2 = obj3 as DataDictionary;
+                object item = target.InnerHashtable[key];
+                DataDictionary target2 = item as DataDictionary;
                 if (target2 == null)
                 {
-                    IDataContainer container = obj3 as IDataContainer;
+                    IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
                         target2 = container.DataDictionary as DataDictionary;
                     }
                 }
-                if ((target2 != null) && table.Contains(obj2))
+                if ((target2 != null) && table.Contains(key))
                 {
-                    InvokeRecallingEvents(target2, table[obj2] as Hashtable);
+                    InvokeRecallingEvents(target2, table[key] as Hashtable);
                 }
             }
         }
@@ -547,15 +547,15 @@ namespace Keysight.SA.Data
             {
                 target.Saved(target, new SaveRecallTypeArgs(type));
             }
-            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
-                if (obj2 != null)
+                if (key != null)
                 {
-                    object obj3 = target.InnerHashtable[obj2];
-                    DataDictionary target2 = obj3 as DataDictionary;
+                    object item = target.InnerHashtable[key];
+                    DataDictionary target2 = item as DataDictionary;
                     if (target2 == null)
                     {
-                        IDataContainer container = obj3 as IDataContainer;
+                        IDataContainer container = item as IDataContainer;
                         if (container != null)
                         {
                             target2 = container.DataDictionary as DataDictionary;
@@ -575,13 +575,13 @@ namespace Keysight.SA.Data
             {
                 target.Saving(target, new SaveRecallTypeArgs(type));
             }
-            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
-                object obj3 = target.InnerHashtable[obj2];
-                DataDictionary target2 = obj3 as DataDictionary;
+                object item = target.InnerHashtable[key];
+                DataDictionary target2 = item as DataDictionary;
                 if (target2 == null)
                 {
-                    IDataContainer container = obj3 as IDataContainer;
+                    IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
                         target2 = container.DataDictionary as DataDictionary;
@@ -600,13 +600,13 @@ namespace Keysight.SA.Data
             {
                 this.Presetted(this, new SaveRecallTypeArgs(type));
             }
-            foreach (object obj2 in new ArrayList(base.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(base.InnerHashtable.Keys))
             {
-                object obj3 = base.InnerHashtable[obj2];
-                DataDictionary target = obj3 as DataDictionary;
+                object item = base.InnerHashtable[key];
+                DataDictionary target = item as DataDictionary;
                 if (target == null)
                 {
-                    IDataContainer container = obj3 as IDataContainer;
+                    IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
                         target = container.DataDictionary as DataDictionary;
@@ -625,13 +625,13 @@ namespace Keysight.SA.Data
             {
                 this.Presetting(this, new SaveRecallTypeArgs(type));
             }
-            foreach (object obj2 in new ArrayList(base.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(base.InnerHashtable.Keys))
             {
-                object obj3 = base.InnerHashtable[obj2];
-                DataDictionary target = obj3 as DataDictionary;
+                object item = base.InnerHashtable[key];
+                DataDictionary target = item as DataDictionary;
                 if (target == null)
                 {
-                    IDataContainer container = obj3 as IDataContainer;
+                    IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
                         target = container.DataDictionary as DataDictionary;
@@ -1083,21 +1083,21 @@ namespace Keysight.SA.Data
         public static void DoSetDataCollection(DataDictionary target, Hashtable table, bool checkClipping= true)
         {
             ConvertKeynames(target, table);
-            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
-                object obj3 = target.InnerHashtable[obj2];
-                bool nonClipping = ((target._nonClippingList != null) && target._nonClippingList.Contains(obj2 as string)) && checkClipping;
-                IParameter obj4 = obj3 as IParameter;
-                if (obj4 != null)
+                object item = target.InnerHashtable[key];
+                bool nonClipping = ((target._nonClippingList != null) && target._nonClippingList.Contains(key as string)) && checkClipping;
+                IParameter parameter = item as IParameter;
+                if (parameter != null)
                 {
-                    if (table.ContainsKey(((ISetting) obj4).Key))
+                    if (table.ContainsKey(((ISetting) parameter).Key))
                     {
-                        SetDataValue(obj4, table[((ISetting) obj4).Key], nonClipping);
+                        SetDataValue(parameter, table[((ISetting) parameter).Key], nonClipping);
                     }
                     continue;
                 }
 
-                IParameterArray array = obj3 as IParameterArray;
+                IParameterArray array = item as IParameterArray;
                 if (array != null)
                 {
                     if (!table.ContainsKey(((ISetting) array).Key))
@@ -1111,7 +1111,7 @@ namespace Keysight.SA.Data
                     }
                     catch (InvalidCastException exception)
                     {
-                        AssertUtil.DebugAssert("DataDictionary.SetDataCollection()", false, string.Format("{0} key={1}, array.Key={2}, table[array.Key].GetType().ToString()={3}", new object[] { exception.Message, obj2, ((ISetting) array).Key, table[((ISetting) array).Key].GetType() }), exception.StackTrace, null);
+                        AssertUtil.DebugAssert("DataDictionary.SetDataCollection()", false, string.Format("{0} key={1}, array.Key={2}, table[array.Key].GetType().ToString()={3}", new object[] { exception.Message, key, ((ISetting) array).Key, table[((ISetting) array).Key].GetType() }), exception.StackTrace, null);
                         continue;
                     }
                     for (int i = 0; i < Math.Min(objArray.Length, array.Size); i++)
@@ -1121,10 +1121,10 @@ namespace Keysight.SA.Data
                     continue;
                 }
 
-                DataDictionary target2 = obj3 as DataDictionary;
+                DataDictionary target2 = item as DataDictionary;
                 if (target2 == null)
                 {
-                    IDataContainer container = obj3 as IDataContainer;
+                    IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
                         target2 = container.DataDictionary as DataDictionary;
@@ -1160,24 +1160,24 @@ namespace Keysight.SA.Data
             {
                 lock (base.InnerHashtable.SyncRoot)
                 {
-                    foreach (object obj2 in new ArrayList(base.InnerHashtable.Keys))
+                    foreach (object key in new ArrayList(base.InnerHashtable.Keys))
                     {
                         try
                         {
-                            object obj3 = base.InnerHashtable[obj2];
-                            IDataObject obj4 = obj3 as IDataObject;
-                            if (obj4 != null)
+                            object item = base.InnerHashtable[key];
+                            IDataObject dataObject = item as IDataObject;
+                            if (dataObject != null)
                             {
-                                if ((((int) GetSaveRecallFlag(obj4)) & ((int) type)) != 0)
+                                if ((((int) GetSaveRecallFlag(dataObject)) & ((int) type)) != 0)
                                 {
-                                    ISetParameter parameter = obj3 as ISetParameter;
+                                    ISetParameter parameter = item as ISetParameter;
                                     if (parameter != null)
                                     {
                                         try
                                         {
-                                            foreach (object obj5 in parameter.GetKeys())
+                                            foreach (object subKey in parameter.GetKeys())
                                             {
-                                                IParameter parameter2 = parameter.GetParameter(obj5);
+                                                IParameter parameter2 = parameter.GetParameter(subKey);
                                                 if(parameter2 != null)
                                                 {
                                                     ((ISetting)parameter2).Preset();
@@ -1190,11 +1190,11 @@ namespace Keysight.SA.Data
                                             throw;
                                         }
                                     }
-                                    ((ISetting) obj4).Preset();
+                                    ((ISetting) dataObject).Preset();
                                 }
                                 continue;
                             }
-                            IParameterArray array = obj3 as IParameterArray;
+                            IParameterArray array = item as IParameterArray;
                             if ((array != null) && (array.Size > 0))
                             {
                                 if ((((int) GetSaveRecallFlag(array)) & ((int) type)) != 0)
@@ -1204,10 +1204,10 @@ namespace Keysight.SA.Data
                                 continue;
                             }
 
-                            DataDictionary target = obj3 as DataDictionary;
+                            DataDictionary target = item as DataDictionary;
                             if (target == null)
                             {
-                                IDataContainer container = obj3 as IDataContainer;
+                                IDataContainer container = item as IDataContainer;
                                 if (container != null)
                                 {
                                     target = container.DataDictionary as DataDictionary;
