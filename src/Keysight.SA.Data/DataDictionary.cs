@@ -648,10 +648,10 @@ namespace Keysight.SA.Data
         {
             try
             {
-                object obj2 = Enum.ToObject(type, val);
-                if (Enum.IsDefined(type, obj2))
+                object enumValue = Enum.ToObject(type, val);
+                if (Enum.IsDefined(type, enumValue))
                 {
-                    return obj2;
+                    return enumValue;
                 }
                 return null;
             }
@@ -866,10 +866,10 @@ namespace Keysight.SA.Data
                         array = Array.CreateInstance(type, array2.Length);
                         for (num2 = 0; num2 < array2.Length; num2++)
                         {
-                            object obj2 = ConvertToEnum((int) array2.GetValue(num2), type);
-                            if (obj2 != null)
+                            object enumValue = ConvertToEnum((int) array2.GetValue(num2), type);
+                            if (enumValue != null)
                             {
-                                array.SetValue(obj2, num2);
+                                array.SetValue(enumValue, num2);
                             }
                         }
                         if ((parameter.Value.GetType().IsGenericType && (parameter.Value.GetType().GetGenericTypeDefinition() == typeof(ColumnData<>))))
@@ -992,38 +992,38 @@ namespace Keysight.SA.Data
                 }
                 else
                 {
-                    object obj5;
+                    object newValue;
                     if (val is object[])
                     {
-                        object obj3 = null;
-                        foreach (object obj4 in (object[]) val)
+                        object savedValue = null;
+                        foreach (object entry in (object[]) val)
                         {
-                            if ((obj4 is FrequencySetParameter.SaveRecallEntry) && ((FrequencySetParameter.SaveRecallEntry) obj4).Key.Equals(SignalInput.MW))
+                            if ((entry is FrequencySetParameter.SaveRecallEntry) && ((FrequencySetParameter.SaveRecallEntry) entry).Key.Equals(SignalInput.MW))
                             {
-                                obj3 = ((FrequencySetParameter.SaveRecallEntry) obj4).Value;
+                                savedValue = ((FrequencySetParameter.SaveRecallEntry) entry).Value;
                                 break;
                             }
-                            if (((obj4 as object[]) != null) && ((obj4 as object[])[0].Equals(0)))
+                            if (((entry as object[]) != null) && ((entry as object[])[0].Equals(0)))
                             {
-                                obj3 = (obj4 as object[])[1];
+                                savedValue = (entry as object[])[1];
                                 break;
                             }
                         }
-                        if (obj3 != null)
+                        if (savedValue != null)
                         {
-                            val = obj3;
+                            val = savedValue;
                         }
                     }
                     Type type3 = obj.Value.GetType();
                     if (type3.IsEnum)
                     {
-                        obj5 = ConvertToEnum((int) val, type3);
+                        newValue = ConvertToEnum((int) val, type3);
                     }
                     else
                     {
-                        obj5 = Convert.ChangeType(val, type3);
+                        newValue = Convert.ChangeType(val, type3);
                     }
-                    if (obj5 != null)
+                    if (newValue != null)
                     {
                         if (nonClipping)
                         {
@@ -1036,17 +1036,17 @@ namespace Keysight.SA.Data
                         }
                         if (type3.IsEnum)
                         {
-                            EnumMemberInfo info = ((IEnumParameter) obj).GetEnumMemberInfo((Enum) obj5);
+                            EnumMemberInfo info = ((IEnumParameter) obj).GetEnumMemberInfo((Enum) newValue);
                             if (((info != null) && !info.Enabled) && info.DefaultEnableState)
                             {
                                 info.Enabled = true;
                             }
                         }
-                        obj.Value = obj5;
-                        if (!obj.Enabled && !obj.Value.Equals(obj5))
+                        obj.Value = newValue;
+                        if (!obj.Enabled && !obj.Value.Equals(newValue))
                         {
                             obj.Enabled = true;
-                            obj.Value = obj5;
+                            obj.Value = newValue;
                             obj.Enabled = false;
                         }
                     }
