@@ -1260,12 +1260,12 @@ namespace Keysight.SA.Data
 
         public object SafeGet(string key)
         {
-            object obj2 = this[key];
-            if (obj2 == null)
+            object item = this[key];
+            if (item == null)
             {
                 AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGet({1})", this.Name, key), false, string.Format("this[{0}] is null", key), "", null);
             }
-            return obj2;
+            return item;
         }
 
         public object SafeGet(string key, bool searchUpperForThisSearch)
@@ -1305,55 +1305,55 @@ namespace Keysight.SA.Data
 
         public TOut SafeGetIfExists<TOut>(string key) where TOut : class
         {
-            TOut local;
-            local = default(TOut);
-            object obj2 = this[key];
-            if (obj2 != null)
+            TOut result;
+            result = default(TOut);
+            object item = this[key];
+            if (item != null)
             {
                 try
                 {
-                    local = (TOut) obj2;
+                    result = (TOut) item;
                 }
                 catch (InvalidCastException exception)
                 {
-                    AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGet<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Cast failed from {0} to {1}", obj2.GetType().ToString(), typeof(TOut).Name), string.Empty, exception);
+                    AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGet<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Cast failed from {0} to {1}", item.GetType().ToString(), typeof(TOut).Name), string.Empty, exception);
                     throw;
                 }
             }
-            return local;
+            return result;
         }
 
         public TOut SafeGetValue<TOut>(string key)
         {
-            object obj2 = this[key];
-            if (obj2 != null)
+            object item = this[key];
+            if (item != null)
             {
-                Type type = obj2.GetType();
+                Type type = item.GetType();
                 try
                 {
                     if ((typeof(TOut) == type) || typeof(TOut).IsAssignableFrom(type))
                     {
-                        return (TOut) obj2;
+                        return (TOut) item;
                     }
                     if (typeof(IParameter).IsAssignableFrom(type))
                     {
                         if (typeof(IDoubleParameter).IsAssignableFrom(type))
                         {
-                            return (TOut) (object) (obj2 as IDoubleParameter).Value;
+                            return (TOut) (object) (item as IDoubleParameter).Value;
                         }
                         if (typeof(IIntParameter).IsAssignableFrom(type))
                         {
-                            return (TOut) (object) (obj2 as IIntParameter).Value;
+                            return (TOut) (object) (item as IIntParameter).Value;
                         }
                         if (typeof(IBooleanParameter).IsAssignableFrom(type))
                         {
-                            return (TOut) (object) (obj2 as IBooleanParameter).Value;
+                            return (TOut) (object) (item as IBooleanParameter).Value;
                         }
                         if (typeof(IEnumParameter).IsAssignableFrom(type))
                         {
                             if (typeof(TOut) == typeof(string))
                             {
-                                IEnumParameter param = (IEnumParameter) obj2;
+                                IEnumParameter param = (IEnumParameter) item;
                                 foreach (DictionaryEntry entry in param.Members)
                                 {
                                     EnumMemberInfo info = (EnumMemberInfo) entry.Value;
@@ -1367,32 +1367,32 @@ namespace Keysight.SA.Data
                             }
                             if (typeof(Enum).IsAssignableFrom(typeof(TOut)))
                             {
-                                return (TOut) (object) (obj2 as IEnumParameter).Value;
+                                return (TOut) (object) (item as IEnumParameter).Value;
                             }
                             AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, "The specified type is not supported as the value of the given IEnumParameter.", "", null);
                             return default(TOut);
                         }
                         if (typeof(IStringParameter).IsAssignableFrom(type))
                         {
-                            return (TOut) (object) (obj2 as IStringParameter).Value;
+                            return (TOut) (object) (item as IStringParameter).Value;
                         }
                         if (typeof(SAListParameter<float>).IsAssignableFrom(type))
                         {
-                            SAListValue<float> val = (obj2 as SAListParameter<float>).Value;
+                            SAListValue<float> val = (item as SAListParameter<float>).Value;
                             List<float> list = new List<float>();
                             ListValueUtil.Copy<float>(val, list);
                             return (TOut) (object) list;
                         }
                         if (typeof(SAListParameter<double>).IsAssignableFrom(type))
                         {
-                            SAListValue<double> val2 = (obj2 as SAListParameter<double>).Value;
+                            SAListValue<double> val2 = (item as SAListParameter<double>).Value;
                             List<double> list2 = new List<double>();
                             ListValueUtil.Copy<double>(val2, list2);
                             return (TOut) (object) list2;
                         }
                         if (typeof(IListParameter).IsAssignableFrom(type))
                         {
-                            IListParameter parameter = obj2 as IListParameter;
+                            IListParameter parameter = item as IListParameter;
                             Type type2 = parameter.ElementType.GetType();
                             int length = parameter.Value.Length;
                             if (typeof(IDoubleParameter).IsAssignableFrom(type2))
@@ -1455,13 +1455,13 @@ namespace Keysight.SA.Data
                     }
                     if (typeof(IParameterArray).IsAssignableFrom(type))
                     {
-                        ArrayList list7 = (obj2 as IParameterArray).Value;
+                        ArrayList list7 = (item as IParameterArray).Value;
                         int count = list7.Count;
                         IList list8 = null;
                         if (typeof(IDoubleParameterArray).IsAssignableFrom(type))
                         {
                             list8 = new List<double>(count);
-                            IDoubleParameterArray array = (IDoubleParameterArray) obj2;
+                            IDoubleParameterArray array = (IDoubleParameterArray) item;
                             for (int n = 0; n < count; n++)
                             {
                                 list8.Add(array[n].Value);
@@ -1470,7 +1470,7 @@ namespace Keysight.SA.Data
                         else if (typeof(IIntParameterArray).IsAssignableFrom(type))
                         {
                             list8 = new List<int>(count);
-                            IIntParameterArray parameterArray2 = (IIntParameterArray) obj2;
+                            IIntParameterArray parameterArray2 = (IIntParameterArray) item;
                             for (int num4 = 0; num4 < count; num4++)
                             {
                                 list8.Add(parameterArray2[num4].Value);
@@ -1479,7 +1479,7 @@ namespace Keysight.SA.Data
                         else if (typeof(IBooleanParameterArray).IsAssignableFrom(type))
                         {
                             list8 = new List<bool>(count);
-                            IBooleanParameterArray array2 = (IBooleanParameterArray) obj2;
+                            IBooleanParameterArray array2 = (IBooleanParameterArray) item;
                             for (int num5 = 0; num5 < count; num5++)
                             {
                                 list8.Add(array2[num5].Value);
@@ -1488,7 +1488,7 @@ namespace Keysight.SA.Data
                         else if (typeof(IStringParameterArray).IsAssignableFrom(type))
                         {
                             list8 = new List<string>(count);
-                            IStringParameterArray array3 = (IStringParameterArray) obj2;
+                            IStringParameterArray array3 = (IStringParameterArray) item;
                             for (int num6 = 0; num6 < count; num6++)
                             {
                                 list8.Add(array3[num6].Value);
@@ -1502,7 +1502,7 @@ namespace Keysight.SA.Data
                                 return default(TOut);
                             }
                             list8 = new List<string>(count);
-                            IEnumParameterArray array4 = (IEnumParameterArray) obj2;
+                            IEnumParameterArray array4 = (IEnumParameterArray) item;
                             for (int num7 = 0; num7 < count; num7++)
                             {
                                 IEnumParameter param3 = array4[num7];
