@@ -340,7 +340,7 @@ namespace Keysight.SA.Data
 				{
 					IMessageService msg = InstrumentServiceProvider.GetService<IMessageService>();
 					if ( msg != null )
-						msg.PostErrorMsg(unchecked((ScpiStatusNumber) (-224)),"Alarm time occurs in the past.");
+						msg.PostErrorMsg(ScpiStatusNumber.IllegalParameterValue,"Alarm time occurs in the past.");
 				}
 			}
 
@@ -487,7 +487,7 @@ namespace Keysight.SA.Data
 					{
 						IMessageService msg = InstrumentServiceProvider.GetService<IMessageService>();
 						if ( msg != null )
-							msg.PostErrorMsg(unchecked((ScpiStatusNumber) (-224)),"Alarm time occurs in the past.");
+							msg.PostErrorMsg(ScpiStatusNumber.IllegalParameterValue,"Alarm time occurs in the past.");
 					}
 					return;
 				}
