@@ -496,7 +496,6 @@ namespace Keysight.SA.Data
 				int s = (int) S;
 				DateTime dateTime = new DateTime( y, m, d, H, M, s, DateTimeKind.Local );
 				TimeSpan ts = dateTime - Date1970 - TimeZone.CurrentTimeZone.GetUtcOffset( dateTime );
-				var tzOffset = TimeZone.CurrentTimeZone.GetUtcOffset( dateTime );
 				SetExactKeyedEpochTime( key, ts.TotalSeconds, S - s );
 			}
 		}
