@@ -34,7 +34,7 @@ namespace Keysight.SA.Data
             /* synchronize our values and saveRecall types */
             base.Value = ToVolts(m_IQRange.Value);
 
-            base.SaveRecallType = 0;
+            base.SaveRecallType = SaveRecallTypes.None;
 
             ValueChanged += OnBaseValueChanged;
             DefaultValueChanged += OnBaseDefaultValueChanged;

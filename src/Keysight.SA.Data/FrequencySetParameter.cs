@@ -520,7 +520,7 @@ namespace Keysight.SA.Data
         /// </summary>
         public virtual void DisableSaveRecall()
         {
-            int saveRecallNone = 0;
+            int saveRecallNone = SaveRecallTypes.None;
 
             this.SaveRecallType = saveRecallNone;
 
