@@ -323,7 +323,7 @@ namespace Keysight.SA.Data
         // the parameter
         public object[] GetDataValues()
         {
-            BbiqGainRange myEnum = (BbiqGainRange)this.Value;
+            BbiqGainRange myEnum = this.Value;
 
             int myInt = (int)myEnum;
 

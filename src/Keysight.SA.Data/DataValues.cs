@@ -334,7 +334,7 @@ namespace Keysight.SA.Data
         {
             foreach (var data in m_Data)
             {
-                var resource = (IResourceLifeCycle)(data as IResourceLifeCycle);
+                var resource = data as IResourceLifeCycle;
                 if (null == resource)
                 {
                     continue;
@@ -709,7 +709,7 @@ namespace Keysight.SA.Data
         {
             foreach (var data in m_Data)
             {
-                var resource = (IResourceLifeCycle)(data as IResourceLifeCycle);
+                var resource = data as IResourceLifeCycle;
                 if (null == resource)
                 {
                     continue;
