@@ -340,7 +340,7 @@ namespace Keysight.SA.Data
 				{
 					IMessageService msg = InstrumentServiceProvider.GetService<IMessageService>();
 					if ( msg != null )
-						msg.PostErrorMsg(unchecked((ScpiStatusNumber) (-224)),"Alarm time occurs in the past.");
+						msg.PostErrorMsg(ScpiStatusNumber.IllegalParameterValue,"Alarm time occurs in the past.");
 				}
 			}
 
@@ -487,7 +487,7 @@ namespace Keysight.SA.Data
 					{
 						IMessageService msg = InstrumentServiceProvider.GetService<IMessageService>();
 						if ( msg != null )
-							msg.PostErrorMsg(unchecked((ScpiStatusNumber) (-224)),"Alarm time occurs in the past.");
+							msg.PostErrorMsg(ScpiStatusNumber.IllegalParameterValue,"Alarm time occurs in the past.");
 					}
 					return;
 				}
@@ -496,7 +496,6 @@ namespace Keysight.SA.Data
 				int s = (int) S;
 				DateTime dateTime = new DateTime( y, m, d, H, M, s, DateTimeKind.Local );
 				TimeSpan ts = dateTime - Date1970 - TimeZone.CurrentTimeZone.GetUtcOffset( dateTime );
-				var tzOffset = TimeZone.CurrentTimeZone.GetUtcOffset( dateTime );
 				SetExactKeyedEpochTime( key, ts.TotalSeconds, S - s );
 			}
 		}

@@ -67,14 +67,14 @@ namespace Keysight.SA.Data
         {
             ArrayList list = new ArrayList(target.InnerHashtable.Keys);
             Hashtable table = GetDataCollectionWithNoConversion(this);
-            foreach (object obj2 in list)
+            foreach (object key in list)
             {
-                object obj3 = target.InnerHashtable[obj2];
-                bool nonClipping = (target._nonClippingList != null) && target._nonClippingList.Contains(obj2 as string);
-                IParameter obj4 = obj3 as IParameter;
-                if (obj4 == null)
+                object item = target.InnerHashtable[key];
+                bool nonClipping = (target._nonClippingList != null) && target._nonClippingList.Contains(key as string);
+                IParameter parameter = item as IParameter;
+                if (parameter == null)
                 {
-                    IParameterArray array = obj3 as IParameterArray;
+                    IParameterArray array = item as IParameterArray;
                     if (array != null)
                     {
                         if (!table.ContainsKey(((ISetting) array).Key))
@@ -88,7 +88,7 @@ namespace Keysight.SA.Data
                         }
                         catch (InvalidCastException exception)
                         {
-                            AssertUtil.DebugAssert("DataDictionary.SetDataCollection()", false, string.Format("{0} key={1}, array.Key={2}, table[array.Key].GetType().ToString()={3}", new object[] { exception.Message, obj2, ((ISetting) array).Key, table[((ISetting) array).Key].GetType() }), exception.StackTrace, null);
+                            AssertUtil.DebugAssert("DataDictionary.SetDataCollection()", false, string.Format("{0} key={1}, array.Key={2}, table[array.Key].GetType().ToString()={3}", new object[] { exception.Message, key, ((ISetting) array).Key, table[((ISetting) array).Key].GetType() }), exception.StackTrace, null);
                             continue;
                         }
                         for (int i = 0; i < Math.Min(objArray.Length, array.Size); i++)
@@ -98,10 +98,10 @@ namespace Keysight.SA.Data
                         continue;
                     }
 
-                    DataDictionary target2 = obj3 as DataDictionary;
+                    DataDictionary target2 = item as DataDictionary;
                     if (target2 == null)
                     {
-                        IDataContainer container = obj3 as IDataContainer;
+                        IDataContainer container = item as IDataContainer;
                         if (container != null)
                         {
                             target2 = container.DataDictionary as DataDictionary;
@@ -115,9 +115,9 @@ namespace Keysight.SA.Data
                 }
                 else
                 {
-                    if (table.ContainsKey(((ISetting) obj4).Key))
+                    if (table.ContainsKey(((ISetting) parameter).Key))
                     {
-                        SetDataValue(obj4, table[((ISetting) obj4).Key], nonClipping);
+                        SetDataValue(parameter, table[((ISetting) parameter).Key], nonClipping);
                     }
                     continue;
                 }
@@ -131,19 +131,19 @@ namespace Keysight.SA.Data
             {
                 lock (target.SyncRoot)
                 {
-                    foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+                    foreach (object key in new ArrayList(target.InnerHashtable.Keys))
                     {
-                        object obj3 = target.InnerHashtable[obj2];
-                        IDataObject obj4 = obj3 as IDataObject;
-                        if (obj4 != null)
+                        object item = target.InnerHashtable[key];
+                        IDataObject dataObject = item as IDataObject;
+                        if (dataObject != null)
                         {
-                            if ((((int) GetSaveRecallFlag(obj4)) & ((int) flag)) != 0)
+                            if ((((int) GetSaveRecallFlag(dataObject)) & ((int) flag)) != 0)
                             {
-                                hashtable[((ISetting) obj4).Key] = GetDataValue(obj4);
+                                hashtable[((ISetting) dataObject).Key] = GetDataValue(dataObject);
                             }
                             continue;
                         }
-                        IParameterArray array = obj3 as IParameterArray;
+                        IParameterArray array = item as IParameterArray;
                         if ((array != null) && (array.Size > 0))
                         {
                             if ((((int) GetSaveRecallFlag(array)) & ((int) flag)) != 0)
@@ -153,8 +153,8 @@ namespace Keysight.SA.Data
                                 {
                                     try
                                     {
-                                        object obj5 = array.Value[i];
-                                        objArray[i] = GetDataValue(obj5 as IDataObject);
+                                        object element = array.Value[i];
+                                        objArray[i] = GetDataValue(element as IDataObject);
                                     }
                                     catch (ArgumentOutOfRangeException)
                                     {
@@ -166,10 +166,10 @@ namespace Keysight.SA.Data
                             continue;
                         }
 
-                        DataDictionary target2 = obj3 as DataDictionary;
+                        DataDictionary target2 = item as DataDictionary;
                         if (target2 == null)
                         {
-                            IDataContainer container = obj3 as IDataContainer;
+                            IDataContainer container = item as IDataContainer;
                             if (container != null)
                             {
                                 target2 = container.DataDictionary as DataDictionary;
@@ -219,10 +219,10 @@ namespace Keysight.SA.Data
                             {
                                 continue;
                             }
-                            IDataObject obj2 = target[str] as IDataObject;
-                            if (obj2 != null)
+                            IDataObject dataObject = target[str] as IDataObject;
+                            if (dataObject != null)
                             {
-                                hashtable[str] = GetDataValue(obj2);
+                                hashtable[str] = GetDataValue(dataObject);
                                 continue;
                             }
                             IParameterArray array = target[str] as IParameterArray;
@@ -231,8 +231,8 @@ namespace Keysight.SA.Data
                                 object[] objArray = new object[array.Size];
                                 for (int i = 0; i < objArray.Length; i++)
                                 {
-                                    object obj3 = array.Value[i];
-                                    objArray[i] = GetDataValue(obj3 as IDataObject);
+                                    object element = array.Value[i];
+                                    objArray[i] = GetDataValue(element as IDataObject);
                                 }
                                 hashtable[str] = objArray;
                             }
@@ -259,19 +259,19 @@ namespace Keysight.SA.Data
                     {
                         lock (target.SyncRoot)
                         {
-                            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+                            foreach (object key in new ArrayList(target.InnerHashtable.Keys))
                             {
-                                object obj3 = target.InnerHashtable[obj2];
-                                IDataObject obj4 = obj3 as IDataObject;
-                                if (obj4 != null)
+                                object item = target.InnerHashtable[key];
+                                IDataObject dataObject = item as IDataObject;
+                                if (dataObject != null)
                                 {
-                                    if ((((int) GetSaveRecallFlag(obj4)) & ((int) flag)) != 0)
+                                    if ((((int) GetSaveRecallFlag(dataObject)) & ((int) flag)) != 0)
                                     {
-                                        hashtable[((ISetting) obj4).Key] = GetDataValue(obj4);
+                                        hashtable[((ISetting) dataObject).Key] = GetDataValue(dataObject);
                                     }
                                     continue;
                                 }
-                                IParameterArray array = obj3 as IParameterArray;
+                                IParameterArray array = item as IParameterArray;
                                 if ((array != null) && (array.Size > 0))
                                 {
                                     if ((((int) GetSaveRecallFlag(array)) & ((int) flag)) != 0)
@@ -281,8 +281,8 @@ namespace Keysight.SA.Data
                                         {
                                             try
                                             {
-                                                object obj5 = array.Value[i];
-                                                objArray[i] = GetDataValue(obj5 as IDataObject);
+                                                object element = array.Value[i];
+                                                objArray[i] = GetDataValue(element as IDataObject);
                                             }
                                             catch (ArgumentOutOfRangeException)
                                             {
@@ -294,9 +294,9 @@ namespace Keysight.SA.Data
                                     continue;
                                 }
 
-                                if(obj3 is ISaveRecallable)
+                                if(item is ISaveRecallable)
                                 {
-                                    ISaveRecallable target2 = (ISaveRecallable)obj3;
+                                    ISaveRecallable target2 = (ISaveRecallable)item;
                                     hashtable[((ISaveRecallable)target2).Name] = ((ISaveRecallable)target2).GetDataCollection(flag);
                                 }
                             }
@@ -318,16 +318,16 @@ namespace Keysight.SA.Data
             {
                 lock (target.SyncRoot)
                 {
-                    foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+                    foreach (object key in new ArrayList(target.InnerHashtable.Keys))
                     {
-                        object obj3 = target.InnerHashtable[obj2];
-                        IDataObject obj4 = obj3 as IDataObject;
-                        if (obj4 != null)
+                        object item = target.InnerHashtable[key];
+                        IDataObject dataObject = item as IDataObject;
+                        if (dataObject != null)
                         {
-                            hashtable[((ISetting) obj4).Key] = GetDataValueWithNoConversion(obj4);
+                            hashtable[((ISetting) dataObject).Key] = GetDataValueWithNoConversion(dataObject);
                             continue;
                         }
-                        IParameterArray array = obj3 as IParameterArray;
+                        IParameterArray array = item as IParameterArray;
                         if (array != null)
                         {
                             object[] objArray = new object[array.Size];
@@ -346,10 +346,10 @@ namespace Keysight.SA.Data
                             continue;
                         }
 
-                        DataDictionary target2 = obj3 as DataDictionary;
+                        DataDictionary target2 = item as DataDictionary;
                         if (target2 == null)
                         {
-                            IDataContainer container = obj3 as IDataContainer;
+                            IDataContainer container = item as IDataContainer;
                             if (container != null)
                             {
                                 target2 = container.DataDictionary as DataDictionary;
@@ -388,10 +388,10 @@ namespace Keysight.SA.Data
                             {
                                 continue;
                             }
-                            IDataObject obj2 = target[str] as IDataObject;
-                            if (obj2 != null)
+                            IDataObject dataObject = target[str] as IDataObject;
+                            if (dataObject != null)
                             {
-                                hashtable[str] = GetDataValueWithNoConversion(obj2);
+                                hashtable[str] = GetDataValueWithNoConversion(dataObject);
                                 continue;
                             }
                             IParameterArray array = target[str] as IParameterArray;
@@ -400,8 +400,8 @@ namespace Keysight.SA.Data
                                 object[] objArray = new object[array.Size];
                                 for (int i = 0; i < objArray.Length; i++)
                                 {
-                                    object obj3 = array.Value[i];
-                                    objArray[i] = GetDataValueWithNoConversion(obj3 as IDataObject);
+                                    object element = array.Value[i];
+                                    objArray[i] = GetDataValueWithNoConversion(element as IDataObject);
                                 }
                                 hashtable[str] = objArray;
                             }
@@ -497,21 +497,21 @@ namespace Keysight.SA.Data
             {
                 target.Recalled(target, new SaveRecallValuesTableArgs(table));
             }
-            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
-                object obj3 = target.InnerHashtable[obj2];
-                DataDictionary target2 = obj3 as DataDictionary;
+                object item = target.InnerHashtable[key];
+                DataDictionary target2 = item as DataDictionary;
                 if (target2 == null)
                 {
-                    IDataContainer container = obj3 as IDataContainer;
+                    IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
                         target2 = container.DataDictionary as DataDictionary;
                     }
                 }
-                if ((target2 != null) && table.Contains(obj2))
+                if ((target2 != null) && table.Contains(key))
                 {
-                    InvokeRecalledEvents(target2, table[obj2] as Hashtable);
+                    InvokeRecalledEvents(target2, table[key] as Hashtable);
                 }
             }
         }
@@ -522,21 +522,21 @@ namespace Keysight.SA.Data
             {
                 target.Recalling(target, new SaveRecallValuesTableArgs(table));
             }
-            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
-                object obj3 = target.InnerHashtable[obj2];
-                DataDictionary target2 = obj3 as DataDictionary;
+                object item = target.InnerHashtable[key];
+                DataDictionary target2 = item as DataDictionary;
                 if (target2 == null)
                 {
-                    IDataContainer container = obj3 as IDataContainer;
+                    IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
                         target2 = container.DataDictionary as DataDictionary;
                     }
                 }
-                if ((target2 != null) && table.Contains(obj2))
+                if ((target2 != null) && table.Contains(key))
                 {
-                    InvokeRecallingEvents(target2, table[obj2] as Hashtable);
+                    InvokeRecallingEvents(target2, table[key] as Hashtable);
                 }
             }
         }
@@ -547,15 +547,15 @@ namespace Keysight.SA.Data
             {
                 target.Saved(target, new SaveRecallTypeArgs(type));
             }
-            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
-                if (obj2 != null)
+                if (key != null)
                 {
-                    object obj3 = target.InnerHashtable[obj2];
-                    DataDictionary target2 = obj3 as DataDictionary;
+                    object item = target.InnerHashtable[key];
+                    DataDictionary target2 = item as DataDictionary;
                     if (target2 == null)
                     {
-                        IDataContainer container = obj3 as IDataContainer;
+                        IDataContainer container = item as IDataContainer;
                         if (container != null)
                         {
                             target2 = container.DataDictionary as DataDictionary;
@@ -575,13 +575,13 @@ namespace Keysight.SA.Data
             {
                 target.Saving(target, new SaveRecallTypeArgs(type));
             }
-            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
-                object obj3 = target.InnerHashtable[obj2];
-                DataDictionary target2 = obj3 as DataDictionary;
+                object item = target.InnerHashtable[key];
+                DataDictionary target2 = item as DataDictionary;
                 if (target2 == null)
                 {
-                    IDataContainer container = obj3 as IDataContainer;
+                    IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
                         target2 = container.DataDictionary as DataDictionary;
@@ -600,13 +600,13 @@ namespace Keysight.SA.Data
             {
                 this.Presetted(this, new SaveRecallTypeArgs(type));
             }
-            foreach (object obj2 in new ArrayList(base.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(base.InnerHashtable.Keys))
             {
-                object obj3 = base.InnerHashtable[obj2];
-                DataDictionary target = obj3 as DataDictionary;
+                object item = base.InnerHashtable[key];
+                DataDictionary target = item as DataDictionary;
                 if (target == null)
                 {
-                    IDataContainer container = obj3 as IDataContainer;
+                    IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
                         target = container.DataDictionary as DataDictionary;
@@ -625,13 +625,13 @@ namespace Keysight.SA.Data
             {
                 this.Presetting(this, new SaveRecallTypeArgs(type));
             }
-            foreach (object obj2 in new ArrayList(base.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(base.InnerHashtable.Keys))
             {
-                object obj3 = base.InnerHashtable[obj2];
-                DataDictionary target = obj3 as DataDictionary;
+                object item = base.InnerHashtable[key];
+                DataDictionary target = item as DataDictionary;
                 if (target == null)
                 {
-                    IDataContainer container = obj3 as IDataContainer;
+                    IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
                         target = container.DataDictionary as DataDictionary;
@@ -648,10 +648,10 @@ namespace Keysight.SA.Data
         {
             try
             {
-                object obj2 = Enum.ToObject(type, val);
-                if (Enum.IsDefined(type, obj2))
+                object enumValue = Enum.ToObject(type, val);
+                if (Enum.IsDefined(type, enumValue))
                 {
-                    return obj2;
+                    return enumValue;
                 }
                 return null;
             }
@@ -866,10 +866,10 @@ namespace Keysight.SA.Data
                         array = Array.CreateInstance(type, array2.Length);
                         for (num2 = 0; num2 < array2.Length; num2++)
                         {
-                            object obj2 = ConvertToEnum((int) array2.GetValue(num2), type);
-                            if (obj2 != null)
+                            object enumValue = ConvertToEnum((int) array2.GetValue(num2), type);
+                            if (enumValue != null)
                             {
-                                array.SetValue(obj2, num2);
+                                array.SetValue(enumValue, num2);
                             }
                         }
                         if ((parameter.Value.GetType().IsGenericType && (parameter.Value.GetType().GetGenericTypeDefinition() == typeof(ColumnData<>))))
@@ -992,38 +992,38 @@ namespace Keysight.SA.Data
                 }
                 else
                 {
-                    object obj5;
+                    object newValue;
                     if (val is object[])
                     {
-                        object obj3 = null;
-                        foreach (object obj4 in (object[]) val)
+                        object savedValue = null;
+                        foreach (object entry in (object[]) val)
                         {
-                            if ((obj4 is FrequencySetParameter.SaveRecallEntry) && ((FrequencySetParameter.SaveRecallEntry) obj4).Key.Equals(SignalInput.MW))
+                            if ((entry is FrequencySetParameter.SaveRecallEntry) && ((FrequencySetParameter.SaveRecallEntry) entry).Key.Equals(SignalInput.MW))
                             {
-                                obj3 = ((FrequencySetParameter.SaveRecallEntry) obj4).Value;
+                                savedValue = ((FrequencySetParameter.SaveRecallEntry) entry).Value;
                                 break;
                             }
-                            if (((obj4 as object[]) != null) && ((obj4 as object[])[0].Equals(0)))
+                            if (((entry as object[]) != null) && ((entry as object[])[0].Equals(0)))
                             {
-                                obj3 = (obj4 as object[])[1];
+                                savedValue = (entry as object[])[1];
                                 break;
                             }
                         }
-                        if (obj3 != null)
+                        if (savedValue != null)
                         {
-                            val = obj3;
+                            val = savedValue;
                         }
                     }
                     Type type3 = obj.Value.GetType();
                     if (type3.IsEnum)
                     {
-                        obj5 = ConvertToEnum((int) val, type3);
+                        newValue = ConvertToEnum((int) val, type3);
                     }
                     else
                     {
-                        obj5 = Convert.ChangeType(val, type3);
+                        newValue = Convert.ChangeType(val, type3);
                     }
-                    if (obj5 != null)
+                    if (newValue != null)
                     {
                         if (nonClipping)
                         {
@@ -1036,17 +1036,17 @@ namespace Keysight.SA.Data
                         }
                         if (type3.IsEnum)
                         {
-                            EnumMemberInfo info = ((IEnumParameter) obj).GetEnumMemberInfo((Enum) obj5);
+                            EnumMemberInfo info = ((IEnumParameter) obj).GetEnumMemberInfo((Enum) newValue);
                             if (((info != null) && !info.Enabled) && info.DefaultEnableState)
                             {
                                 info.Enabled = true;
                             }
                         }
-                        obj.Value = obj5;
-                        if (!obj.Enabled && !obj.Value.Equals(obj5))
+                        obj.Value = newValue;
+                        if (!obj.Enabled && !obj.Value.Equals(newValue))
                         {
                             obj.Enabled = true;
-                            obj.Value = obj5;
+                            obj.Value = newValue;
                             obj.Enabled = false;
                         }
                     }
@@ -1083,21 +1083,21 @@ namespace Keysight.SA.Data
         public static void DoSetDataCollection(DataDictionary target, Hashtable table, bool checkClipping= true)
         {
             ConvertKeynames(target, table);
-            foreach (object obj2 in new ArrayList(target.InnerHashtable.Keys))
+            foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
-                object obj3 = target.InnerHashtable[obj2];
-                bool nonClipping = ((target._nonClippingList != null) && target._nonClippingList.Contains(obj2 as string)) && checkClipping;
-                IParameter obj4 = obj3 as IParameter;
-                if (obj4 != null)
+                object item = target.InnerHashtable[key];
+                bool nonClipping = ((target._nonClippingList != null) && target._nonClippingList.Contains(key as string)) && checkClipping;
+                IParameter parameter = item as IParameter;
+                if (parameter != null)
                 {
-                    if (table.ContainsKey(((ISetting) obj4).Key))
+                    if (table.ContainsKey(((ISetting) parameter).Key))
                     {
-                        SetDataValue(obj4, table[((ISetting) obj4).Key], nonClipping);
+                        SetDataValue(parameter, table[((ISetting) parameter).Key], nonClipping);
                     }
                     continue;
                 }
 
-                IParameterArray array = obj3 as IParameterArray;
+                IParameterArray array = item as IParameterArray;
                 if (array != null)
                 {
                     if (!table.ContainsKey(((ISetting) array).Key))
@@ -1111,7 +1111,7 @@ namespace Keysight.SA.Data
                     }
                     catch (InvalidCastException exception)
                     {
-                        AssertUtil.DebugAssert("DataDictionary.SetDataCollection()", false, string.Format("{0} key={1}, array.Key={2}, table[array.Key].GetType().ToString()={3}", new object[] { exception.Message, obj2, ((ISetting) array).Key, table[((ISetting) array).Key].GetType() }), exception.StackTrace, null);
+                        AssertUtil.DebugAssert("DataDictionary.SetDataCollection()", false, string.Format("{0} key={1}, array.Key={2}, table[array.Key].GetType().ToString()={3}", new object[] { exception.Message, key, ((ISetting) array).Key, table[((ISetting) array).Key].GetType() }), exception.StackTrace, null);
                         continue;
                     }
                     for (int i = 0; i < Math.Min(objArray.Length, array.Size); i++)
@@ -1121,10 +1121,10 @@ namespace Keysight.SA.Data
                     continue;
                 }
 
-                DataDictionary target2 = obj3 as DataDictionary;
+                DataDictionary target2 = item as DataDictionary;
                 if (target2 == null)
                 {
-                    IDataContainer container = obj3 as IDataContainer;
+                    IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
                         target2 = container.DataDictionary as DataDictionary;
@@ -1160,24 +1160,24 @@ namespace Keysight.SA.Data
             {
                 lock (base.InnerHashtable.SyncRoot)
                 {
-                    foreach (object obj2 in new ArrayList(base.InnerHashtable.Keys))
+                    foreach (object key in new ArrayList(base.InnerHashtable.Keys))
                     {
                         try
                         {
-                            object obj3 = base.InnerHashtable[obj2];
-                            IDataObject obj4 = obj3 as IDataObject;
-                            if (obj4 != null)
+                            object item = base.InnerHashtable[key];
+                            IDataObject dataObject = item as IDataObject;
+                            if (dataObject != null)
                             {
-                                if ((((int) GetSaveRecallFlag(obj4)) & ((int) type)) != 0)
+                                if ((((int) GetSaveRecallFlag(dataObject)) & ((int) type)) != 0)
                                 {
-                                    ISetParameter parameter = obj3 as ISetParameter;
+                                    ISetParameter parameter = item as ISetParameter;
                                     if (parameter != null)
                                     {
                                         try
                                         {
-                                            foreach (object obj5 in parameter.GetKeys())
+                                            foreach (object subKey in parameter.GetKeys())
                                             {
-                                                IParameter parameter2 = parameter.GetParameter(obj5);
+                                                IParameter parameter2 = parameter.GetParameter(subKey);
                                                 if(parameter2 != null)
                                                 {
                                                     ((ISetting)parameter2).Preset();
@@ -1190,11 +1190,11 @@ namespace Keysight.SA.Data
                                             throw;
                                         }
                                     }
-                                    ((ISetting) obj4).Preset();
+                                    ((ISetting) dataObject).Preset();
                                 }
                                 continue;
                             }
-                            IParameterArray array = obj3 as IParameterArray;
+                            IParameterArray array = item as IParameterArray;
                             if ((array != null) && (array.Size > 0))
                             {
                                 if ((((int) GetSaveRecallFlag(array)) & ((int) type)) != 0)
@@ -1204,10 +1204,10 @@ namespace Keysight.SA.Data
                                 continue;
                             }
 
-                            DataDictionary target = obj3 as DataDictionary;
+                            DataDictionary target = item as DataDictionary;
                             if (target == null)
                             {
-                                IDataContainer container = obj3 as IDataContainer;
+                                IDataContainer container = item as IDataContainer;
                                 if (container != null)
                                 {
                                     target = container.DataDictionary as DataDictionary;
@@ -1260,12 +1260,12 @@ namespace Keysight.SA.Data
 
         public object SafeGet(string key)
         {
-            object obj2 = this[key];
-            if (obj2 == null)
+            object item = this[key];
+            if (item == null)
             {
                 AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGet({1})", this.Name, key), false, string.Format("this[{0}] is null", key), "", null);
             }
-            return obj2;
+            return item;
         }
 
         public object SafeGet(string key, bool searchUpperForThisSearch)
@@ -1305,55 +1305,55 @@ namespace Keysight.SA.Data
 
         public TOut SafeGetIfExists<TOut>(string key) where TOut : class
         {
-            TOut local;
-            local = default(TOut);
-            object obj2 = this[key];
-            if (obj2 != null)
+            TOut result;
+            result = default(TOut);
+            object item = this[key];
+            if (item != null)
             {
                 try
                 {
-                    local = (TOut) obj2;
+                    result = (TOut) item;
                 }
                 catch (InvalidCastException exception)
                 {
-                    AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGet<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Cast failed from {0} to {1}", obj2.GetType().ToString(), typeof(TOut).Name), string.Empty, exception);
+                    AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGet<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Cast failed from {0} to {1}", item.GetType().ToString(), typeof(TOut).Name), string.Empty, exception);
                     throw;
                 }
             }
-            return local;
+            return result;
         }
 
         public TOut SafeGetValue<TOut>(string key)
         {
-            object obj2 = this[key];
-            if (obj2 != null)
+            object item = this[key];
+            if (item != null)
             {
-                Type type = obj2.GetType();
+                Type type = item.GetType();
                 try
                 {
                     if ((typeof(TOut) == type) || typeof(TOut).IsAssignableFrom(type))
                     {
-                        return (TOut) obj2;
+                        return (TOut) item;
                     }
                     if (typeof(IParameter).IsAssignableFrom(type))
                     {
                         if (typeof(IDoubleParameter).IsAssignableFrom(type))
                         {
-                            return (TOut) (object) (obj2 as IDoubleParameter).Value;
+                            return (TOut) (object) (item as IDoubleParameter).Value;
                         }
                         if (typeof(IIntParameter).IsAssignableFrom(type))
                         {
-                            return (TOut) (object) (obj2 as IIntParameter).Value;
+                            return (TOut) (object) (item as IIntParameter).Value;
                         }
                         if (typeof(IBooleanParameter).IsAssignableFrom(type))
                         {
-                            return (TOut) (object) (obj2 as IBooleanParameter).Value;
+                            return (TOut) (object) (item as IBooleanParameter).Value;
                         }
                         if (typeof(IEnumParameter).IsAssignableFrom(type))
                         {
                             if (typeof(TOut) == typeof(string))
                             {
-                                IEnumParameter param = (IEnumParameter) obj2;
+                                IEnumParameter param = (IEnumParameter) item;
                                 foreach (DictionaryEntry entry in param.Members)
                                 {
                                     EnumMemberInfo info = (EnumMemberInfo) entry.Value;
@@ -1367,32 +1367,32 @@ namespace Keysight.SA.Data
                             }
                             if (typeof(Enum).IsAssignableFrom(typeof(TOut)))
                             {
-                                return (TOut) (object) (obj2 as IEnumParameter).Value;
+                                return (TOut) (object) (item as IEnumParameter).Value;
                             }
                             AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, "The specified type is not supported as the value of the given IEnumParameter.", "", null);
                             return default(TOut);
                         }
                         if (typeof(IStringParameter).IsAssignableFrom(type))
                         {
-                            return (TOut) (object) (obj2 as IStringParameter).Value;
+                            return (TOut) (object) (item as IStringParameter).Value;
                         }
                         if (typeof(SAListParameter<float>).IsAssignableFrom(type))
                         {
-                            SAListValue<float> val = (obj2 as SAListParameter<float>).Value;
+                            SAListValue<float> val = (item as SAListParameter<float>).Value;
                             List<float> list = new List<float>();
                             ListValueUtil.Copy<float>(val, list);
                             return (TOut) (object) list;
                         }
                         if (typeof(SAListParameter<double>).IsAssignableFrom(type))
                         {
-                            SAListValue<double> val2 = (obj2 as SAListParameter<double>).Value;
+                            SAListValue<double> val2 = (item as SAListParameter<double>).Value;
                             List<double> list2 = new List<double>();
                             ListValueUtil.Copy<double>(val2, list2);
                             return (TOut) (object) list2;
                         }
                         if (typeof(IListParameter).IsAssignableFrom(type))
                         {
-                            IListParameter parameter = obj2 as IListParameter;
+                            IListParameter parameter = item as IListParameter;
                             Type type2 = parameter.ElementType.GetType();
                             int length = parameter.Value.Length;
                             if (typeof(IDoubleParameter).IsAssignableFrom(type2))
@@ -1455,13 +1455,13 @@ namespace Keysight.SA.Data
                     }
                     if (typeof(IParameterArray).IsAssignableFrom(type))
                     {
-                        ArrayList list7 = (obj2 as IParameterArray).Value;
+                        ArrayList list7 = (item as IParameterArray).Value;
                         int count = list7.Count;
                         IList list8 = null;
                         if (typeof(IDoubleParameterArray).IsAssignableFrom(type))
                         {
                             list8 = new List<double>(count);
-                            IDoubleParameterArray array = (IDoubleParameterArray) obj2;
+                            IDoubleParameterArray array = (IDoubleParameterArray) item;
                             for (int n = 0; n < count; n++)
                             {
                                 list8.Add(array[n].Value);
@@ -1470,7 +1470,7 @@ namespace Keysight.SA.Data
                         else if (typeof(IIntParameterArray).IsAssignableFrom(type))
                         {
                             list8 = new List<int>(count);
-                            IIntParameterArray parameterArray2 = (IIntParameterArray) obj2;
+                            IIntParameterArray parameterArray2 = (IIntParameterArray) item;
                             for (int num4 = 0; num4 < count; num4++)
                             {
                                 list8.Add(parameterArray2[num4].Value);
@@ -1479,7 +1479,7 @@ namespace Keysight.SA.Data
                         else if (typeof(IBooleanParameterArray).IsAssignableFrom(type))
                         {
                             list8 = new List<bool>(count);
-                            IBooleanParameterArray array2 = (IBooleanParameterArray) obj2;
+                            IBooleanParameterArray array2 = (IBooleanParameterArray) item;
                             for (int num5 = 0; num5 < count; num5++)
                             {
                                 list8.Add(array2[num5].Value);
@@ -1488,7 +1488,7 @@ namespace Keysight.SA.Data
                         else if (typeof(IStringParameterArray).IsAssignableFrom(type))
                         {
                             list8 = new List<string>(count);
-                            IStringParameterArray array3 = (IStringParameterArray) obj2;
+                            IStringParameterArray array3 = (IStringParameterArray) item;
                             for (int num6 = 0; num6 < count; num6++)
                             {
                                 list8.Add(array3[num6].Value);
@@ -1502,7 +1502,7 @@ namespace Keysight.SA.Data
                                 return default(TOut);
                             }
                             list8 = new List<string>(count);
-                            IEnumParameterArray array4 = (IEnumParameterArray) obj2;
+                            IEnumParameterArray array4 = (IEnumParameterArray) item;
                             for (int num7 = 0; num7 < count; num7++)
                             {
                                 IEnumParameter param3 = array4[num7];
