@@ -311,10 +311,8 @@ namespace Agilent.SA.Instrument.Shared.Utils
             {
 
                 StringBuilder hardwareInformationString = new StringBuilder();
-                foreach (var assembly in m_hwFPGAs)
+                foreach (var targetAssembly in m_hwFPGAs)
                 {
-                    var targetAssembly = assembly;
-
                     hardwareInformationString.Append(targetAssembly.TargetSpecifier);
                     hardwareInformationString.Append("; ");
 
