@@ -80,12 +80,12 @@ namespace Agilent.SA.Instrument.Shared.Utils
         /// <returns>A "Add" Action SCPI</returns>
         public static ImmediateAction ImmediateActionArray(Delegate_int function)
         {
-            ImmediateAction list = new ImmediateAction();
-            list.IsArray = true;
-            list.CallbackDelegate = function;
+            ImmediateAction action = new ImmediateAction();
+            action.IsArray = true;
+            action.CallbackDelegate = function;
             IntDataElement arrayIndex = new IntDataElement(1);
-            list.MethodParameters = new Keysight.Ccl.Api.UI.DataElement[] { arrayIndex };
-            return list;
+            action.MethodParameters = new Keysight.Ccl.Api.UI.DataElement[] { arrayIndex };
+            return action;
         }
 
         /// <summary>
