@@ -268,23 +268,23 @@ namespace Keysight.SA.Data
             m_minute = minutes;
             m_second = seconds;
 
-            int seconds1 = (int)m_second;
-            int millisecs = (int)((m_second - seconds1) * 1000000);
-            int nanosecs = (int)((m_second - seconds1) * 10000000) - (millisecs * 10);
-            if (nanosecs >= 5)
+            int wholeSeconds = (int)m_second;
+            int microseconds = (int)((m_second - wholeSeconds) * 1000000);
+            int roundingDigit = (int)((m_second - wholeSeconds) * 10000000) - (microseconds * 10);
+            if (roundingDigit >= 5)
             {
-                millisecs += 1;
+                microseconds += 1;
             }
 
-            if (millisecs > 999999)
+            if (microseconds > 999999)
             {
-                millisecs = 999999;
+                microseconds = 999999;
             }
 
             string hour = m_hour.ToString();
             string minute = m_minute.ToString();
-            string sec = seconds1.ToString();
-            string millisec = millisecs.ToString();
+            string sec = wholeSeconds.ToString();
+            string microsec = microseconds.ToString();
 
             if (m_hour < 10 && this.Value >= 0)
             {
@@ -306,9 +306,9 @@ namespace Keysight.SA.Data
                 sec = "0" + sec;
             }
 
-            for (; millisec.Length < 6; )
+            for (; microsec.Length < 6; )
             {
-                millisec = "0" + millisec;
+                microsec = "0" + microsec;
             }
 
             m_timeString = hour + ":"
@@ -316,7 +316,7 @@ namespace Keysight.SA.Data
 
             if (m_displayFraction)
             {
-                m_timeString += "." + millisec;
+                m_timeString += "." + microsec;
             }
         }
 
