@@ -98,18 +98,18 @@ namespace Keysight.SA.Data
                         continue;
                     }
 
-                    DataDictionary target2 = item as DataDictionary;
-                    if (target2 == null)
+                    DataDictionary child = item as DataDictionary;
+                    if (child == null)
                     {
                         IDataContainer container = item as IDataContainer;
                         if (container != null)
                         {
-                            target2 = container.DataDictionary as DataDictionary;
+                            child = container.DataDictionary as DataDictionary;
                         }
                     }
-                    if (target2 != null && table.Contains(target2.Name))
+                    if (child != null && table.Contains(child.Name))
                     {
-                        DoSetDataCollection(target2, table[target2.Name] as Hashtable);
+                        DoSetDataCollection(child, table[child.Name] as Hashtable);
                     }
                     continue;
                 }
@@ -166,18 +166,18 @@ namespace Keysight.SA.Data
                             continue;
                         }
 
-                        DataDictionary target2 = item as DataDictionary;
-                        if (target2 == null)
+                        DataDictionary child = item as DataDictionary;
+                        if (child == null)
                         {
                             IDataContainer container = item as IDataContainer;
                             if (container != null)
                             {
-                                target2 = container.DataDictionary as DataDictionary;
+                                child = container.DataDictionary as DataDictionary;
                             }
                         }
-                        if (target2 != null)
+                        if (child != null)
                         {
-                            hashtable[target2.Name] = DoGetDataCollection(target2, flag);
+                            hashtable[child.Name] = DoGetDataCollection(child, flag);
                         }
                     }
                 }
@@ -296,8 +296,8 @@ namespace Keysight.SA.Data
 
                                 if(item is ISaveRecallable)
                                 {
-                                    ISaveRecallable target2 = (ISaveRecallable)item;
-                                    hashtable[((ISaveRecallable)target2).Name] = ((ISaveRecallable)target2).GetDataCollection(flag);
+                                    ISaveRecallable child = (ISaveRecallable)item;
+                                    hashtable[child.Name] = child.GetDataCollection(flag);
                                 }
                             }
                         }
@@ -346,18 +346,18 @@ namespace Keysight.SA.Data
                             continue;
                         }
 
-                        DataDictionary target2 = item as DataDictionary;
-                        if (target2 == null)
+                        DataDictionary child = item as DataDictionary;
+                        if (child == null)
                         {
                             IDataContainer container = item as IDataContainer;
                             if (container != null)
                             {
-                                target2 = container.DataDictionary as DataDictionary;
+                                child = container.DataDictionary as DataDictionary;
                             }
                         }
-                        if (target2 != null)
+                        if (child != null)
                         {
-                            hashtable[target2.Name] = GetDataCollectionWithNoConversion(target2);
+                            hashtable[child.Name] = GetDataCollectionWithNoConversion(child);
                         }
                     }
                 }
@@ -500,18 +500,18 @@ namespace Keysight.SA.Data
             foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
                 object item = target.InnerHashtable[key];
-                DataDictionary target2 = item as DataDictionary;
-                if (target2 == null)
+                DataDictionary child = item as DataDictionary;
+                if (child == null)
                 {
                     IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
-                        target2 = container.DataDictionary as DataDictionary;
+                        child = container.DataDictionary as DataDictionary;
                     }
                 }
-                if ((target2 != null) && table.Contains(key))
+                if ((child != null) && table.Contains(key))
                 {
-                    InvokeRecalledEvents(target2, table[key] as Hashtable);
+                    InvokeRecalledEvents(child, table[key] as Hashtable);
                 }
             }
         }
@@ -525,18 +525,18 @@ namespace Keysight.SA.Data
             foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
                 object item = target.InnerHashtable[key];
-                DataDictionary target2 = item as DataDictionary;
-                if (target2 == null)
+                DataDictionary child = item as DataDictionary;
+                if (child == null)
                 {
                     IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
-                        target2 = container.DataDictionary as DataDictionary;
+                        child = container.DataDictionary as DataDictionary;
                     }
                 }
-                if ((target2 != null) && table.Contains(key))
+                if ((child != null) && table.Contains(key))
                 {
-                    InvokeRecallingEvents(target2, table[key] as Hashtable);
+                    InvokeRecallingEvents(child, table[key] as Hashtable);
                 }
             }
         }
@@ -552,18 +552,18 @@ namespace Keysight.SA.Data
                 if (key != null)
                 {
                     object item = target.InnerHashtable[key];
-                    DataDictionary target2 = item as DataDictionary;
-                    if (target2 == null)
+                    DataDictionary child = item as DataDictionary;
+                    if (child == null)
                     {
                         IDataContainer container = item as IDataContainer;
                         if (container != null)
                         {
-                            target2 = container.DataDictionary as DataDictionary;
+                            child = container.DataDictionary as DataDictionary;
                         }
                     }
-                    if (target2 != null)
+                    if (child != null)
                     {
-                        InvokeSavedEvents(target2, type);
+                        InvokeSavedEvents(child, type);
                     }
                 }
             }
@@ -578,18 +578,18 @@ namespace Keysight.SA.Data
             foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
                 object item = target.InnerHashtable[key];
-                DataDictionary target2 = item as DataDictionary;
-                if (target2 == null)
+                DataDictionary child = item as DataDictionary;
+                if (child == null)
                 {
                     IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
-                        target2 = container.DataDictionary as DataDictionary;
+                        child = container.DataDictionary as DataDictionary;
                     }
                 }
-                if (target2 != null)
+                if (child != null)
                 {
-                    InvokeSavingEvents(target2, type);
+                    InvokeSavingEvents(child, type);
                 }
             }
         }
@@ -1121,18 +1121,18 @@ namespace Keysight.SA.Data
                     continue;
                 }
 
-                DataDictionary target2 = item as DataDictionary;
-                if (target2 == null)
+                DataDictionary child = item as DataDictionary;
+                if (child == null)
                 {
                     IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
-                        target2 = container.DataDictionary as DataDictionary;
+                        child = container.DataDictionary as DataDictionary;
                     }
                 }
-                if (target2 != null && table.Contains(target2.Name))
+                if (child != null && table.Contains(child.Name))
                 {
-                    DoSetDataCollection(target2, table[target2.Name] as Hashtable);
+                    DoSetDataCollection(child, table[child.Name] as Hashtable);
                 }
             }
         }
