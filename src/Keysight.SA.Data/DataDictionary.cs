@@ -213,19 +213,19 @@ namespace Keysight.SA.Data
                 {
                     lock (keys.SyncRoot)
                     {
-                        foreach (string str in keys)
+                        foreach (string key in keys)
                         {
-                            if (!target.Contains(str))
+                            if (!target.Contains(key))
                             {
                                 continue;
                             }
-                            IDataObject dataObject = target[str] as IDataObject;
+                            IDataObject dataObject = target[key] as IDataObject;
                             if (dataObject != null)
                             {
-                                hashtable[str] = GetDataValue(dataObject);
+                                hashtable[key] = GetDataValue(dataObject);
                                 continue;
                             }
-                            IParameterArray array = target[str] as IParameterArray;
+                            IParameterArray array = target[key] as IParameterArray;
                             if ((array != null) && (array.Size > 0))
                             {
                                 object[] objArray = new object[array.Size];
@@ -234,7 +234,7 @@ namespace Keysight.SA.Data
                                     object element = array.Value[i];
                                     objArray[i] = GetDataValue(element as IDataObject);
                                 }
-                                hashtable[str] = objArray;
+                                hashtable[key] = objArray;
                             }
                         }
                     }
@@ -382,19 +382,19 @@ namespace Keysight.SA.Data
                 {
                     lock (keys.SyncRoot)
                     {
-                        foreach (string str in keys)
+                        foreach (string key in keys)
                         {
-                            if (!target.Contains(str))
+                            if (!target.Contains(key))
                             {
                                 continue;
                             }
-                            IDataObject dataObject = target[str] as IDataObject;
+                            IDataObject dataObject = target[key] as IDataObject;
                             if (dataObject != null)
                             {
-                                hashtable[str] = GetDataValueWithNoConversion(dataObject);
+                                hashtable[key] = GetDataValueWithNoConversion(dataObject);
                                 continue;
                             }
-                            IParameterArray array = target[str] as IParameterArray;
+                            IParameterArray array = target[key] as IParameterArray;
                             if ((array != null) && (array.Size > 0))
                             {
                                 object[] objArray = new object[array.Size];
@@ -403,7 +403,7 @@ namespace Keysight.SA.Data
                                     object element = array.Value[i];
                                     objArray[i] = GetDataValueWithNoConversion(element as IDataObject);
                                 }
-                                hashtable[str] = objArray;
+                                hashtable[key] = objArray;
                             }
                         }
                     }
@@ -423,15 +423,15 @@ namespace Keysight.SA.Data
             if (parameter != null)
             {
                 Keysight.Ccl.Api.UI.ListValue val = parameter.Value;
-                SAListValue<float> val2 = val as SAListValue<float>;
-                if (val2 != null)
+                SAListValue<float> floatValue = val as SAListValue<float>;
+                if (floatValue != null)
                 {
-                    return val2.ToJaggedArray();
+                    return floatValue.ToJaggedArray();
                 }
-                SAListValue<double> val3 = val as SAListValue<double>;
-                if (val3 != null)
+                SAListValue<double> doubleValue = val as SAListValue<double>;
+                if (doubleValue != null)
                 {
-                    return val3.ToJaggedArray();
+                    return doubleValue.ToJaggedArray();
                 }
                 Array src = val.ToArray();
                 if (val.ElementType.IsEnum)
@@ -664,9 +664,9 @@ namespace Keysight.SA.Data
         private static void ReplaceSAListValue<T>(Array src, IListParameter parentListParam)
         {
             int totalLength = ArrayUtil.GetTotalLength(src);
-            SAListValue<T> value2 = (SAListValue<T>)parentListParam.Value;
-            ArraySegmentEx<T> dataContainerArraySegment = value2.DataContainerArraySegment;
-            NativeArray<T> dataContainerNativeArray = value2.DataContainerNativeArray;
+            SAListValue<T> value = (SAListValue<T>)parentListParam.Value;
+            ArraySegmentEx<T> dataContainerArraySegment = value.DataContainerArraySegment;
+            NativeArray<T> dataContainerNativeArray = value.DataContainerNativeArray;
             if ((dataContainerArraySegment != null) && (totalLength <= dataContainerArraySegment.MaxLength))
             {
                 if (src.GetType() == typeof(float[][]))
@@ -734,18 +734,18 @@ namespace Keysight.SA.Data
             }
             else if (src.GetType() == typeof(double[][]))
             {
-                T[] buffer2 = ((double[][])src).ToOneDimensionArray<double, T>();
-                parentListParam.Value = new SAListValue<T>(buffer2);
+                T[] array = ((double[][])src).ToOneDimensionArray<double, T>();
+                parentListParam.Value = new SAListValue<T>(array);
             }
             else if (src.GetType() == typeof(int[][]))
             {
-                T[] buffer3 = ((int[][])src).ToOneDimensionArray<int, T>();
-                parentListParam.Value = new SAListValue<T>(buffer3);
+                T[] array = ((int[][])src).ToOneDimensionArray<int, T>();
+                parentListParam.Value = new SAListValue<T>(array);
             }
             else if (src.GetType() == typeof(byte[][]))
             {
-                T[] buffer4 = ((byte[][])src).ToOneDimensionArray<byte, T>();
-                parentListParam.Value = new SAListValue<T>(buffer4);
+                T[] array = ((byte[][])src).ToOneDimensionArray<byte, T>();
+                parentListParam.Value = new SAListValue<T>(array);
             }
             else
             {
@@ -1143,12 +1143,12 @@ namespace Keysight.SA.Data
             {
                 foreach (KeyValuePair<string, string> pair in target.KeyConversionTable)
                 {
-                    string key = pair.Key;
-                    string str2 = pair.Value;
-                    if (table.Contains(key) && !table.Contains(str2))
+                    string oldKey = pair.Key;
+                    string newKey = pair.Value;
+                    if (table.Contains(oldKey) && !table.Contains(newKey))
                     {
-                        table.Add(str2, table[key]);
-                        table.Remove(key);
+                        table.Add(newKey, table[oldKey]);
+                        table.Remove(oldKey);
                     }
                 }
             }
@@ -1177,10 +1177,10 @@ namespace Keysight.SA.Data
                                         {
                                             foreach (object subKey in parameter.GetKeys())
                                             {
-                                                IParameter parameter2 = parameter.GetParameter(subKey);
-                                                if(parameter2 != null)
+                                                IParameter subParameter = parameter.GetParameter(subKey);
+                                                if(subParameter != null)
                                                 {
-                                                    ((ISetting)parameter2).Preset();
+                                                    ((ISetting)subParameter).Preset();
                                                 }
                                             }
                                             continue;
