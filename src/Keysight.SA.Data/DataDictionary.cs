@@ -834,92 +834,90 @@ namespace Keysight.SA.Data
             try
             {
                 IListParameter parameter = obj as IListParameter;
-                ISetParameter parameter2 = obj as ISetParameter;
+                ISetParameter setParameter = obj as ISetParameter;
                 if (parameter != null)
                 {
-                    Keysight.Ccl.Api.UI.ListValue value2;
-                    Keysight.Ccl.Api.UI.ListValue value3;
-                    Type type;
-                    Type type2;
-                    Array array2;
-                    int num2;
-                    Array array;
-                    Array array3;
-                    int num4;
+                    Keysight.Ccl.Api.UI.ListValue currentValue;
+                    Keysight.Ccl.Api.UI.ListValue listValue;
+                    Type elementType;
+                    Type columnDataType;
+                    Array src;
+                    Array enumArray;
+                    Array defaultArray;
                     if ((val is ListValue))
                     {
-                        var val2 = val as ListValue;
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(val2.ToArray());
+                        var sharedValue = val as ListValue;
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(sharedValue.ToArray());
                         return;
                     }
-                    else if (((value3 = val as Keysight.Ccl.Api.UI.ListValue) != null))
+                    else if (((listValue = val as Keysight.Ccl.Api.UI.ListValue) != null))
                     {
-                        parameter.Value = value3;
+                        parameter.Value = listValue;
                         return;
                     }
 
-                    value2 = parameter.Value;
-                    type = value2.ElementType;
-                    array2 = val as Array;
-                    if (type.IsEnum)
+                    currentValue = parameter.Value;
+                    elementType = currentValue.ElementType;
+                    src = val as Array;
+                    if (elementType.IsEnum)
                     {
-                        array = Array.CreateInstance(type, array2.Length);
-                        for (num2 = 0; num2 < array2.Length; num2++)
+                        enumArray = Array.CreateInstance(elementType, src.Length);
+                        for (int i = 0; i < src.Length; i++)
                         {
-                            object enumValue = ConvertToEnum((int) array2.GetValue(num2), type);
+                            object enumValue = ConvertToEnum((int) src.GetValue(i), elementType);
                             if (enumValue != null)
                             {
-                                array.SetValue(enumValue, num2);
+                                enumArray.SetValue(enumValue, i);
                             }
                         }
                         if ((parameter.Value.GetType().IsGenericType && (parameter.Value.GetType().GetGenericTypeDefinition() == typeof(ColumnData<>))))
                         {
-                            type2 = typeof(ColumnData<>).MakeGenericType(new Type[] { type });
-                            parameter.Value = (Keysight.Ccl.Api.UI.ListValue)Activator.CreateInstance(type2, new object[] { array });
+                            columnDataType = typeof(ColumnData<>).MakeGenericType(new Type[] { elementType });
+                            parameter.Value = (Keysight.Ccl.Api.UI.ListValue)Activator.CreateInstance(columnDataType, new object[] { enumArray });
                         }
                         else
                         {
-                            parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array);
+                            parameter.Value = new Keysight.Ccl.Api.UI.ListValue(enumArray);
                         }
                     }
                     else if (((((ISetting) parameter).Key == "AmpcorDescription") || (((ISetting) parameter).Key == "AmpcorComment")))
                     {
-                        array3 = parameter.DefaultValue.ToArray();
-                        for (num4 = 0; num4 < array2.Length; num4++)
+                        defaultArray = parameter.DefaultValue.ToArray();
+                        for (int i = 0; i < src.Length; i++)
                         {
-                            array3.SetValue(array2.GetValue(num4), num4);
+                            defaultArray.SetValue(src.GetValue(i), i);
                         }
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array3);
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(defaultArray);
                     }
                     else if ((parameter.Value.GetType().IsGenericType && (parameter.Value.GetType().GetGenericTypeDefinition() == typeof(ColumnData<>))))
                     {
                         if (parameter.Value.GetType() == typeof(ColumnData<bool>))
                         {
-                            ReplaceColumnDataValue<bool>(array2, (ColumnData<bool>) parameter.Value);
+                            ReplaceColumnDataValue<bool>(src, (ColumnData<bool>) parameter.Value);
                         }
                         else if (parameter.Value.GetType() == typeof(ColumnData<string>))
                         {
-                            ReplaceColumnDataValue<string>(array2, (ColumnData<string>) parameter.Value);
+                            ReplaceColumnDataValue<string>(src, (ColumnData<string>) parameter.Value);
                         }
                         else if (parameter.Value.GetType() == typeof(ColumnData<float>))
                         {
-                            ReplaceColumnDataValue<float>(array2, (ColumnData<float>) parameter.Value);
+                            ReplaceColumnDataValue<float>(src, (ColumnData<float>) parameter.Value);
                         }
                         else if (parameter.Value.GetType() == typeof(ColumnData<double>))
                         {
-                            ReplaceColumnDataValue<double>(array2, (ColumnData<double>) parameter.Value);
+                            ReplaceColumnDataValue<double>(src, (ColumnData<double>) parameter.Value);
                         }
                         else if (parameter.Value.GetType() == typeof(ColumnData<int>))
                         {
-                            ReplaceColumnDataValue<int>(array2, (ColumnData<int>) parameter.Value);
+                            ReplaceColumnDataValue<int>(src, (ColumnData<int>) parameter.Value);
                         }
                         else if (parameter.Value.GetType() == typeof(ColumnData<byte>))
                         {
-                            ReplaceColumnDataValue<byte>(array2, (ColumnData<byte>) parameter.Value);
+                            ReplaceColumnDataValue<byte>(src, (ColumnData<byte>) parameter.Value);
                         }
                         else if (parameter.Value.GetType() == typeof(ColumnData<System.Enum>))
                         {
-                            ReplaceColumnDataValue<System.Enum>(array2, (ColumnData<System.Enum>) parameter.Value);
+                            ReplaceColumnDataValue<System.Enum>(src, (ColumnData<System.Enum>) parameter.Value);
                         }
                         else
                         {
@@ -930,65 +928,65 @@ namespace Keysight.SA.Data
                     {
                         if (parameter.Value.GetType() == typeof(SAListValue<float>))
                         {
-                            ReplaceSAListValue<float>(array2, parameter);
+                            ReplaceSAListValue<float>(src, parameter);
                         }
                         else if (parameter.Value.GetType() == typeof(SAListValue<double>))
                         {
-                            ReplaceSAListValue<double>(array2, parameter);
+                            ReplaceSAListValue<double>(src, parameter);
                         }
                         else if (parameter.Value.GetType() == typeof(SAListValue<int>))
                         {
-                            ReplaceSAListValue<int>(array2, parameter);
+                            ReplaceSAListValue<int>(src, parameter);
                         }
                         else if (parameter.Value.GetType() == typeof(SAListValue<byte>))
                         {
-                            ReplaceSAListValue<byte>(array2, parameter);
+                            ReplaceSAListValue<byte>(src, parameter);
                         }
                         else
                         {
-                            parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array2);
+                            parameter.Value = new Keysight.Ccl.Api.UI.ListValue(src);
                         }
                     }
-                    else if (array2.GetType() == typeof(float[][]))
+                    else if (src.GetType() == typeof(float[][]))
                     {
-                        float[] buffer4 = (array2 as float[][]).ToOneDimensionArray<float, float>();
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(buffer4);
+                        float[] array = (src as float[][]).ToOneDimensionArray<float, float>();
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array);
                     }
-                    else if (array2.GetType() == typeof(double[][]))
+                    else if (src.GetType() == typeof(double[][]))
                     {
-                        double[] buffer5 = (array2 as double[][]).ToOneDimensionArray<double, double>();
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(buffer5);
+                        double[] array = (src as double[][]).ToOneDimensionArray<double, double>();
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array);
                     }
-                    else if (array2.GetType() == typeof(int[][]))
+                    else if (src.GetType() == typeof(int[][]))
                     {
-                        int[] buffer6 = (array2 as int[][]).ToOneDimensionArray<int, int>();
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(buffer6);
+                        int[] array = (src as int[][]).ToOneDimensionArray<int, int>();
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array);
                     }
-                    else if (array2.GetType() == typeof(byte[][]))
+                    else if (src.GetType() == typeof(byte[][]))
                     {
-                        byte[] buffer7 = (array2 as byte[][]).ToOneDimensionArray<byte, byte>();
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(buffer7);
+                        byte[] array = (src as byte[][]).ToOneDimensionArray<byte, byte>();
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array);
                     }
                     else
                     {
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array2);
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(src);
                     }
                 }
-                else if (parameter2 != null)
+                else if (setParameter != null)
                 {
                     if (nonClipping)
                     {
-                        foreach (object possibleValue in parameter2.GetKeys())
+                        foreach (object possibleValue in setParameter.GetKeys())
                         {
-                            INumericParameter parameter3 = parameter2.GetParameter(possibleValue) as INumericParameter;
-                            if (parameter3 != null)
+                            INumericParameter numericParameter = setParameter.GetParameter(possibleValue) as INumericParameter;
+                            if (numericParameter != null)
                             {
-                                parameter3.MaxValue = double.MaxValue;
-                                parameter3.MinValue = double.MinValue;
+                                numericParameter.MaxValue = double.MaxValue;
+                                numericParameter.MinValue = double.MinValue;
                             }
                         }
                     }
-                    parameter2.SetDataValues(val);
+                    setParameter.SetDataValues(val);
                 }
                 else
                 {
@@ -1014,14 +1012,14 @@ namespace Keysight.SA.Data
                             val = savedValue;
                         }
                     }
-                    Type type3 = obj.Value.GetType();
-                    if (type3.IsEnum)
+                    Type valueType = obj.Value.GetType();
+                    if (valueType.IsEnum)
                     {
-                        newValue = ConvertToEnum((int) val, type3);
+                        newValue = ConvertToEnum((int) val, valueType);
                     }
                     else
                     {
-                        newValue = Convert.ChangeType(val, type3);
+                        newValue = Convert.ChangeType(val, valueType);
                     }
                     if (newValue != null)
                     {
@@ -1034,7 +1032,7 @@ namespace Keysight.SA.Data
                                 numericParameter.MinValue = double.MinValue;
                             }
                         }
-                        if (type3.IsEnum)
+                        if (valueType.IsEnum)
                         {
                             EnumMemberInfo info = ((IEnumParameter) obj).GetEnumMemberInfo((Enum) newValue);
                             if (((info != null) && !info.Enabled) && info.DefaultEnableState)
