@@ -1383,69 +1383,69 @@ namespace Keysight.SA.Data
                         }
                         if (typeof(SAListParameter<double>).IsAssignableFrom(type))
                         {
-                            SAListValue<double> val2 = (item as SAListParameter<double>).Value;
-                            List<double> list2 = new List<double>();
-                            ListValueUtil.Copy<double>(val2, list2);
-                            return (TOut) (object) list2;
+                            SAListValue<double> val = (item as SAListParameter<double>).Value;
+                            List<double> list = new List<double>();
+                            ListValueUtil.Copy<double>(val, list);
+                            return (TOut) (object) list;
                         }
                         if (typeof(IListParameter).IsAssignableFrom(type))
                         {
                             IListParameter parameter = item as IListParameter;
-                            Type type2 = parameter.ElementType.GetType();
+                            Type elementType = parameter.ElementType.GetType();
                             int length = parameter.Value.Length;
-                            if (typeof(IDoubleParameter).IsAssignableFrom(type2))
+                            if (typeof(IDoubleParameter).IsAssignableFrom(elementType))
                             {
-                                List<double> list3 = new List<double>(length);
+                                List<double> list = new List<double>(length);
                                 for (int i = 0; i < length; i++)
                                 {
-                                    list3.Add((double) parameter.Value[i]);
+                                    list.Add((double) parameter.Value[i]);
                                 }
-                                return (TOut) (object) list3;
+                                return (TOut) (object) list;
                             }
-                            if (typeof(IIntParameter).IsAssignableFrom(type2))
+                            if (typeof(IIntParameter).IsAssignableFrom(elementType))
                             {
-                                List<int> list4 = new List<int>(length);
-                                for (int j = 0; j < length; j++)
+                                List<int> list = new List<int>(length);
+                                for (int i = 0; i < length; i++)
                                 {
-                                    list4.Add((int) parameter.Value[j]);
+                                    list.Add((int) parameter.Value[i]);
                                 }
-                                return (TOut) (object) list4;
+                                return (TOut) (object) list;
                             }
-                            if (typeof(IBooleanParameter).IsAssignableFrom(type2))
+                            if (typeof(IBooleanParameter).IsAssignableFrom(elementType))
                             {
-                                List<bool> list5 = new List<bool>(length);
-                                for (int k = 0; k < length; k++)
+                                List<bool> list = new List<bool>(length);
+                                for (int i = 0; i < length; i++)
                                 {
-                                    list5.Add((bool) parameter.Value[k]);
+                                    list.Add((bool) parameter.Value[i]);
                                 }
-                                return (TOut) (object) list5;
+                                return (TOut) (object) list;
                             }
-                            if (typeof(IEnumParameter).IsAssignableFrom(type2))
+                            if (typeof(IEnumParameter).IsAssignableFrom(elementType))
                             {
-                                IEnumParameter parameter2 = (IEnumParameter) parameter.ElementType;
-                                List<string> list6 = new List<string>(length);
-                                for (int m = 0; m < length; m++)
+                                IEnumParameter elementParameter = (IEnumParameter) parameter.ElementType;
+                                List<string> list = new List<string>(length);
+                                for (int i = 0; i < length; i++)
                                 {
-                                    bool flag = false;
-                                    foreach (DictionaryEntry entry2 in parameter2.Members)
+                                    bool found = false;
+                                    foreach (DictionaryEntry entry in elementParameter.Members)
                                     {
-                                        EnumMemberInfo info2 = (EnumMemberInfo) entry2.Value;
-                                        if (info2.EnumValue.CompareTo(parameter.Value[m]) == 0)
+                                        EnumMemberInfo info = (EnumMemberInfo) entry.Value;
+                                        if (info.EnumValue.CompareTo(parameter.Value[i]) == 0)
                                         {
-                                            list6.Add(info2.SCPIString);
-                                            flag = true;
+                                            list.Add(info.SCPIString);
+                                            found = true;
                                             break;
                                         }
                                     }
-                                    if (!flag)
+                                    if (!found)
                                     {
-                                        AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Cannot find SCPI string for enum IListParameter element: index={0}, Value={1}", m, parameter.Value[m].ToString()), "", null);
-                                        list6.Add(string.Empty);
+                                        AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Cannot find SCPI string for enum IListParameter element: index={0}, Value={1}", i, parameter.Value[i].ToString()), "", null);
+                                        list.Add(string.Empty);
                                     }
                                 }
-                                return (TOut) (object) list6;
+                                return (TOut) (object) list;
                             }
-                            AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("IListParameter with element type {0} is not supported.", type2.ToString()), "", null);
+                            AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("IListParameter with element type {0} is not supported.", elementType.ToString()), "", null);
                             return default(TOut);
                         }
                         AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Parameter type {0} is not supported.", type.ToString()), "", null);
@@ -1453,43 +1453,43 @@ namespace Keysight.SA.Data
                     }
                     if (typeof(IParameterArray).IsAssignableFrom(type))
                     {
-                        ArrayList list7 = (item as IParameterArray).Value;
-                        int count = list7.Count;
-                        IList list8 = null;
+                        ArrayList elements = (item as IParameterArray).Value;
+                        int count = elements.Count;
+                        IList list = null;
                         if (typeof(IDoubleParameterArray).IsAssignableFrom(type))
                         {
-                            list8 = new List<double>(count);
+                            list = new List<double>(count);
                             IDoubleParameterArray array = (IDoubleParameterArray) item;
-                            for (int n = 0; n < count; n++)
+                            for (int i = 0; i < count; i++)
                             {
-                                list8.Add(array[n].Value);
+                                list.Add(array[i].Value);
                             }
                         }
                         else if (typeof(IIntParameterArray).IsAssignableFrom(type))
                         {
-                            list8 = new List<int>(count);
-                            IIntParameterArray parameterArray2 = (IIntParameterArray) item;
-                            for (int num4 = 0; num4 < count; num4++)
+                            list = new List<int>(count);
+                            IIntParameterArray array = (IIntParameterArray) item;
+                            for (int i = 0; i < count; i++)
                             {
-                                list8.Add(parameterArray2[num4].Value);
+                                list.Add(array[i].Value);
                             }
                         }
                         else if (typeof(IBooleanParameterArray).IsAssignableFrom(type))
                         {
-                            list8 = new List<bool>(count);
-                            IBooleanParameterArray array2 = (IBooleanParameterArray) item;
-                            for (int num5 = 0; num5 < count; num5++)
+                            list = new List<bool>(count);
+                            IBooleanParameterArray array = (IBooleanParameterArray) item;
+                            for (int i = 0; i < count; i++)
                             {
-                                list8.Add(array2[num5].Value);
+                                list.Add(array[i].Value);
                             }
                         }
                         else if (typeof(IStringParameterArray).IsAssignableFrom(type))
                         {
-                            list8 = new List<string>(count);
-                            IStringParameterArray array3 = (IStringParameterArray) item;
-                            for (int num6 = 0; num6 < count; num6++)
+                            list = new List<string>(count);
+                            IStringParameterArray array = (IStringParameterArray) item;
+                            for (int i = 0; i < count; i++)
                             {
-                                list8.Add(array3[num6].Value);
+                                list.Add(array[i].Value);
                             }
                         }
                         else
@@ -1499,30 +1499,30 @@ namespace Keysight.SA.Data
                                 AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("IParameterArray type {0} is not supported.", type.ToString()), "", null);
                                 return default(TOut);
                             }
-                            list8 = new List<string>(count);
-                            IEnumParameterArray array4 = (IEnumParameterArray) item;
-                            for (int num7 = 0; num7 < count; num7++)
+                            list = new List<string>(count);
+                            IEnumParameterArray array = (IEnumParameterArray) item;
+                            for (int i = 0; i < count; i++)
                             {
-                                IEnumParameter param3 = array4[num7];
+                                IEnumParameter param = array[i];
                                 bool found = false;
-                                foreach (DictionaryEntry entry3 in param3.Members)
+                                foreach (DictionaryEntry entry in param.Members)
                                 {
-                                    EnumMemberInfo info3 = (EnumMemberInfo) entry3.Value;
-                                    if (info3.EnumValue.CompareTo(param3.Value) == 0)
+                                    EnumMemberInfo info = (EnumMemberInfo) entry.Value;
+                                    if (info.EnumValue.CompareTo(param.Value) == 0)
                                     {
-                                        list8.Add(info3.SCPIString);
+                                        list.Add(info.SCPIString);
                                         found = true;
                                         break;
                                     }
                                 }
                                 if (!found)
                                 {
-                                    AssertUtil.DebugAssert("DataDictionary.SafeGetValue()", false, "Cannot find SCPI string for IEnumParameterArray element.", string.Format("key={0}, index={1}, Value={2}", key, num7, param3.Value.ToString()), null);
-                                    list8.Add(string.Empty);
+                                    AssertUtil.DebugAssert("DataDictionary.SafeGetValue()", false, "Cannot find SCPI string for IEnumParameterArray element.", string.Format("key={0}, index={1}, Value={2}", key, i, param.Value.ToString()), null);
+                                    list.Add(string.Empty);
                                 }
                             }
                         }
-                        return (TOut) list8;
+                        return (TOut) list;
                     }
                     AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Type {0} is not supported.", type.ToString()), "", null);
                     return default(TOut);
