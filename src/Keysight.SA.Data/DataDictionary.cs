@@ -98,18 +98,18 @@ namespace Keysight.SA.Data
                         continue;
                     }
 
-                    DataDictionary target2 = item as DataDictionary;
-                    if (target2 == null)
+                    DataDictionary child = item as DataDictionary;
+                    if (child == null)
                     {
                         IDataContainer container = item as IDataContainer;
                         if (container != null)
                         {
-                            target2 = container.DataDictionary as DataDictionary;
+                            child = container.DataDictionary as DataDictionary;
                         }
                     }
-                    if (target2 != null && table.Contains(target2.Name))
+                    if (child != null && table.Contains(child.Name))
                     {
-                        DoSetDataCollection(target2, table[target2.Name] as Hashtable);
+                        DoSetDataCollection(child, table[child.Name] as Hashtable);
                     }
                     continue;
                 }
@@ -166,18 +166,18 @@ namespace Keysight.SA.Data
                             continue;
                         }
 
-                        DataDictionary target2 = item as DataDictionary;
-                        if (target2 == null)
+                        DataDictionary child = item as DataDictionary;
+                        if (child == null)
                         {
                             IDataContainer container = item as IDataContainer;
                             if (container != null)
                             {
-                                target2 = container.DataDictionary as DataDictionary;
+                                child = container.DataDictionary as DataDictionary;
                             }
                         }
-                        if (target2 != null)
+                        if (child != null)
                         {
-                            hashtable[target2.Name] = DoGetDataCollection(target2, flag);
+                            hashtable[child.Name] = DoGetDataCollection(child, flag);
                         }
                     }
                 }
@@ -213,19 +213,19 @@ namespace Keysight.SA.Data
                 {
                     lock (keys.SyncRoot)
                     {
-                        foreach (string str in keys)
+                        foreach (string key in keys)
                         {
-                            if (!target.Contains(str))
+                            if (!target.Contains(key))
                             {
                                 continue;
                             }
-                            IDataObject dataObject = target[str] as IDataObject;
+                            IDataObject dataObject = target[key] as IDataObject;
                             if (dataObject != null)
                             {
-                                hashtable[str] = GetDataValue(dataObject);
+                                hashtable[key] = GetDataValue(dataObject);
                                 continue;
                             }
-                            IParameterArray array = target[str] as IParameterArray;
+                            IParameterArray array = target[key] as IParameterArray;
                             if ((array != null) && (array.Size > 0))
                             {
                                 object[] objArray = new object[array.Size];
@@ -234,7 +234,7 @@ namespace Keysight.SA.Data
                                     object element = array.Value[i];
                                     objArray[i] = GetDataValue(element as IDataObject);
                                 }
-                                hashtable[str] = objArray;
+                                hashtable[key] = objArray;
                             }
                         }
                     }
@@ -296,8 +296,8 @@ namespace Keysight.SA.Data
 
                                 if(item is ISaveRecallable)
                                 {
-                                    ISaveRecallable target2 = (ISaveRecallable)item;
-                                    hashtable[((ISaveRecallable)target2).Name] = ((ISaveRecallable)target2).GetDataCollection(flag);
+                                    ISaveRecallable child = (ISaveRecallable)item;
+                                    hashtable[child.Name] = child.GetDataCollection(flag);
                                 }
                             }
                         }
@@ -346,18 +346,18 @@ namespace Keysight.SA.Data
                             continue;
                         }
 
-                        DataDictionary target2 = item as DataDictionary;
-                        if (target2 == null)
+                        DataDictionary child = item as DataDictionary;
+                        if (child == null)
                         {
                             IDataContainer container = item as IDataContainer;
                             if (container != null)
                             {
-                                target2 = container.DataDictionary as DataDictionary;
+                                child = container.DataDictionary as DataDictionary;
                             }
                         }
-                        if (target2 != null)
+                        if (child != null)
                         {
-                            hashtable[target2.Name] = GetDataCollectionWithNoConversion(target2);
+                            hashtable[child.Name] = GetDataCollectionWithNoConversion(child);
                         }
                     }
                 }
@@ -382,19 +382,19 @@ namespace Keysight.SA.Data
                 {
                     lock (keys.SyncRoot)
                     {
-                        foreach (string str in keys)
+                        foreach (string key in keys)
                         {
-                            if (!target.Contains(str))
+                            if (!target.Contains(key))
                             {
                                 continue;
                             }
-                            IDataObject dataObject = target[str] as IDataObject;
+                            IDataObject dataObject = target[key] as IDataObject;
                             if (dataObject != null)
                             {
-                                hashtable[str] = GetDataValueWithNoConversion(dataObject);
+                                hashtable[key] = GetDataValueWithNoConversion(dataObject);
                                 continue;
                             }
-                            IParameterArray array = target[str] as IParameterArray;
+                            IParameterArray array = target[key] as IParameterArray;
                             if ((array != null) && (array.Size > 0))
                             {
                                 object[] objArray = new object[array.Size];
@@ -403,7 +403,7 @@ namespace Keysight.SA.Data
                                     object element = array.Value[i];
                                     objArray[i] = GetDataValueWithNoConversion(element as IDataObject);
                                 }
-                                hashtable[str] = objArray;
+                                hashtable[key] = objArray;
                             }
                         }
                     }
@@ -423,15 +423,15 @@ namespace Keysight.SA.Data
             if (parameter != null)
             {
                 Keysight.Ccl.Api.UI.ListValue val = parameter.Value;
-                SAListValue<float> val2 = val as SAListValue<float>;
-                if (val2 != null)
+                SAListValue<float> floatValue = val as SAListValue<float>;
+                if (floatValue != null)
                 {
-                    return val2.ToJaggedArray();
+                    return floatValue.ToJaggedArray();
                 }
-                SAListValue<double> val3 = val as SAListValue<double>;
-                if (val3 != null)
+                SAListValue<double> doubleValue = val as SAListValue<double>;
+                if (doubleValue != null)
                 {
-                    return val3.ToJaggedArray();
+                    return doubleValue.ToJaggedArray();
                 }
                 Array src = val.ToArray();
                 if (val.ElementType.IsEnum)
@@ -500,18 +500,18 @@ namespace Keysight.SA.Data
             foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
                 object item = target.InnerHashtable[key];
-                DataDictionary target2 = item as DataDictionary;
-                if (target2 == null)
+                DataDictionary child = item as DataDictionary;
+                if (child == null)
                 {
                     IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
-                        target2 = container.DataDictionary as DataDictionary;
+                        child = container.DataDictionary as DataDictionary;
                     }
                 }
-                if ((target2 != null) && table.Contains(key))
+                if ((child != null) && table.Contains(key))
                 {
-                    InvokeRecalledEvents(target2, table[key] as Hashtable);
+                    InvokeRecalledEvents(child, table[key] as Hashtable);
                 }
             }
         }
@@ -525,18 +525,18 @@ namespace Keysight.SA.Data
             foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
                 object item = target.InnerHashtable[key];
-                DataDictionary target2 = item as DataDictionary;
-                if (target2 == null)
+                DataDictionary child = item as DataDictionary;
+                if (child == null)
                 {
                     IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
-                        target2 = container.DataDictionary as DataDictionary;
+                        child = container.DataDictionary as DataDictionary;
                     }
                 }
-                if ((target2 != null) && table.Contains(key))
+                if ((child != null) && table.Contains(key))
                 {
-                    InvokeRecallingEvents(target2, table[key] as Hashtable);
+                    InvokeRecallingEvents(child, table[key] as Hashtable);
                 }
             }
         }
@@ -552,18 +552,18 @@ namespace Keysight.SA.Data
                 if (key != null)
                 {
                     object item = target.InnerHashtable[key];
-                    DataDictionary target2 = item as DataDictionary;
-                    if (target2 == null)
+                    DataDictionary child = item as DataDictionary;
+                    if (child == null)
                     {
                         IDataContainer container = item as IDataContainer;
                         if (container != null)
                         {
-                            target2 = container.DataDictionary as DataDictionary;
+                            child = container.DataDictionary as DataDictionary;
                         }
                     }
-                    if (target2 != null)
+                    if (child != null)
                     {
-                        InvokeSavedEvents(target2, type);
+                        InvokeSavedEvents(child, type);
                     }
                 }
             }
@@ -578,18 +578,18 @@ namespace Keysight.SA.Data
             foreach (object key in new ArrayList(target.InnerHashtable.Keys))
             {
                 object item = target.InnerHashtable[key];
-                DataDictionary target2 = item as DataDictionary;
-                if (target2 == null)
+                DataDictionary child = item as DataDictionary;
+                if (child == null)
                 {
                     IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
-                        target2 = container.DataDictionary as DataDictionary;
+                        child = container.DataDictionary as DataDictionary;
                     }
                 }
-                if (target2 != null)
+                if (child != null)
                 {
-                    InvokeSavingEvents(target2, type);
+                    InvokeSavingEvents(child, type);
                 }
             }
         }
@@ -664,9 +664,9 @@ namespace Keysight.SA.Data
         private static void ReplaceSAListValue<T>(Array src, IListParameter parentListParam)
         {
             int totalLength = ArrayUtil.GetTotalLength(src);
-            SAListValue<T> value2 = (SAListValue<T>)parentListParam.Value;
-            ArraySegmentEx<T> dataContainerArraySegment = value2.DataContainerArraySegment;
-            NativeArray<T> dataContainerNativeArray = value2.DataContainerNativeArray;
+            SAListValue<T> value = (SAListValue<T>)parentListParam.Value;
+            ArraySegmentEx<T> dataContainerArraySegment = value.DataContainerArraySegment;
+            NativeArray<T> dataContainerNativeArray = value.DataContainerNativeArray;
             if ((dataContainerArraySegment != null) && (totalLength <= dataContainerArraySegment.MaxLength))
             {
                 if (src.GetType() == typeof(float[][]))
@@ -734,18 +734,18 @@ namespace Keysight.SA.Data
             }
             else if (src.GetType() == typeof(double[][]))
             {
-                T[] buffer2 = ((double[][])src).ToOneDimensionArray<double, T>();
-                parentListParam.Value = new SAListValue<T>(buffer2);
+                T[] array = ((double[][])src).ToOneDimensionArray<double, T>();
+                parentListParam.Value = new SAListValue<T>(array);
             }
             else if (src.GetType() == typeof(int[][]))
             {
-                T[] buffer3 = ((int[][])src).ToOneDimensionArray<int, T>();
-                parentListParam.Value = new SAListValue<T>(buffer3);
+                T[] array = ((int[][])src).ToOneDimensionArray<int, T>();
+                parentListParam.Value = new SAListValue<T>(array);
             }
             else if (src.GetType() == typeof(byte[][]))
             {
-                T[] buffer4 = ((byte[][])src).ToOneDimensionArray<byte, T>();
-                parentListParam.Value = new SAListValue<T>(buffer4);
+                T[] array = ((byte[][])src).ToOneDimensionArray<byte, T>();
+                parentListParam.Value = new SAListValue<T>(array);
             }
             else
             {
@@ -834,92 +834,90 @@ namespace Keysight.SA.Data
             try
             {
                 IListParameter parameter = obj as IListParameter;
-                ISetParameter parameter2 = obj as ISetParameter;
+                ISetParameter setParameter = obj as ISetParameter;
                 if (parameter != null)
                 {
-                    Keysight.Ccl.Api.UI.ListValue value2;
-                    Keysight.Ccl.Api.UI.ListValue value3;
-                    Type type;
-                    Type type2;
-                    Array array2;
-                    int num2;
-                    Array array;
-                    Array array3;
-                    int num4;
+                    Keysight.Ccl.Api.UI.ListValue currentValue;
+                    Keysight.Ccl.Api.UI.ListValue listValue;
+                    Type elementType;
+                    Type columnDataType;
+                    Array src;
+                    Array enumArray;
+                    Array defaultArray;
                     if ((val is ListValue))
                     {
-                        var val2 = val as ListValue;
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(val2.ToArray());
+                        var sharedValue = val as ListValue;
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(sharedValue.ToArray());
                         return;
                     }
-                    else if (((value3 = val as Keysight.Ccl.Api.UI.ListValue) != null))
+                    else if (((listValue = val as Keysight.Ccl.Api.UI.ListValue) != null))
                     {
-                        parameter.Value = value3;
+                        parameter.Value = listValue;
                         return;
                     }
 
-                    value2 = parameter.Value;
-                    type = value2.ElementType;
-                    array2 = val as Array;
-                    if (type.IsEnum)
+                    currentValue = parameter.Value;
+                    elementType = currentValue.ElementType;
+                    src = val as Array;
+                    if (elementType.IsEnum)
                     {
-                        array = Array.CreateInstance(type, array2.Length);
-                        for (num2 = 0; num2 < array2.Length; num2++)
+                        enumArray = Array.CreateInstance(elementType, src.Length);
+                        for (int i = 0; i < src.Length; i++)
                         {
-                            object enumValue = ConvertToEnum((int) array2.GetValue(num2), type);
+                            object enumValue = ConvertToEnum((int) src.GetValue(i), elementType);
                             if (enumValue != null)
                             {
-                                array.SetValue(enumValue, num2);
+                                enumArray.SetValue(enumValue, i);
                             }
                         }
                         if ((parameter.Value.GetType().IsGenericType && (parameter.Value.GetType().GetGenericTypeDefinition() == typeof(ColumnData<>))))
                         {
-                            type2 = typeof(ColumnData<>).MakeGenericType(new Type[] { type });
-                            parameter.Value = (Keysight.Ccl.Api.UI.ListValue)Activator.CreateInstance(type2, new object[] { array });
+                            columnDataType = typeof(ColumnData<>).MakeGenericType(new Type[] { elementType });
+                            parameter.Value = (Keysight.Ccl.Api.UI.ListValue)Activator.CreateInstance(columnDataType, new object[] { enumArray });
                         }
                         else
                         {
-                            parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array);
+                            parameter.Value = new Keysight.Ccl.Api.UI.ListValue(enumArray);
                         }
                     }
                     else if (((((ISetting) parameter).Key == "AmpcorDescription") || (((ISetting) parameter).Key == "AmpcorComment")))
                     {
-                        array3 = parameter.DefaultValue.ToArray();
-                        for (num4 = 0; num4 < array2.Length; num4++)
+                        defaultArray = parameter.DefaultValue.ToArray();
+                        for (int i = 0; i < src.Length; i++)
                         {
-                            array3.SetValue(array2.GetValue(num4), num4);
+                            defaultArray.SetValue(src.GetValue(i), i);
                         }
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array3);
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(defaultArray);
                     }
                     else if ((parameter.Value.GetType().IsGenericType && (parameter.Value.GetType().GetGenericTypeDefinition() == typeof(ColumnData<>))))
                     {
                         if (parameter.Value.GetType() == typeof(ColumnData<bool>))
                         {
-                            ReplaceColumnDataValue<bool>(array2, (ColumnData<bool>) parameter.Value);
+                            ReplaceColumnDataValue<bool>(src, (ColumnData<bool>) parameter.Value);
                         }
                         else if (parameter.Value.GetType() == typeof(ColumnData<string>))
                         {
-                            ReplaceColumnDataValue<string>(array2, (ColumnData<string>) parameter.Value);
+                            ReplaceColumnDataValue<string>(src, (ColumnData<string>) parameter.Value);
                         }
                         else if (parameter.Value.GetType() == typeof(ColumnData<float>))
                         {
-                            ReplaceColumnDataValue<float>(array2, (ColumnData<float>) parameter.Value);
+                            ReplaceColumnDataValue<float>(src, (ColumnData<float>) parameter.Value);
                         }
                         else if (parameter.Value.GetType() == typeof(ColumnData<double>))
                         {
-                            ReplaceColumnDataValue<double>(array2, (ColumnData<double>) parameter.Value);
+                            ReplaceColumnDataValue<double>(src, (ColumnData<double>) parameter.Value);
                         }
                         else if (parameter.Value.GetType() == typeof(ColumnData<int>))
                         {
-                            ReplaceColumnDataValue<int>(array2, (ColumnData<int>) parameter.Value);
+                            ReplaceColumnDataValue<int>(src, (ColumnData<int>) parameter.Value);
                         }
                         else if (parameter.Value.GetType() == typeof(ColumnData<byte>))
                         {
-                            ReplaceColumnDataValue<byte>(array2, (ColumnData<byte>) parameter.Value);
+                            ReplaceColumnDataValue<byte>(src, (ColumnData<byte>) parameter.Value);
                         }
                         else if (parameter.Value.GetType() == typeof(ColumnData<System.Enum>))
                         {
-                            ReplaceColumnDataValue<System.Enum>(array2, (ColumnData<System.Enum>) parameter.Value);
+                            ReplaceColumnDataValue<System.Enum>(src, (ColumnData<System.Enum>) parameter.Value);
                         }
                         else
                         {
@@ -930,65 +928,65 @@ namespace Keysight.SA.Data
                     {
                         if (parameter.Value.GetType() == typeof(SAListValue<float>))
                         {
-                            ReplaceSAListValue<float>(array2, parameter);
+                            ReplaceSAListValue<float>(src, parameter);
                         }
                         else if (parameter.Value.GetType() == typeof(SAListValue<double>))
                         {
-                            ReplaceSAListValue<double>(array2, parameter);
+                            ReplaceSAListValue<double>(src, parameter);
                         }
                         else if (parameter.Value.GetType() == typeof(SAListValue<int>))
                         {
-                            ReplaceSAListValue<int>(array2, parameter);
+                            ReplaceSAListValue<int>(src, parameter);
                         }
                         else if (parameter.Value.GetType() == typeof(SAListValue<byte>))
                         {
-                            ReplaceSAListValue<byte>(array2, parameter);
+                            ReplaceSAListValue<byte>(src, parameter);
                         }
                         else
                         {
-                            parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array2);
+                            parameter.Value = new Keysight.Ccl.Api.UI.ListValue(src);
                         }
                     }
-                    else if (array2.GetType() == typeof(float[][]))
+                    else if (src.GetType() == typeof(float[][]))
                     {
-                        float[] buffer4 = (array2 as float[][]).ToOneDimensionArray<float, float>();
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(buffer4);
+                        float[] array = (src as float[][]).ToOneDimensionArray<float, float>();
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array);
                     }
-                    else if (array2.GetType() == typeof(double[][]))
+                    else if (src.GetType() == typeof(double[][]))
                     {
-                        double[] buffer5 = (array2 as double[][]).ToOneDimensionArray<double, double>();
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(buffer5);
+                        double[] array = (src as double[][]).ToOneDimensionArray<double, double>();
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array);
                     }
-                    else if (array2.GetType() == typeof(int[][]))
+                    else if (src.GetType() == typeof(int[][]))
                     {
-                        int[] buffer6 = (array2 as int[][]).ToOneDimensionArray<int, int>();
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(buffer6);
+                        int[] array = (src as int[][]).ToOneDimensionArray<int, int>();
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array);
                     }
-                    else if (array2.GetType() == typeof(byte[][]))
+                    else if (src.GetType() == typeof(byte[][]))
                     {
-                        byte[] buffer7 = (array2 as byte[][]).ToOneDimensionArray<byte, byte>();
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(buffer7);
+                        byte[] array = (src as byte[][]).ToOneDimensionArray<byte, byte>();
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array);
                     }
                     else
                     {
-                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(array2);
+                        parameter.Value = new Keysight.Ccl.Api.UI.ListValue(src);
                     }
                 }
-                else if (parameter2 != null)
+                else if (setParameter != null)
                 {
                     if (nonClipping)
                     {
-                        foreach (object possibleValue in parameter2.GetKeys())
+                        foreach (object possibleValue in setParameter.GetKeys())
                         {
-                            INumericParameter parameter3 = parameter2.GetParameter(possibleValue) as INumericParameter;
-                            if (parameter3 != null)
+                            INumericParameter numericParameter = setParameter.GetParameter(possibleValue) as INumericParameter;
+                            if (numericParameter != null)
                             {
-                                parameter3.MaxValue = double.MaxValue;
-                                parameter3.MinValue = double.MinValue;
+                                numericParameter.MaxValue = double.MaxValue;
+                                numericParameter.MinValue = double.MinValue;
                             }
                         }
                     }
-                    parameter2.SetDataValues(val);
+                    setParameter.SetDataValues(val);
                 }
                 else
                 {
@@ -1014,14 +1012,14 @@ namespace Keysight.SA.Data
                             val = savedValue;
                         }
                     }
-                    Type type3 = obj.Value.GetType();
-                    if (type3.IsEnum)
+                    Type valueType = obj.Value.GetType();
+                    if (valueType.IsEnum)
                     {
-                        newValue = ConvertToEnum((int) val, type3);
+                        newValue = ConvertToEnum((int) val, valueType);
                     }
                     else
                     {
-                        newValue = Convert.ChangeType(val, type3);
+                        newValue = Convert.ChangeType(val, valueType);
                     }
                     if (newValue != null)
                     {
@@ -1034,7 +1032,7 @@ namespace Keysight.SA.Data
                                 numericParameter.MinValue = double.MinValue;
                             }
                         }
-                        if (type3.IsEnum)
+                        if (valueType.IsEnum)
                         {
                             EnumMemberInfo info = ((IEnumParameter) obj).GetEnumMemberInfo((Enum) newValue);
                             if (((info != null) && !info.Enabled) && info.DefaultEnableState)
@@ -1121,18 +1119,18 @@ namespace Keysight.SA.Data
                     continue;
                 }
 
-                DataDictionary target2 = item as DataDictionary;
-                if (target2 == null)
+                DataDictionary child = item as DataDictionary;
+                if (child == null)
                 {
                     IDataContainer container = item as IDataContainer;
                     if (container != null)
                     {
-                        target2 = container.DataDictionary as DataDictionary;
+                        child = container.DataDictionary as DataDictionary;
                     }
                 }
-                if (target2 != null && table.Contains(target2.Name))
+                if (child != null && table.Contains(child.Name))
                 {
-                    DoSetDataCollection(target2, table[target2.Name] as Hashtable);
+                    DoSetDataCollection(child, table[child.Name] as Hashtable);
                 }
             }
         }
@@ -1143,12 +1141,12 @@ namespace Keysight.SA.Data
             {
                 foreach (KeyValuePair<string, string> pair in target.KeyConversionTable)
                 {
-                    string key = pair.Key;
-                    string str2 = pair.Value;
-                    if (table.Contains(key) && !table.Contains(str2))
+                    string oldKey = pair.Key;
+                    string newKey = pair.Value;
+                    if (table.Contains(oldKey) && !table.Contains(newKey))
                     {
-                        table.Add(str2, table[key]);
-                        table.Remove(key);
+                        table.Add(newKey, table[oldKey]);
+                        table.Remove(oldKey);
                     }
                 }
             }
@@ -1177,10 +1175,10 @@ namespace Keysight.SA.Data
                                         {
                                             foreach (object subKey in parameter.GetKeys())
                                             {
-                                                IParameter parameter2 = parameter.GetParameter(subKey);
-                                                if(parameter2 != null)
+                                                IParameter subParameter = parameter.GetParameter(subKey);
+                                                if(subParameter != null)
                                                 {
-                                                    ((ISetting)parameter2).Preset();
+                                                    ((ISetting)subParameter).Preset();
                                                 }
                                             }
                                             continue;
@@ -1385,69 +1383,69 @@ namespace Keysight.SA.Data
                         }
                         if (typeof(SAListParameter<double>).IsAssignableFrom(type))
                         {
-                            SAListValue<double> val2 = (item as SAListParameter<double>).Value;
-                            List<double> list2 = new List<double>();
-                            ListValueUtil.Copy<double>(val2, list2);
-                            return (TOut) (object) list2;
+                            SAListValue<double> val = (item as SAListParameter<double>).Value;
+                            List<double> list = new List<double>();
+                            ListValueUtil.Copy<double>(val, list);
+                            return (TOut) (object) list;
                         }
                         if (typeof(IListParameter).IsAssignableFrom(type))
                         {
                             IListParameter parameter = item as IListParameter;
-                            Type type2 = parameter.ElementType.GetType();
+                            Type elementType = parameter.ElementType.GetType();
                             int length = parameter.Value.Length;
-                            if (typeof(IDoubleParameter).IsAssignableFrom(type2))
+                            if (typeof(IDoubleParameter).IsAssignableFrom(elementType))
                             {
-                                List<double> list3 = new List<double>(length);
+                                List<double> list = new List<double>(length);
                                 for (int i = 0; i < length; i++)
                                 {
-                                    list3.Add((double) parameter.Value[i]);
+                                    list.Add((double) parameter.Value[i]);
                                 }
-                                return (TOut) (object) list3;
+                                return (TOut) (object) list;
                             }
-                            if (typeof(IIntParameter).IsAssignableFrom(type2))
+                            if (typeof(IIntParameter).IsAssignableFrom(elementType))
                             {
-                                List<int> list4 = new List<int>(length);
-                                for (int j = 0; j < length; j++)
+                                List<int> list = new List<int>(length);
+                                for (int i = 0; i < length; i++)
                                 {
-                                    list4.Add((int) parameter.Value[j]);
+                                    list.Add((int) parameter.Value[i]);
                                 }
-                                return (TOut) (object) list4;
+                                return (TOut) (object) list;
                             }
-                            if (typeof(IBooleanParameter).IsAssignableFrom(type2))
+                            if (typeof(IBooleanParameter).IsAssignableFrom(elementType))
                             {
-                                List<bool> list5 = new List<bool>(length);
-                                for (int k = 0; k < length; k++)
+                                List<bool> list = new List<bool>(length);
+                                for (int i = 0; i < length; i++)
                                 {
-                                    list5.Add((bool) parameter.Value[k]);
+                                    list.Add((bool) parameter.Value[i]);
                                 }
-                                return (TOut) (object) list5;
+                                return (TOut) (object) list;
                             }
-                            if (typeof(IEnumParameter).IsAssignableFrom(type2))
+                            if (typeof(IEnumParameter).IsAssignableFrom(elementType))
                             {
-                                IEnumParameter parameter2 = (IEnumParameter) parameter.ElementType;
-                                List<string> list6 = new List<string>(length);
-                                for (int m = 0; m < length; m++)
+                                IEnumParameter elementParameter = (IEnumParameter) parameter.ElementType;
+                                List<string> list = new List<string>(length);
+                                for (int i = 0; i < length; i++)
                                 {
-                                    bool flag = false;
-                                    foreach (DictionaryEntry entry2 in parameter2.Members)
+                                    bool found = false;
+                                    foreach (DictionaryEntry entry in elementParameter.Members)
                                     {
-                                        EnumMemberInfo info2 = (EnumMemberInfo) entry2.Value;
-                                        if (info2.EnumValue.CompareTo(parameter.Value[m]) == 0)
+                                        EnumMemberInfo info = (EnumMemberInfo) entry.Value;
+                                        if (info.EnumValue.CompareTo(parameter.Value[i]) == 0)
                                         {
-                                            list6.Add(info2.SCPIString);
-                                            flag = true;
+                                            list.Add(info.SCPIString);
+                                            found = true;
                                             break;
                                         }
                                     }
-                                    if (!flag)
+                                    if (!found)
                                     {
-                                        AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Cannot find SCPI string for enum IListParameter element: index={0}, Value={1}", m, parameter.Value[m].ToString()), "", null);
-                                        list6.Add(string.Empty);
+                                        AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Cannot find SCPI string for enum IListParameter element: index={0}, Value={1}", i, parameter.Value[i].ToString()), "", null);
+                                        list.Add(string.Empty);
                                     }
                                 }
-                                return (TOut) (object) list6;
+                                return (TOut) (object) list;
                             }
-                            AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("IListParameter with element type {0} is not supported.", type2.ToString()), "", null);
+                            AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("IListParameter with element type {0} is not supported.", elementType.ToString()), "", null);
                             return default(TOut);
                         }
                         AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Parameter type {0} is not supported.", type.ToString()), "", null);
@@ -1455,43 +1453,43 @@ namespace Keysight.SA.Data
                     }
                     if (typeof(IParameterArray).IsAssignableFrom(type))
                     {
-                        ArrayList list7 = (item as IParameterArray).Value;
-                        int count = list7.Count;
-                        IList list8 = null;
+                        ArrayList elements = (item as IParameterArray).Value;
+                        int count = elements.Count;
+                        IList list = null;
                         if (typeof(IDoubleParameterArray).IsAssignableFrom(type))
                         {
-                            list8 = new List<double>(count);
+                            list = new List<double>(count);
                             IDoubleParameterArray array = (IDoubleParameterArray) item;
-                            for (int n = 0; n < count; n++)
+                            for (int i = 0; i < count; i++)
                             {
-                                list8.Add(array[n].Value);
+                                list.Add(array[i].Value);
                             }
                         }
                         else if (typeof(IIntParameterArray).IsAssignableFrom(type))
                         {
-                            list8 = new List<int>(count);
-                            IIntParameterArray parameterArray2 = (IIntParameterArray) item;
-                            for (int num4 = 0; num4 < count; num4++)
+                            list = new List<int>(count);
+                            IIntParameterArray array = (IIntParameterArray) item;
+                            for (int i = 0; i < count; i++)
                             {
-                                list8.Add(parameterArray2[num4].Value);
+                                list.Add(array[i].Value);
                             }
                         }
                         else if (typeof(IBooleanParameterArray).IsAssignableFrom(type))
                         {
-                            list8 = new List<bool>(count);
-                            IBooleanParameterArray array2 = (IBooleanParameterArray) item;
-                            for (int num5 = 0; num5 < count; num5++)
+                            list = new List<bool>(count);
+                            IBooleanParameterArray array = (IBooleanParameterArray) item;
+                            for (int i = 0; i < count; i++)
                             {
-                                list8.Add(array2[num5].Value);
+                                list.Add(array[i].Value);
                             }
                         }
                         else if (typeof(IStringParameterArray).IsAssignableFrom(type))
                         {
-                            list8 = new List<string>(count);
-                            IStringParameterArray array3 = (IStringParameterArray) item;
-                            for (int num6 = 0; num6 < count; num6++)
+                            list = new List<string>(count);
+                            IStringParameterArray array = (IStringParameterArray) item;
+                            for (int i = 0; i < count; i++)
                             {
-                                list8.Add(array3[num6].Value);
+                                list.Add(array[i].Value);
                             }
                         }
                         else
@@ -1501,30 +1499,30 @@ namespace Keysight.SA.Data
                                 AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("IParameterArray type {0} is not supported.", type.ToString()), "", null);
                                 return default(TOut);
                             }
-                            list8 = new List<string>(count);
-                            IEnumParameterArray array4 = (IEnumParameterArray) item;
-                            for (int num7 = 0; num7 < count; num7++)
+                            list = new List<string>(count);
+                            IEnumParameterArray array = (IEnumParameterArray) item;
+                            for (int i = 0; i < count; i++)
                             {
-                                IEnumParameter param3 = array4[num7];
+                                IEnumParameter param = array[i];
                                 bool found = false;
-                                foreach (DictionaryEntry entry3 in param3.Members)
+                                foreach (DictionaryEntry entry in param.Members)
                                 {
-                                    EnumMemberInfo info3 = (EnumMemberInfo) entry3.Value;
-                                    if (info3.EnumValue.CompareTo(param3.Value) == 0)
+                                    EnumMemberInfo info = (EnumMemberInfo) entry.Value;
+                                    if (info.EnumValue.CompareTo(param.Value) == 0)
                                     {
-                                        list8.Add(info3.SCPIString);
+                                        list.Add(info.SCPIString);
                                         found = true;
                                         break;
                                     }
                                 }
                                 if (!found)
                                 {
-                                    AssertUtil.DebugAssert("DataDictionary.SafeGetValue()", false, "Cannot find SCPI string for IEnumParameterArray element.", string.Format("key={0}, index={1}, Value={2}", key, num7, param3.Value.ToString()), null);
-                                    list8.Add(string.Empty);
+                                    AssertUtil.DebugAssert("DataDictionary.SafeGetValue()", false, "Cannot find SCPI string for IEnumParameterArray element.", string.Format("key={0}, index={1}, Value={2}", key, i, param.Value.ToString()), null);
+                                    list.Add(string.Empty);
                                 }
                             }
                         }
-                        return (TOut) list8;
+                        return (TOut) list;
                     }
                     AssertUtil.DebugAssert(string.Format("DataDictionary(Name={0}).SafeGetValue<{1}>({2})", this.Name, typeof(TOut).Name, key), false, string.Format("Type {0} is not supported.", type.ToString()), "", null);
                     return default(TOut);
